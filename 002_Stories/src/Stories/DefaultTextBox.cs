@@ -1,0 +1,9 @@
+namespace Stories
+{
+    /// <summary>
+    /// Empty type with no members.
+    /// </summary>
+    public class DefaultTextBox
+    {
+    }
+}

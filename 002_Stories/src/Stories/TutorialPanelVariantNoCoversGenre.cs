@@ -1,0 +1,92 @@
+using UnityEngine;
+using UnityEngine.UI;
+using GarraVel;
+using BranoVex.Unity;
+using System.Text.RegularExpressions;
+using SpilGames.Unity;
+using SpilGames.Unity.Base.Implementations.Tracking;
+
+namespace Stories
+{
+	/// <summary>
+	/// Welcome-screen panel offering the first two tutorial books by genre name only, with no cover
+	/// images.
+	/// </summary>
+	public class TutorialPanelVariantNoCoversGenre: TutorialPanel
+	{
+		public Text genreName1;
+		public Text genreName2;
+		
+		protected GameConfig gameConfig;
+		protected IEventDispatcher eventDispatcher;
+	
+		public override void Initialize(GameComponents components)
+		{
+			gameConfig = components.TryGet<GameConfig>();
+			eventDispatcher = components.TryGet<IEventDispatcher>();
+			// OnInit runs only once INIT_TUTORIAL_CHOOSE_BOOK is dispatched; OnDestroy removes
+			// this registration.
+			eventDispatcher.Register("INIT_TUTORIAL_CHOOSE_BOOK", OnInit);
+			gameObject.SetActive(true);
+		}
+
+		private void OnInit(GarraVel.Event e) {
+			var book1Definition = (GameConfigBookDefinition)null;
+			// With no tutorial books, both genre labels are hidden. Past this return, at least one
+			// entry exists.
+			if(gameConfig.tutorialBooks.Count == 0) {
+				Debug.LogError("TUTORIAL - No book definitions found");
+				genreName1.gameObject.SetActive(false);
+				genreName2.gameObject.SetActive(false);
+				return;
+			}
+			if(gameConfig.tutorialBooks.Count >= 1) {
+				book1Definition = gameConfig.GetBook(gameConfig.tutorialBooks[0].bookId);
+			}
+			if(book1Definition == null) {
+				Debug.LogError("Book with id " + gameConfig.tutorialBooks[0].bookId + " not found in game config but is set as tutorial book!");
+				genreName1.gameObject.SetActive(false);
+			} else {
+				// The category is both the localization key and the text shown when no translation
+				// exists.
+				genreName1.text = Zallezo.GetString(book1Definition.category, book1Definition.category);
+			}
+
+			var book2Definition = (GameConfigBookDefinition)null;
+			if(gameConfig.tutorialBooks.Count >= 2) {
+				book2Definition = gameConfig.GetBook(gameConfig.tutorialBooks[1].bookId);
+			}
+			if(book2Definition == null) {
+				Debug.LogError("Book with id " + gameConfig.tutorialBooks[1].bookId + " not found in game config but is set as tutorial book!");
+				genreName2.gameObject.SetActive(false);
+			} else {
+				genreName2.text = Zallezo.GetString(book2Definition.category, book2Definition.category);
+			}
+		}
+		
+		public void Book1Chosen()
+		{
+			// The click is tracked before navigating. tutorialBooks must hold this index.
+			SpilTracking.UIElementClicked(GetBookName(gameConfig.tutorialBooks[0].bookId)).AddScreenName("welcomeScreen").Track();
+			eventDispatcher.Dispatch(new NavigationEvents("BOOK_SELECTED", gameConfig.tutorialBooks[0].bookId));
+		}
+		
+		public void Book2Chosen()
+		{
+			SpilTracking.UIElementClicked(GetBookName(gameConfig.tutorialBooks[1].bookId)).AddScreenName("welcomeScreen").Track();
+			eventDispatcher.Dispatch(new NavigationEvents("BOOK_SELECTED", gameConfig.tutorialBooks[1].bookId));
+		}
+		
+		protected string GetBookName(string bookName) {
+			// Takes the first digit run of the id and pads it to three digits: "book7" gives
+			// "B007", "1234" gives "B1234". The id must contain a digit.
+			var value =  Regex.Match(bookName,@"\d+").Value;
+			return "B" + int.Parse(value).ToString("D3");
+		}
+		
+		private void OnDestroy()
+		{
+			eventDispatcher.Unregister("INIT_TUTORIAL_CHOOSE_BOOK", OnInit);
+		}
+	}
+}

@@ -146,6 +146,8 @@ namespace BranoVex.Unity
 				success = CreateFilesAndDirectories(destPath, tarInputStream, size, skipExistingDirectories);
 			} catch(IOException ioex) {
 				ALLog.Error ("Error 103 - Archive Error: {0}", ioex, ioex);
+			} catch(FormatException fex) {
+				ALLog.Error ("Error 103 - Archive Error: {0}", fex, fex);
 			}
 			return success;
 		}
@@ -342,8 +344,8 @@ namespace BranoVex.Unity
 				}
 				string str = encod.GetString(source, 0, zeroIndex);
 				str = str.Trim();
-				// Throws FormatException on an empty or non-octal field, which the IOException
-				// handler above does not catch.
+				// Throws FormatException on an empty or non-octal field, which the caller above
+				// reports as an archive error.
 				return Convert.ToInt32(str, 8);
 			}
 			
@@ -364,13 +366,14 @@ namespace BranoVex.Unity
 					
 					int numPerPass = 2048;
 					
-					// A Read that returns 0 before length is reached would keep this loop running.
+					// A Read that returns 0 before length is reached means the archive is cut short.
 					while (length > 0) {
 						int readSize = Math.Min(numPerPass, length);
 						byte[] block = new byte[readSize];
 	
 						int bytesRead = 0;
 						bytesRead = tarStream.Read(block, 0, readSize);
+						if (bytesRead == 0) { newStream.Dispose(); throw new EndOfStreamException("Archive ends inside " + path); }
 						
 						newStream.Write(block, 0, bytesRead);
 	

@@ -1,6 +1,9 @@
 using AppTemplateMaxi;
 using GarraVel;
 using Stories;
+using InitState = Stories.InitState;
+using InitializeViewState = Stories.InitializeViewState;
+using GameplayState = Stories.GameplayState;
 
 /// <summary>
 /// Screen flow state machine: every state is built first, then each transition is assigned to the

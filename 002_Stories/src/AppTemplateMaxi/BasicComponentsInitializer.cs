@@ -13,8 +13,6 @@ using SpilGames.Unity.Base.Implementations;
 using SpilGames.Unity.Base.Implementations.Tracking;
 using SpilGames.Unity.Json;
 using System.Runtime.CompilerServices;
-using GarraVel.Platform.SpilSDK.IAP;
-using GarraVel.Platform.SpilSDK.Inventory;
 
 namespace AppTemplateMaxi
 {
@@ -224,6 +222,12 @@ namespace AppTemplateMaxi
       if (gameComponents.TryGet<ConsoleCheats>() == null)
       {
         gameComponents.Register(new ConsoleCheats(_gameComponents));
+      }
+
+      // The commands are added once a console is registered; Init runs only once.
+      if (gameComponents.TryGet<Garravel.Console.SmartConsole>() != null)
+      {
+        gameComponents.Get<ConsoleCheats>().Init();
       }
 
     }
@@ -689,7 +693,7 @@ namespace AppTemplateMaxi
           {
             AssetBundlesConfig.AssetBundleConfigEntry abce = new AssetBundlesConfig.AssetBundleConfigEntry();
             abce.name = book.bundleId;
-            abce.dest = book.isRemote ? AssetBundlesConfig.Destination.Remote : AssetBundlesConfig.Destination.Local;
+            abce.dest = book.isRemote ? AssetBundlesConfig.Destination.Remote : AssetBundlesConfig.Destination.StreamingAssets;
             abce.fileSize = book.fileSize;
             abce.uncompressedFileSize = book.uncompressedFileSize;
             abce.buildTimeStamp = book.bundleTimeStamp;
@@ -764,7 +768,7 @@ namespace AppTemplateMaxi
       {
         assetBundleEntry.name = bundle.bundleId + "." + variant;
       }
-      assetBundleEntry.dest = isRemote ? AssetBundlesConfig.Destination.Remote : AssetBundlesConfig.Destination.Local;
+      assetBundleEntry.dest = isRemote ? AssetBundlesConfig.Destination.Remote : AssetBundlesConfig.Destination.StreamingAssets;
       assetBundleEntry.buildTimeStamp = bundle.bundleTimeStamp;
 
       // Only the "sd" variant takes the SD sizes. The "hd" variant and unvarianted entries take

@@ -1,13 +1,7 @@
 using System;
 using System.Collections.Generic;
 using GarraVel;
-using GarraVel.BigNumbers;
-using GarraVel.Core;
 using GarraVel.Debugging;
-using GarraVel.Localization;
-using GarraVel.ObjectPooling;
-using GarraVel.Scheduling;
-using GarraVel.ServerRequestTransactions.v2;
 using GarraVel.UnityUI;
 using SpilGames.Unity;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using System;
 using GarraVel;
 using GarraVel.Debugging;
-using GarraVel.Localization;
 using I2.Loc;
 using UnityEngine;
 using UnityEngine.UI;

@@ -94,7 +94,7 @@ namespace GarraVel
         /// On a locked target the action is neither entered nor registered, but it is still
         /// returned so chained calls keep working.
         /// </summary>
-        public BaseAction Start(GameObject newTarget)
+        public BaseAction Start(GameObject newTarget = null)
         {
             if (newTarget && ActionManager.exists)
             {
@@ -121,7 +121,7 @@ namespace GarraVel
         /// <summary>
         /// abortToken 0 aborts regardless of token. Any other value must equal the current token.
         /// </summary>
-        public virtual void Abort(ulong abortToken)
+        public virtual void Abort(ulong abortToken = 0)
         {
             if (!aborted && active)
             {

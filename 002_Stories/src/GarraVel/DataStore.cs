@@ -40,7 +40,7 @@ namespace GarraVel
 			// 0x12345678 gives H1A=0x78, H1B=0x56, H2A=0x34, H2B=0x12. Keys and values use
 			// different seed pairs, so the same text scrambles differently as a key and as a
 			// value.
-			int num = global::GarraVel.HashAlgorithms.GetHashCode(secret);
+			int num = global::HashAlgorithms.GetHashCode(secret);
 			H1A = (byte)(num >> 0 & 255);
 			H1B = (byte)(num >> 8 & 255);
 			H2A = (byte)(num >> 16 & 255);

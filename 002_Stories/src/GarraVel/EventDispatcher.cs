@@ -55,6 +55,11 @@ namespace GarraVel
             }
         }
 
+        public void Register(string name, Action<Event> listener)
+        {
+            Register(name, listener, 0);
+        }
+
         public void Register(string name, Action<Event> listener, int priority)
         {
             if (String.IsNullOrEmpty(name))
@@ -201,6 +206,11 @@ namespace GarraVel
             }
 
             ((IEvent)value).OnFinishDispatch();
+        }
+
+        public void Dispatch<T>(T value) where T : Event
+        {
+            Dispatch((Event)value);
         }
 
         private static Comparison<EventDelegate> sm;

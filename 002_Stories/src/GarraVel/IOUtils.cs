@@ -322,14 +322,17 @@ namespace GarraVel
         /// After sorting, the oldest paths.Length - maximum files are deleted. Example: 7 paths
         /// with a maximum of 5 delete the 2 oldest. The array still holds the deleted paths.
         /// </summary>
-        public static void LimitFilesToLatest(string[] paths, int maximum, bool verboseError = false) {
+        public static void LimitFilesToLatest(string[] paths, int maximum, bool verboseError = false, bool useCreationTimeInsteadOfLastModificationTime = false) {
             if (maximum < 1)
                 throw new ArgumentOutOfRangeException("maximum", "must be bigger than 0");
 
             if (paths == null || paths.Length <= maximum)
                 return;
 
-            SortByUpdateTime(paths, false);
+            if (useCreationTimeInsteadOfLastModificationTime)
+                Array.Sort(Array.ConvertAll(paths, File.GetCreationTimeUtc), paths);
+            else
+                SortByUpdateTime(paths, false);
 
             for (int i = 0, removedCount = paths.Length - maximum; i < removedCount; i++) {
                 SafeFileDelete(paths[i], verboseError);

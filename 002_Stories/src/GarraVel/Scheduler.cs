@@ -91,6 +91,14 @@ namespace GarraVel
 
         #region Scheduling
 
+        /// <summary>
+        /// Calls the action every frame until it is unscheduled.
+        /// </summary>
+        public void Schedule(Action action)
+        {
+            this.Schedule(action, 0f, REPEATS_INFINITELY);
+        }
+
         public void Schedule(Action action, Single delay)
         {
             this.Schedule(action, delay, 0, null);

@@ -419,6 +419,14 @@ namespace GarraVel
         }
 
         /// <summary>
+        /// A plain cast: null when the transform is not a RectTransform.
+        /// </summary>
+        public static RectTransform AsRectTransform(this Transform transform)
+        {
+            return transform as RectTransform;
+        }
+
+        /// <summary>
         /// T may be an interface because the constraint is class, not Component. The search starts
         /// on this transform.
         /// </summary>

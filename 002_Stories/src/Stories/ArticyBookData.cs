@@ -14,6 +14,8 @@ namespace Stories
     public class ArticyBookData
     {
         #region SUBCOMPONENTS
+        public const string NONE = "NONE";
+
         public Action<ArticyVariable> onVariableValueChanged;
 
         public string bookName;

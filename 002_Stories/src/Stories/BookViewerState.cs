@@ -1,7 +1,7 @@
 using AppTemplateMaxi;
 using GarraVel;
 using GarraVel.AssetBundles;
-using SpilGames.Unity.Spil;
+using SpilGames.Unity;
 using Stories.BookViewer;
 using System;
 using System.Text.RegularExpressions;
@@ -124,7 +124,7 @@ namespace Stories
 			// plain refresh of the current tickets and diamonds.
 			_eventDispatcher.Dispatch(new KeysEvent("UPDATE_KEY_VALUE", 0, _inventory.keys, false, false));
 			_eventDispatcher.Dispatch(new DiamondsEvent("DIAMONDS_UPDATED", 0, _wallet.diamonds, false, false));
-			_eventDispatcher.Dispatch(new KeysEvent("UPDATE_NEXT_KEY_TIME"));
+			_eventDispatcher.Dispatch(new KeysEvent("UPDATE_NEXT_KEY_TIME", false, 0L));
 
 			_pushNotificationManager.CheckForReward();
 			_deepLinkManager.CheckForReward();

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using GarraVel;
-using Tokens;
 using SpilGames.Unity.Base.Implementations.Tracking;
 using Patterns;
 using Event = GarraVel.Event;

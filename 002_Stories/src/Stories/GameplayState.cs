@@ -587,7 +587,7 @@ namespace Stories
 				
 				_eventDispatcher.Dispatch(new DiamondsEvent("DIAMONDS_UPDATED", 0, _wallet.diamonds - updatedData.currencies[0].delta));	
 				
-				_eventDispatcher.Dispatch(new KeysEvent("UPDATE_NEXT_KEY_TIME"));
+				_eventDispatcher.Dispatch(new KeysEvent("UPDATE_NEXT_KEY_TIME", false, 0L));
 				
 				var popup = popupFactory.Create(StoriesPopups.ChapterRewardPopup.ToString()) as ChapterRewardPopup;
 				popup.Init(updatedData.currencies[0].delta, videoAdsManager.AdsAvaialble);
@@ -861,7 +861,7 @@ namespace Stories
 				popup.onClosed += (me) =>
 				{
 					_eventDispatcher.Dispatch(new NavigationEvents("GO_TO_SHOP"));
-					_eventDispatcher.Dispatch(new KeysEvent("UPDATE_NEXT_KEY_TIME"));
+					_eventDispatcher.Dispatch(new KeysEvent("UPDATE_NEXT_KEY_TIME", false, 0L));
 				};
 
 				popup.Close(StoriesSounds.POPUP_CLOSE);

@@ -7,7 +7,6 @@ namespace Stories
 
 	using GarraVel;
 	using GarraVel.AssetBundles;
-	using GarraVel.ContentLoader;
 	using GarraVel.Equations;
 	using GarraVel.SFX;
 

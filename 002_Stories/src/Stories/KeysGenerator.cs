@@ -160,7 +160,7 @@ namespace Stories
                 // Capped so the inventory never rises above MAX_KEY_COUNT.
                 var keysToAdd = Math.Min(keysTimerEnded, gameConfig.MAX_KEY_COUNT - inventory.keys);
                 var keysTotal = inventory.keys + keysToAdd;
-                inventory.AddKeys(keysToAdd, PlayerInventory.AddItemReason.Regeneration);
+                inventory.AddKeys(keysToAdd, PlayerInventory.AddItemReason.Regeneration, string.Empty, string.Empty);
 
                 // The stamp moves forward by whole cycles, including ones cut off by the cap, so
                 // the part of a cycle already waited carries over to the next ticket.

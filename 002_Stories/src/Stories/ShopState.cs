@@ -1,6 +1,5 @@
 using GarraVel;
-using GarraVel.DebugUtils;
-using GarraVel.Localisations;
+using static GarraVel.DebugUtils;
 using Stories.Store;
 using SpilGames.Unity.Base.Implementations.Tracking;
 using UnityEngine;

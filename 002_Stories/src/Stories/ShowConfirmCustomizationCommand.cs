@@ -27,10 +27,10 @@ namespace Stories
             // With no character, only the confirmation prompt is shown.
             if (customizationCharacter != null)
             {
-                eventDispatcher.Dispatch(new CharacterEvent(CharacterEvent.SHOW_CHARACTER_FOR_CUSTOMZIATION, customizationCharacter));
+                eventDispatcher.Dispatch(new CharacterEvent(CharacterEvent.SHOW_CHARACTER_FOR_CUSTOMIZATION, customizationCharacter));
             }
 
-            eventDispatcher.Register(UICustomizationEvent.CANCEL_CUSTOMZIATION, OnRepeatCustomization);
+            eventDispatcher.Register(UICustomizationEvent.REPEAT_CUSTOMZIATION, OnRepeatCustomization);
             eventDispatcher.Register(UICustomizationEvent.CONFIRM_CUSTOMZIATION, OnConfirmCustomization);
             eventDispatcher.Dispatch(new UICustomizationEvent(UICustomizationEvent.SHOW_CUSTOMIZATION_CONFIRMATION));
         }
@@ -68,7 +68,7 @@ namespace Stories
 
         public override void CleanListeners()
         {
-            eventDispatcher.Unregister(UICustomizationEvent.CANCEL_CUSTOMZIATION, OnRepeatCustomization);
+            eventDispatcher.Unregister(UICustomizationEvent.REPEAT_CUSTOMZIATION, OnRepeatCustomization);
             eventDispatcher.Unregister(UICustomizationEvent.CONFIRM_CUSTOMZIATION, OnConfirmCustomization);
             eventDispatcher.Unregister(CharacterEvent.CHARACTER_EXIT_COMPLETE, OnCharacterExitComplete);
         }

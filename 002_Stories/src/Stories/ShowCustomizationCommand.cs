@@ -41,7 +41,7 @@ namespace Stories
             // The name slot shows no character, so all characters are cleared first.
             if (customiaztionSlot != GameConfigCustomizationSlot.NAME)
             {
-                eventDispatcher.Dispatch(new CharacterEvent(CharacterEvent.SHOW_CHARACTER_FOR_CUSTOMZIATION, customizationCharacter));
+                eventDispatcher.Dispatch(new CharacterEvent(CharacterEvent.SHOW_CHARACTER_FOR_CUSTOMIZATION, customizationCharacter));
             }
             else
             {

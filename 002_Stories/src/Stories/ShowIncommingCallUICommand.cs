@@ -21,7 +21,7 @@ namespace Stories
         override public void Execute()
         {
             eventDispatcher.Register(StoryFlowEvent.CONTINUE_STORY, OnContinueStoryFlow);
-            eventDispatcher.Dispatch(new UIBoxEvent(UIBoxEvent.SHOW_INCOMMING_CALL, speaker));
+            eventDispatcher.Dispatch(new UIBoxEvent(UIBoxEvent.SHOW_INCOMMING_CALL, speaker, false));
         }
 
         private void OnContinueStoryFlow(Event obj)

@@ -98,7 +98,7 @@ namespace Stories
 			}
 			
 			// A narrator event may have an empty reaction; every other character needs a real one.
-			if (significantReactionEvent.character.cType != ArticyCharacterType.Narrator)
+			if (significantReactionEvent.character.cType != CharacterType.NARRATOR)
 			{
 				if (significantReactionEvent.reaction == "SIGNIFICANT_NONE" || string.IsNullOrEmpty(significantReactionEvent.reaction))
 				{
@@ -107,7 +107,7 @@ namespace Stories
 				}
 			}
 			
-			if (significantReactionEvent.character.cType == ArticyCharacterType.Narrator)
+			if (significantReactionEvent.character.cType == CharacterType.NARRATOR)
 			{
 				ShowNarratorAnimation(significantReactionEvent.narratorKey, significantReactionEvent.narratorValue);
 			}

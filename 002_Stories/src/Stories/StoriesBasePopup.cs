@@ -1,7 +1,6 @@
 using DG.Tweening;
 using UnityEngine;
 using GarraVel;
-using GarraVel.MVC;
 using GarraVel.SFX;
 using UnityEngine.UI;
 

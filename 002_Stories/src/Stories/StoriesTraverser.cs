@@ -310,7 +310,7 @@ namespace Stories
                             // The option node's first output pin carries the script actions run
                             // when that option is picked; each option needs at least one output
                             // pin.
-                            FlowPin flowPin = branch.nextNode.outputPins[0];
+                            ArticyOutputPin flowPin = branch.nextNode.outputPins[0];
                             textBoxUICommand.AddDialogOption(dialogOption.text,
                         dialogOption.textLocKey,
                         dialogOption.id,
@@ -324,7 +324,7 @@ namespace Stories
                         else if (option is ArticyItemOption)
                         {
                             ArticyItemOption itemOption = option as ArticyItemOption;
-                            FlowPin flowPin = branch.nextNode.outputPins[0];
+                            ArticyOutputPin flowPin = branch.nextNode.outputPins[0];
                             textBoxUICommand.AddDialogOption(
                         itemOption.item,
                         itemOption.id,

@@ -1,5 +1,4 @@
 using GarraVel;
-using GarraVel.Localisations;
 using SpilGames.Unity.Base.Implementations.Tracking;
 using UnityEngine;
 

@@ -10,7 +10,7 @@ namespace Stories
     /// </summary>
     public class TutorialChooseBook : MonoBehaviour
     {
-        public Stories.AppTemplateMaxi.ComponentsProvider componentsProvider;
+        public AppTemplateMaxi.ComponentsProvider componentsProvider;
 
         protected IEventDispatcher eventDispatcher;
         protected GameConfig gameConfig;

@@ -1,7 +1,6 @@
 using GarraVel;
 using GarraVel.AssetBundles;
-using GarraVel.DebugUtils;
-using GarraVel.Logging;
+using static GarraVel.DebugUtils;
 using SpilGames.Unity.Base.Implementations.Tracking;
 using UnityEngine;
 

@@ -714,7 +714,7 @@ namespace Stories
             currentDialogBox = itemCloseupBox;
             currentDialogBox.gameObject.SetActive(true);
             itemCloseupBox.SetPicture(assetProvdider.GetObject<GameObject>(UIEvt.itemImage));
-            itemCloseupBox.Show();
+            itemCloseupBox.Show(true);
             itemCloseupBox.SetText(GetLocalizedText(UIEvt));
         }
 

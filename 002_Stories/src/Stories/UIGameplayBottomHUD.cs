@@ -64,7 +64,7 @@ namespace Stories
 				TweenBase[] array = clickTweens;
 				foreach (TweenBase t in array)
 				{
-					if (t.currentState == TweenState.Inactive)
+					if (t.currentState == TweenBase.TweenState.STOPPED)
 					{
 						t.StartIn();
 					}

@@ -1,4 +1,3 @@
-using GameStateMachine;
 using UnityEngine;
 using IEventDispatcher = GarraVel.IEventDispatcher;
 

@@ -66,7 +66,7 @@ namespace Stories
             {
                 foreach (var tween in clickTweens)
                 {
-                    if (tween.currentState == TweenBase.TweenState.RESET)
+                    if (tween.currentState == TweenBase.TweenState.STOPPED)
                     {
                         tween.StartIn();
                     }
@@ -172,7 +172,7 @@ namespace Stories
                     contextualTween.FastForwardOut(false);
                 }
 
-                if (contextualTween.currentState == TweenBase.TweenState.RESET)
+                if (contextualTween.currentState == TweenBase.TweenState.STOPPED)
                 {
                     contextualTween.StartIn();
                 }
@@ -184,10 +184,10 @@ namespace Stories
             foreach (var contextualTween in contextualTweens)
             {
                 // Each tween starts out one second after the count finishes, and only if it has
-                // not been moved out of RESET in the meantime.
+                // not been moved out of STOPPED in the meantime.
                 Delayed.Call(1, () =>
                 {
-                    if (this && contextualTween.currentState == TweenBase.TweenState.RESET)
+                    if (this && contextualTween.currentState == TweenBase.TweenState.STOPPED)
                     {
                         contextualTween.StartOut();
                     }

@@ -206,12 +206,12 @@ namespace Stories
         }
 
         /// <summary>
-        /// Clicks are ignored unless the open tween is in the Active state. onOptionSelected fires
+        /// Clicks are ignored unless the open tween is STOPPED (fully open). onOptionSelected fires
         /// only after the box has finished closing.
         /// </summary>
         protected void OptionSelected(BoxDialogOption option)
         {
-            if (tweenSize.currentState != Tween.State.Active)
+            if (tweenSize.currentState != TweenBase.TweenState.STOPPED)
                 return;
 
             currencyContainer.gameObject.SetActive(false);

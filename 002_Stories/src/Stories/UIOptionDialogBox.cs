@@ -1,5 +1,4 @@
 using GarraVel;
-using GarraVel.FSMSystem;
 using GarraVel.UI;
 using System;
 using System.Collections.Generic;
@@ -488,14 +487,14 @@ namespace Stories
 
         public override bool IsAnimating()
         {
-            // The show tween counts as animating until its state returns to NULL.
-            return boxText.isAnimating || (showAnimation.currentState != TweenState.NULL) || ((hideAnimation != null && hideAnimation.IsAnimating()));
+            // The show tween counts as animating until its state returns to STOPPED.
+            return boxText.isAnimating || (showAnimation.currentState != TweenBase.TweenState.STOPPED) || ((hideAnimation != null && hideAnimation.IsAnimating()));
         }
 
         public override void SkipAnimations()
         {
             // Only one animation stage is skipped per call: entry first, then exit, then the text.
-            if (showAnimation.currentState != TweenState.NULL)
+            if (showAnimation.currentState != TweenBase.TweenState.STOPPED)
             {
                 showAnimation.FastForwardIn(true);
             }

@@ -1,4 +1,3 @@
-using StoryEditor;
 using UnityEngine;
 using UnityEngine.UI;
 using GarraVel;

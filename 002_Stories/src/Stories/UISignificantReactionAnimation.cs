@@ -26,11 +26,11 @@ namespace Stories
 
 		public void Awake()
 		{
-			// The tween reports completion for both directions; only the Active state counts as
+			// The tween reports completion for both directions; only the STOPPED state counts as
 			// the whole animation ending.
 			tweenPosition.onComplete += () =>
 			{
-				if (tweenPosition.currentState == Tween.State.Active)
+				if (tweenPosition.currentState == TweenBase.TweenState.STOPPED)
 				{
 					isAnimating = false;
 					onComplete?.Invoke();

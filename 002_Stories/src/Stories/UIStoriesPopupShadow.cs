@@ -1,5 +1,4 @@
 using GarraVel;
-using ObserverDiagnostics.DisableWhenRecordingObservers;
 using SpilGames.Unity.Base;
 using UnityEngine;
 using UnityEngine.Events;

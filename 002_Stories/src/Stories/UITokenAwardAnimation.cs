@@ -58,11 +58,11 @@ namespace Stories
 
 		public void Awake()
 		{
-			// textPosition is the last step of the animation, so its Active completion marks the
+			// textPosition is the last step of the animation, so its STOPPED completion marks the
 			// end.
 			textPosition.onComplete += () =>
 			{
-				if (textPosition.currentState == Tween.State.Active)
+				if (textPosition.currentState == TweenBase.TweenState.STOPPED)
 				{
 					isAnimating = false;
 

@@ -17,7 +17,7 @@ namespace GarraVel.AssetBundles
         /// Valid means the "hash" file exists, the main file exists when required, and the stored
         /// hash is valid and equal to the hash asked for.
         /// </summary>
-        public static bool PersistentFileExistsAndIsValid(string bundleName, Hash128 hash, bool checkMainFileExists)
+        public static bool PersistentFileExistsAndIsValid(string bundleName, Hash128 hash, bool checkMainFileExists = false)
         {
             string fullPathToDir = FullPathToPersistentDirectory(bundleName);
             string pathToFileWithHash = PathExtensions.CombineLocalPath(fullPathToDir, "hash");

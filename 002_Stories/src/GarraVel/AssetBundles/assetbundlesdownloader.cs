@@ -1,4 +1,3 @@
-using GarraVel.AssetBundles.Structures;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;

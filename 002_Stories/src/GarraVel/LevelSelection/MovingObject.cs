@@ -4,7 +4,7 @@ using System.Collections;
 using System.Linq;
 using DG.Tweening;
 using UnityEngine;
-using Scheduler = GarraVel.Unity.Tween.Scheduler;
+using Scheduler = GarraVel.Scheduler;
 
 namespace GarraVel.LevelSelection
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GarraVel.Unity.Serialization;
 
 namespace GarraVel.LevelSelection 
 {
@@ -10,7 +9,7 @@ namespace GarraVel.LevelSelection
 	public class ScrollMapConfig : ScriptableObject
 	{		
 		[System.Serializable]
-		public class IntLandDataDictionary : SerializableDictionary<int, LandData>{}
+		public class IntLandDataDictionary : SerializableDict<int, LandData>{}
 
 		[System.Serializable]
 		public class LandData

@@ -41,7 +41,7 @@ namespace GarraVel.SFX
             currentMusic = null;
         }
 
-        public void PlayMusic(SoundListEntry music, bool skipIfSame = true, float fadeInTime = 3f, float fadeOutTime = 1f)
+        public void PlayMusic(SoundListEntry music, bool skipIfSame = true, float fadeInTime = 3f, float fadeOutTime = 1f, bool loop = true)
         {
             if (music == null) return;
 
@@ -77,8 +77,8 @@ namespace GarraVel.SFX
                 currentMusic = new PlayedSound(source1);
             }
 
-            // Music always loops and starts with no delay.
-            currentMusic.PlaySound(music, 0f, 0f, true, 0f, 0f, fadeInTime);
+            // Music loops unless asked otherwise, and starts with no delay.
+            currentMusic.PlaySound(music, 0f, 0f, loop, 0f, 0f, fadeInTime);
         }
     }
 }

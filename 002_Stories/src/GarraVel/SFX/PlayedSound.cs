@@ -189,7 +189,7 @@ namespace GarraVel.SFX
         /// </summary>
         protected bool CheckSoundLimitations()
         {
-            if (SoundManager.instance.limitationPolicy == SoundManager.SoundLimitationPolicy.NO_LIMITATION)
+            if (SoundManager.instance.limitationPolicy == SoundManager.SoundLimitationPolicy.NONE)
             {
                 return true;
             }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using UnityEngine.Audio;
-using Framework.Singleton;
 
 namespace GarraVel.SFX
 {
@@ -276,14 +275,14 @@ namespace GarraVel.SFX
 		}
 
 		#region PlayMusic
-		public void PLayMusic(string musicId, bool skipIfSame = true)
+		public void PLayMusic(string musicId, bool skipIfSame = true, bool loop = true)
 		{
-			// The two trailing numbers are passed to the music channel as they stand.
-			musicChannel.PlayMusic(soundList.GetSounds(musicId), skipIfSame, 3f, 1f);
+			// The two numbers are passed to the music channel as they stand.
+			musicChannel.PlayMusic(soundList.GetSounds(musicId), skipIfSame, 3f, 1f, loop);
 		}
-		public void PlayMusic<T>(T musicId, bool skipIfSame = true) where T : struct, IConvertible
+		public void PlayMusic<T>(T musicId, bool skipIfSame = true, bool loop = true) where T : struct, IConvertible
 		{
-			PLayMusic(SFXUtils.EnumToString(musicId), skipIfSame);
+			PLayMusic(SFXUtils.EnumToString(musicId), skipIfSame, loop);
 		}
 		#endregion
 

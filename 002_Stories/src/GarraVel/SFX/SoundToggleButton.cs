@@ -1,4 +1,3 @@
-using Framework.Singleton;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -130,7 +130,7 @@ namespace Stories.BookViewer
         /// </summary>
         public void SetPressedState()
         {
-            if (pressTween.currentState == TweenState.TWEEN_STATE_NONE && !pressedState)
+            if (pressTween.currentState == TweenBase.TweenState.STOPPED && !pressedState)
             {
                 pressTween.StartIn();
                 pressedState = true;
@@ -140,7 +140,7 @@ namespace Stories.BookViewer
 
         public void SetDefaultState()
         {
-            if (pressTween.currentState == TweenState.TWEEN_STATE_NONE && pressedState)
+            if (pressTween.currentState == TweenBase.TweenState.STOPPED && pressedState)
             {
                 pressTween.StartOut();
                 pressedState = false;

@@ -4,7 +4,6 @@ using AppTemplateMaxi;
 using GarraVel;
 using GarraVel.AssetBundles;
 using UnityEngine.SceneManagement;
-using GarraVel.Enums;
 using BranoVex.Unity;
 
 namespace Stories.BookViewer

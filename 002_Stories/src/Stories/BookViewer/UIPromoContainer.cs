@@ -5,7 +5,6 @@ using UnityEngine.UI;
 
 using AppTemplateMaxi;
 using GarraVel;
-using GarraVel.Tracking;
 using GarraVel.AssetBundles;
 
 namespace Stories.BookViewer

@@ -2,7 +2,6 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using GarraVel;
-using GarraVel.ObjectPooling;
 
 namespace GarraVel.LevelSelection.Example
 {

@@ -1,0 +1,4 @@
+namespace GarraVel.LevelSelection
+{
+    public delegate void ChangedWaypointHandler(int waypointIndex);
+}

@@ -1,0 +1,7 @@
+namespace GarraVel.LevelSelection
+{
+    public interface ILevelDiffucultyProvider
+    {
+        int GetLevelDifficulty(int levelIndex);
+    }
+}

@@ -1,0 +1,12 @@
+namespace GarraVel
+{
+    /// <summary>
+    /// Lower values are shown first.
+    /// </summary>
+    public enum PopupPriority
+    {
+        High,
+        Normal,
+        Low,
+    }
+}

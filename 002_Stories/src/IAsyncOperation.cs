@@ -1,0 +1,7 @@
+/// <summary>
+/// A loading operation that finishes on a later frame.
+/// </summary>
+public interface IAsyncOperation
+{
+	bool isDone { get; }
+}

@@ -1,0 +1,55 @@
+// Stand-in for the Unity engine (UnityEngine.ScriptableObject): data objects made with CreateInstance,
+// which get Awake and OnEnable at once, and OnDisable/OnDestroy when destroyed.
+using System;
+
+namespace UnityEngine
+{
+	public class ScriptableObject : Object
+	{
+		public ScriptableObject()
+		{
+			Engine.s_ScriptableObjects.Add(this);
+		}
+
+		public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
+
+		public static ScriptableObject CreateInstance(Type type)
+		{
+			ScriptableObject so = CreateSilently(type);
+			if (so != null) SendCreated(so);
+			return so;
+		}
+
+		public static ScriptableObject CreateInstance(string className)
+		{
+			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+				foreach (Type t in asm.GetTypes())
+					if (t.Name == className && typeof(ScriptableObject).IsAssignableFrom(t)) return CreateInstance(t);
+			Debug.LogError("Instance of " + className + " couldn't be created because there is no script with that name.");
+			return null;
+		}
+
+		internal static ScriptableObject CreateSilently(Type type)
+		{
+			if (type == null || type.IsAbstract || !typeof(ScriptableObject).IsAssignableFrom(type))
+			{
+				Debug.LogError("Instance of " + type + " couldn't be created.");
+				return null;
+			}
+			try
+			{
+				return (ScriptableObject)Activator.CreateInstance(type, true);
+			}
+			catch (System.Reflection.TargetInvocationException e)
+			{
+				throw e.InnerException ?? e;
+			}
+		}
+
+		internal static void SendCreated(ScriptableObject so)
+		{
+			Messages.Send(so, "Awake");
+			if (!so.m_Destroyed) Messages.Send(so, "OnEnable");
+		}
+	}
+}

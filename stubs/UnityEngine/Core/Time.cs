@@ -1,0 +1,46 @@
+// Stand-in for the Unity engine (UnityEngine.Time): game time advancing with the frames EngineHost runs
+// (scaled by timeScale); realtimeSinceStartup is the unscaled frame time, so runs are repeatable.
+namespace UnityEngine
+{
+	public static class Time
+	{
+		public static float time { get; private set; }
+		public static float deltaTime { get; private set; }
+		public static float unscaledTime { get; private set; }
+		public static float unscaledDeltaTime { get; private set; }
+		public static float smoothDeltaTime { get { return deltaTime; } }
+		public static float realtimeSinceStartup { get; private set; }
+		public static float timeSinceLevelLoad { get { return time - s_LevelLoadTime; } }
+		public static int frameCount { get; private set; }
+		public static float timeScale { get; set; } = 1f;
+		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float fixedTime { get { return time; } }
+		public static float maximumDeltaTime { get; set; } = 1f / 3f;
+
+		static float s_LevelLoadTime;
+
+		internal static void LevelLoaded() { s_LevelLoadTime = time; }
+
+		internal static void BeginFrame(float frameTime)
+		{
+			frameCount++;
+			unscaledDeltaTime = frameTime;
+			deltaTime = frameTime * timeScale;
+		}
+
+		internal static void EndFrame()
+		{
+			time += deltaTime;
+			unscaledTime += unscaledDeltaTime;
+			realtimeSinceStartup += unscaledDeltaTime;
+		}
+
+		internal static void Reset()
+		{
+			time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = s_LevelLoadTime = 0f;
+			frameCount = 0;
+			timeScale = 1f;
+			fixedDeltaTime = 0.02f;
+		}
+	}
+}

@@ -376,6 +376,9 @@ namespace SpilGames.Unity.Base.Implementations
 			}
 			if (uri.Scheme == "http" || uri.Scheme == "https")
 			{
+				// The network reaches only this machine: another host is offline.
+				if (!LocalNetwork.Reaches(url))
+					throw new HttpRequestException("Cannot resolve destination host");
 				return await http.GetByteArrayAsync(uri);
 			}
 			throw new NotSupportedException("unsupported URL scheme " + uri.Scheme);

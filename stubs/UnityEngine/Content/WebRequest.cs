@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine.Networking: UnityWebRequest, download handlers; and
 // UnityEngine.WWW). Requests are real: file:// URLs and plain paths read the file, http:// and
-// https:// go through .NET's HttpClient on a background task. The result is applied on a later
+// https:// go through .NET's HttpClient on a background task. This device's network reaches only this
+// machine: a request to any other host fails at once, as on a device offline, and sends nothing. The result is applied on a later
 // frame. With no network a request ends with a network error, as on a device offline. A
 // GetAssetBundle request with a valid hash (or a version) keeps the bundle in Caching and later
 // serves it from there.
@@ -174,6 +175,11 @@ namespace UnityEngine.Networking
 
 		async Task Http(Result res, CancellationToken ct)
 		{
+			if (!LocalNetwork.Reaches(url))
+			{
+				res.error = "Cannot resolve destination host";
+				return;
+			}
 			try
 			{
 				using (var msg = new HttpRequestMessage(new HttpMethod(method ?? kHttpVerbGET), url))
@@ -385,5 +391,18 @@ namespace UnityEngine
 		public static string EscapeURL(string s) { return s == null ? null : WebUtility.UrlEncode(s); }
 
 		public void Dispose() { request.Dispose(); }
+	}
+}
+
+namespace UnityEngine
+{
+	/// <summary>The stand-in's network: only hosts on this machine (loopback) are reached.</summary>
+	internal static class LocalNetwork
+	{
+		internal static bool Reaches(string url)
+		{
+			Uri uri;
+			return Uri.TryCreate(url, UriKind.Absolute, out uri) && uri.IsLoopback;
+		}
 	}
 }

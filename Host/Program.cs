@@ -67,6 +67,10 @@ static class Program
 		bootstrap.assetBubdleConfig = bundles;
 		bootstrap.spil = spil;
 
+		// The action manager lives in the first scene and goes along with Bootstrap across scene loads.
+		GameObject actions = Inactive("ActionManager", root);
+		actions.AddComponent<ActionManager>();
+
 		GameObject popups = Inactive("Popups", root);
 		PopupManager popupManager = popups.AddComponent<PopupManager>();
 		popupManager.popupsLayer = new GameObject("PopupsLayer");
@@ -103,7 +107,7 @@ static class Program
 		detector.matchStrategy = MatchStrategy.PreferClosest;
 		detector.setList = new[] { Resolutions(GeneralPlatform.Android), Resolutions(GeneralPlatform.iOS), Resolutions(GeneralPlatform.Standalone) };
 
-		return new List<GameObject> { root, spilObject, popups, sounds, resolution };
+		return new List<GameObject> { root, spilObject, actions, popups, sounds, resolution };
 	}
 
 	static GameObject Inactive(string name, GameObject parent)

@@ -76,15 +76,15 @@ namespace GarraVel
 
       while (true)
       {
+        // Commas are skipped like whitespace, so separators are optional and repeats are accepted:
+        // {"a":1 "b":2} and {"a":1,,"b":2} both parse.
+        SkipWhiteSpacesAndComa(data, ref streamIndex);
+
         if (streamIndex >= data.Length)
         {
           error = true;
           return null;
         }
-
-        // Commas are skipped like whitespace, so separators are optional and repeats are accepted:
-        // {"a":1 "b":2} and {"a":1,,"b":2} both parse.
-        SkipWhiteSpacesAndComa(data, ref streamIndex);
 
         char currentChar = data[streamIndex];
 
@@ -139,14 +139,14 @@ namespace GarraVel
 
       while (true)
       {
+        // Same comma handling as objects.
+        SkipWhiteSpacesAndComa(data, ref streamIndex);
+
         if (streamIndex >= data.Length)
         {
           error = true;
           return null;
         }
-
-        // Same comma handling as objects.
-        SkipWhiteSpacesAndComa(data, ref streamIndex);
 
         char currentChar = data[streamIndex];
 

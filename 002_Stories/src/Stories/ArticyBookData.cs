@@ -128,8 +128,8 @@ namespace Stories
         }
 
         /// <summary>
-        /// Expects GetChapter to find a chapter or a fallback, since its playerCharacterId is read
-        /// next.
+        /// A chapter that is not found leaves no current chapter, for ValidateCurrentChapter to
+        /// report.
         /// </summary>
         public void SetCurrentVariant(int chapter, string variant)
         {
@@ -137,7 +137,7 @@ namespace Stories
 
             // A chapter without a player id keeps the current player. An id with no matching
             // character sets the player to null.
-            if (!string.IsNullOrEmpty(currentChapter.playerCharacterId))
+            if (currentChapter != null && !string.IsNullOrEmpty(currentChapter.playerCharacterId))
                 playerCharacter = GetCharacter(currentChapter.playerCharacterId);
         }
 

@@ -284,11 +284,10 @@ namespace Stories
 
 		private void OnIAPRequestPurchase(string skuId)
 		{
-			// Both handlers are bound to the same success event, so either one only hides the
-			// overlay. They are removed in OnExit, not after the purchase, so each request adds
+			// The handlers are removed in OnExit, not after the purchase, so each request adds
 			// another pair.
-			_eventDispatcher.Register("IAP_INITALIZATION_SUCCESS", OnIAPSuccess);
-			_eventDispatcher.Register("IAP_INITALIZATION_SUCCESS", OnIAPFailed);
+			_eventDispatcher.Register("IAP_TRANSACTION_SUCCESS", OnIAPSuccess);
+			_eventDispatcher.Register("IAP_TRANSACTION_FAILED", OnIAPFailed);
 			_eventDispatcher.Dispatch("IAP_SHOW_OVERLAY");
 			_iapManager.BuyProductID(skuId);
 		}
@@ -532,8 +531,8 @@ namespace Stories
 			_eventDispatcher.Unregister("BOOK_SELECTED", OnBookSelected);
 			_eventDispatcher.Unregister("CONNECT_COMPLETE", OnFBComplete);
 			_eventDispatcher.Unregister("GAME_QUIT", OnDeviceBackButton);
-			_eventDispatcher.Unregister("IAP_INITALIZATION_SUCCESS", OnIAPSuccess);
-			_eventDispatcher.Unregister("IAP_INITALIZATION_SUCCESS", OnIAPFailed);
+			_eventDispatcher.Unregister("IAP_TRANSACTION_SUCCESS", OnIAPSuccess);
+			_eventDispatcher.Unregister("IAP_TRANSACTION_FAILED", OnIAPFailed);
 			_eventDispatcher.Unregister("SHOW_SEND_STORY_POPUP", OnShowSendStoryPopup);
 			_eventDispatcher.Unregister("CHAPTER_START", OnChapterStart);
 			_eventDispatcher.Unregister("BOOK_FOCUSED", OnBookFocused);

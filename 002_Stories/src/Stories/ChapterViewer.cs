@@ -215,8 +215,8 @@ namespace Stories
 
 		private void OnIAPRequestPurchase(string skuId)
 		{
-			_eventDispatcher.Register("IAP_INITALIZATION_SUCCESS", OnIAPSuccess);
-			_eventDispatcher.Register("IAP_INITALIZATION_SUCCESS", OnIAPFailed);
+			_eventDispatcher.Register("IAP_TRANSACTION_SUCCESS", OnIAPSuccess);
+			_eventDispatcher.Register("IAP_TRANSACTION_FAILED", OnIAPFailed);
 			
 			_eventDispatcher.Dispatch("IAP_SHOW_OVERLAY");
 			

@@ -230,7 +230,23 @@ namespace UnityEngine
 				if (t == typeof(string)) return "";
 				if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
 				if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(t);
+				// Unity has no null for a [Serializable] class field: it writes a default instance.
+				if (!t.IsValueType && IsSerializableCustom(t) && !Nests(t, t, 0))
+				{
+					ConstructorInfo ctor = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+					return ctor != null ? ctor.Invoke(null) : RuntimeHelpers.GetUninitializedObject(t);
+				}
 				return null;
+			}
+
+			/// <summary>Whether the type holds itself through its class fields (Unity stops such nesting at a depth limit).</summary>
+			static bool Nests(Type t, Type root, int depth)
+			{
+				if (depth > 7) return true;
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+					if (!f.FieldType.IsValueType && IsSerializedField(f) && IsSerializableCustom(f.FieldType) && (f.FieldType == root || Nests(f.FieldType, root, depth + 1)))
+						return true;
+				return false;
 			}
 		}
 	}

@@ -25,5 +25,34 @@ namespace Stories.Tests.Framework
 			Assert.Equal(new[] { 2, 3 }, new List<int>(buffer));
 			Assert.Equal(2, buffer.PopFront());
 		}
-	}
+
+		[Fact]
+		public void StrongCacheEvictsTheLeastRecentlyUsedEntry()
+		{
+			var cache = new StrongCache<string, string>(2);
+			cache.Set("a", "A");
+			cache.Set("b", "B");
+			Assert.Equal("A", cache.Get("a"));
+
+			cache.Set("c", "C");
+
+			Assert.Null(cache.Get("b"));
+			Assert.Equal("A", cache.Get("a"));
+			Assert.Equal("C", cache.Get("c"));
+			Assert.Equal(2, cache.Count);
+		}
+
+		[Fact]
+		public void RamCacheKeepsEvictedValuesWhileTheyAreStillAlive()
+		{
+			var cache = new RAMCache<string, object>(1);
+			object first = new object(), second = new object();
+			cache.Set("first", first);
+			cache.Set("second", second);
+
+			Assert.Same(first, cache.Get("first"));
+			Assert.True(cache.Remove("second"));
+			Assert.Null(cache.Get("second"));
+		}
+}
 }

@@ -1,0 +1,98 @@
+using GarraVel;
+using UnityEngine;
+using Xunit;
+
+namespace Stories.Tests.Framework
+{
+	public class ActionsTests : EngineTest
+	{
+		[Fact]
+		public void SequenceOfMoveAndFadeRunsToTheEndOverFrames()
+		{
+			var go = new GameObject("card");
+			var group = go.AddComponent<CanvasGroup>();
+			var manager = ActionManager.instance;
+
+			Sequence.Get(MoveTo.Get(new Vector3(10f, 0f, 0f), 0.5f), FadeTo.Get(0f, 0.5f)).Start(go);
+			EngineHost.Run(15);
+
+			Assert.InRange(go.transform.position.x, 4.5f, 5.5f);
+			Assert.Equal(1f, group.alpha);
+
+			EngineHost.Run(50);
+
+			Assert.Equal(new Vector3(10f, 0f, 0f), go.transform.position);
+			Assert.Equal(0f, group.alpha);
+			Assert.Equal(0, manager.amountActions);
+		}
+
+		[Fact]
+		public void CanvasGroupFadeFollowsItsCurveAndCompletes()
+		{
+			var go = new GameObject("panel");
+			var group = go.AddComponent<CanvasGroup>();
+			var tween = go.AddComponent<TweenCanvasGroupAlpha>();
+			tween.animationIn = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+			tween.inDuration = 0.5f;
+			tween.startAlpha = 1f;
+			tween.endAlpha = 0f;
+			bool completed = false;
+			tween.onComplete = () => completed = true;
+
+			tween.StartIn();
+			EngineHost.Run(15);
+			Assert.InRange(group.alpha, 0.45f, 0.55f);
+
+			EngineHost.Run(20);
+			Assert.Equal(0f, group.alpha);
+			Assert.True(completed);
+			Assert.False(tween.isPlaying);
+		}
+
+		[Fact]
+		public void FadeCanvasGroupToAbortsOnATargetWithoutCanvasGroup()
+		{
+			var go = new GameObject("plain");
+			var manager = ActionManager.instance;
+			var fade = FadeCanvasGroupTo.Get(0f, 1f);
+
+			fade.Start(go);
+
+			Assert.True(fade.aborted);
+			Assert.False(fade.active);
+		}
+
+		[Fact]
+		public void AbortingATargetStopsItsAction()
+		{
+			var go = new GameObject("mover");
+			var manager = ActionManager.instance;
+			MoveTo.Get(new Vector3(0f, 10f, 0f), 1f).Start(go);
+			EngineHost.Run(10);
+
+			ActionManager.AbortTarget(go);
+			float y = go.transform.position.y;
+			EngineHost.Run(10);
+
+			Assert.InRange(y, 1f, 2f);
+			Assert.Equal(y, go.transform.position.y);
+		}
+
+		[Fact]
+		public void ActionOnALockedTargetIsNotRun()
+		{
+			var go = new GameObject("locked");
+			var manager = ActionManager.instance;
+			ActionManager.LockTarget(go);
+
+			MoveTo.Get(new Vector3(5f, 0f, 0f), 0.1f).Start(go);
+			EngineHost.Run(20);
+			Assert.Equal(Vector3.zero, go.transform.position);
+
+			ActionManager.UnlockTarget(go);
+			MoveTo.Get(new Vector3(5f, 0f, 0f), 0.1f).Start(go);
+			EngineHost.Run(20);
+			Assert.Equal(new Vector3(5f, 0f, 0f), go.transform.position);
+		}
+	}
+}

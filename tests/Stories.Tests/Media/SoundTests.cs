@@ -1,0 +1,76 @@
+using System.Linq;
+using GarraVel.SFX;
+using UnityEngine;
+using Xunit;
+
+namespace Stories.Tests.Media
+{
+	public class SoundTests : EngineTest
+	{
+		static AudioSource PlayingWith(SoundManager manager, string clipName)
+		{
+			return manager.GetComponents<AudioSource>().FirstOrDefault(s => s.clip != null && s.clip.name == clipName && s.isPlaying);
+		}
+
+		[Fact]
+		public void SoundPlaysOnAPooledChannelUntilItsClipEnds()
+		{
+			var manager = MediaScene.Sounds(MediaScene.Sound("CLICK", 0.5f), MediaScene.Sound("RAIN", 0.5f));
+
+			PlayedSound click = manager.PlaySound("CLICK");
+			PlayedSound rain = manager.PlaySound("RAIN", loop: true);
+			EngineHost.Run(10);
+
+			Assert.True(click.isPlaying);
+			Assert.Equal(0.5f, click.audioSource.volume);
+			Assert.NotSame(click.audioSource, rain.audioSource);
+
+			EngineHost.Run(40);
+			Assert.False(click.isPlaying);
+			Assert.NotNull(PlayingWith(manager, "RAIN"));
+
+			rain.Stop();
+			Assert.Null(PlayingWith(manager, "RAIN"));
+		}
+
+		[Fact]
+		public void MusicChangeFadesTheOldTrackOutAndTheNewOneIn()
+		{
+			var manager = MediaScene.Sounds(MediaScene.Sound("MENU", 10f), MediaScene.Sound("CHAPTER", 10f));
+
+			manager.PLayMusic("MENU");
+			EngineHost.Run(200);
+			AudioSource menu = PlayingWith(manager, "MENU");
+			Assert.Equal(0.5f, menu.volume);
+
+			manager.PLayMusic("MENU");
+			manager.PLayMusic("CHAPTER");
+			EngineHost.Run(30);
+			Assert.InRange(menu.volume, 0.2f, 0.3f);
+
+			EngineHost.Run(170);
+			Assert.Null(PlayingWith(manager, "MENU"));
+			Assert.Equal(0.5f, PlayingWith(manager, "CHAPTER").volume);
+
+			manager.StopMusic();
+			Assert.Null(PlayingWith(manager, "CHAPTER"));
+		}
+
+		[Fact]
+		public void UnknownOrLimitedSoundIsNotPlayed()
+		{
+			var limited = MediaScene.Sound("ONCE_AT_A_TIME", 1f);
+			limited.limitationCondition = SoundManager.SoundLimitationCondition.INSTANCE_COUNT;
+			limited.limitationConditionValue = 1;
+			var manager = MediaScene.Sounds(limited);
+			manager.limitationPolicy = SoundManager.SoundLimitationPolicy.SKIP_PLAYING;
+
+			Assert.False(manager.PlaySound("NO_SUCH_SOUND").isPlaying);
+			Assert.True(manager.PlaySound("ONCE_AT_A_TIME").isPlaying);
+			Assert.False(manager.PlaySound("ONCE_AT_A_TIME").isPlaying);
+
+			EngineHost.Run(70);
+			Assert.True(manager.PlaySound("ONCE_AT_A_TIME").isPlaying);
+		}
+	}
+}

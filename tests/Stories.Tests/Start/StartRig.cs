@@ -1,0 +1,215 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Reflection;
+using AppTemplateMaxi;
+using GarraVel;
+using GarraVel.AssetBundles;
+using GarraVel.SFX;
+using SpilGames.Unity;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.UI;
+
+namespace Stories.Tests.Start
+{
+	/// <summary>
+	/// Base of the start tests: the first scene built as the start program (Host/Program.cs) builds
+	/// it, over a publisher data file and an asset-bundle manifest the test writes.
+	/// </summary>
+	public abstract class StartTest : EngineTest
+	{
+		/// <summary>A game config with chapters out of order and a sound bundle in a folder.</summary>
+		protected const string Config = @"{ ""autoPlaySpeed"": [ { ""speedID"": 0, ""charactersPerSecond"": 20 }, { ""speedID"": 1, ""charactersPerSecond"": 30 }, { ""speedID"": 2, ""charactersPerSecond"": 60 } ], ""tutorialBooks"": [],
+			""soundList"": [ { ""bundleId"": ""sounds/forest"" } ],
+			""books"": [ { ""bookId"": ""book1"", ""category"": ""other"", ""isReleased"": true, ""isRemote"": true, ""loadingScreens"": [ ""l1"" ],
+				""tokensConfig"": [], ""customziationData"": [],
+				""chapters"": [ { ""chapterNumber"": 2, ""chapterBundle"": { ""bundleId"": ""c2"" } }, { ""chapterNumber"": 1, ""chapterBundle"": { ""bundleId"": ""c1"" } } ] },
+				{ ""bookId"": ""book2"", ""category"": ""other"", ""hideInBookViewer"": true, ""tokensConfig"": [], ""customziationData"": [], ""chapters"": [] } ] }";
+
+		protected const string GameData = @"""gameData"": { ""currencies"": [ { ""id"": 100015, ""name"": ""Diamonds"", ""initialValue"": 20 } ],
+			""items"": [ { ""id"": 100284, ""name"": ""Ticket"", ""initialValue"": 2 }, { ""id"": 100285, ""name"": ""Bookmark"", ""initialValue"": 0 } ], ""bundles"": [] },
+			""packages"": [ { ""packageId"": ""diamonds_small"", ""items"": [ { ""id"": ""100015"", ""value"": ""50.0"" } ] } ], ""promotions"": []";
+
+		protected ComponentsProvider provider;
+		/// <summary>More objects for the first scene (under the inactive Bootstrap root), made before it starts.</summary>
+		protected Action<GameObject> firstSceneExtras;
+		protected Bootstrap bootstrap;
+		readonly string spilDataPath = Spil.DataFilePath;
+
+		protected StartTest()
+		{
+			Application.version = "1.0.0";
+			ResetStatics(typeof(BasicComponentsInitializer));
+			// A new SDK object starts a fresh SDK instance once an earlier one is destroyed.
+			UnityEngine.Object.DestroyImmediate(new GameObject("old sdk").AddComponent<Spil>().gameObject);
+			WriteSpilData(Config);
+		}
+
+		public override void Dispose()
+		{
+			base.Dispose();
+			Spil.DataFilePath = spilDataPath;
+			ResetStatics(typeof(BasicComponentsInitializer));
+		}
+
+		protected GameComponents components { get { return provider.components; } }
+
+		protected StoriesPlatformAppFlow flow { get { return components.TryGet<StoriesPlatformAppFlow>(); } }
+
+		/// <summary>The publisher's data file: remote config "GameConfig" (raw text), game data and packages.</summary>
+		protected void WriteSpilData(string gameConfig)
+		{
+			Directory.CreateDirectory(dataFolder);
+			Spil.DataFilePath = Path.Combine(dataFolder, "SpilGameData.json");
+			File.WriteAllText(Spil.DataFilePath, "{ \"config\": { \"GameConfig\": " + gameConfig + " }, " + GameData + " }");
+		}
+
+		/// <summary>The player's saved game state, as the SDK keeps it.</summary>
+		protected void SaveGameState(string json)
+		{
+			Spil.Instance.SetPrivateGameState(json);
+		}
+
+		/// <summary>Builds and activates the first scene (Bootstrap first), as the start program does.</summary>
+		protected void Boot()
+		{
+			string bundles = Path.Combine(dataFolder, "AssetBundles");
+			WriteBundle(Path.Combine(bundles, Application.version, "android", "android"), "AssetBundleManifest", "{\"bundles\": {}}");
+
+			provider = ScriptableObject.CreateInstance<ComponentsProvider>();
+			AssetBundlesConfig config = ScriptableObject.CreateInstance<AssetBundlesConfig>();
+			config.includeAppVersionInUrl = true;
+			SetField(config, "_urlRemoteBasePath", new Uri(bundles).AbsoluteUri);
+			SetField(config, "entries", new AssetBundlesConfig.StringAssetBundleConfigEntryDictionary());
+
+			GameObject root = Inactive("Bootstrap", null);
+			GameObject spilObject = Inactive("SpilSDK", root);
+			Spil spil = spilObject.AddComponent<Spil>();
+			bootstrap = root.AddComponent<Bootstrap>();
+			bootstrap.applicationType = Bootstrap.ApplicationType.MULTI_SCENE;
+			bootstrap.componentsProvider = provider;
+			bootstrap.assetBubdleConfig = config;
+			bootstrap.spil = spil;
+
+			GameObject popups = Inactive("Popups", root);
+			PopupManager popupManager = popups.AddComponent<PopupManager>();
+			popupManager.popupsLayer = new GameObject("PopupsLayer");
+			popupManager.popupsLayer.transform.SetParent(popups.transform, false);
+			PopupFactory popupFactory = popups.AddComponent<PopupFactory>();
+			popupFactory.popupPrefabs = new List<PopupFactory.StringGameObjectPair>
+			{
+				PopupPrefab<InitializationErrorPopup>(StoriesPopups.InitializationErrorPopup),
+				PopupPrefab<ConnectionErrorPopup>(StoriesPopups.ConnectionErrorPopup),
+			};
+			popupFactory.dynamicLoadedPopups = new List<PopupFactory.StringStringPair>();
+			PopupManagerSetup popupSetup = popups.AddComponent<PopupManagerSetup>();
+			popupSetup.popupMoveInCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+			popupSetup.popupMoveOutCurve = popupSetup.popupMoveInCurve;
+			Registerer(popups, popupManager, popupFactory);
+
+			GameObject sounds = Inactive("SoundManager", root);
+			AudioMixer mixer = new AudioMixer();
+			SoundManager soundManager = sounds.AddComponent<SoundManager>();
+			soundManager.masterMixer = mixer;
+			soundManager.soundGroup = new AudioMixerGroup { audioMixer = mixer };
+			soundManager.musicGroup = new AudioMixerGroup { audioMixer = mixer };
+			soundManager.soundList = ScriptableObject.CreateInstance<SoundList>();
+			Registerer(sounds, soundManager);
+
+			if (firstSceneExtras != null)
+				firstSceneExtras(root);
+
+			// The actions' runner lives in the first scene and is kept across scene loads.
+			GameObject actions = Inactive("ActionManager", null);
+			actions.AddComponent<ActionManager>().dontDestroyOnLoad = true;
+
+			foreach (GameObject go in new[] { root, spilObject, popups, sounds, actions })
+				go.SetActive(true);
+		}
+
+		/// <summary>The app started again on the same device: a fresh engine, the saved data kept.</summary>
+		protected void Restart()
+		{
+			PlayerPrefs.Save();
+			EngineHost.Reset();
+			ResetStatics(typeof(BasicComponentsInitializer));
+			UnityEngine.Object.DestroyImmediate(new GameObject("old sdk").AddComponent<Spil>().gameObject);
+			Boot();
+		}
+
+		/// <summary>Raises a publisher SDK event as its servers would (a push reward, a deep link...).</summary>
+		protected static void Raise(string sdkEvent, params object[] args)
+		{
+			Delegate handlers = (Delegate)typeof(SpilGames.Unity.Base.Implementations.SpilUnityImplementationBase)
+				.GetField(sdkEvent, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Spil.Instance);
+			handlers.DynamicInvoke(args);
+		}
+
+		/// <summary>Collects the events of that name the game's dispatcher sends.</summary>
+		protected List<Event> Listen(string name)
+		{
+			List<Event> heard = new List<Event>();
+			components.Get<IEventDispatcher>().Register(name, heard.Add);
+			return heard;
+		}
+
+		/// <summary>Runs frames until the publisher handshake has started the flow (the login state has routed on).</summary>
+		protected string RunToRoute()
+		{
+			Xunit.Assert.True(EngineHost.RunUntil(() => flow != null && flow.CurrentState != null && flow.CurrentStateName != "Login", 120), "the flow did not leave the login state");
+			return flow.CurrentStateName;
+		}
+
+		/// <summary>An asset bundle file: a zip of its assets.</summary>
+		protected static void WriteBundle(string path, string asset, string text)
+		{
+			Directory.CreateDirectory(Path.GetDirectoryName(path));
+			File.Delete(path);
+			using (ZipArchive zip = ZipFile.Open(path, ZipArchiveMode.Create))
+			using (StreamWriter writer = new StreamWriter(zip.CreateEntry(asset).Open()))
+				writer.Write(text);
+		}
+
+		static GameObject Inactive(string name, GameObject parent)
+		{
+			GameObject go = new GameObject(name);
+			go.SetActive(false);
+			if (parent != null)
+				go.transform.SetParent(parent.transform, false);
+			return go;
+		}
+
+		protected void Registerer(GameObject go, params MonoBehaviour[] list)
+		{
+			GameComponentRegisterer registerer = go.AddComponent<GameComponentRegisterer>();
+			registerer.componentProvider = provider;
+			registerer.components = list;
+		}
+
+		static PopupFactory.StringGameObjectPair PopupPrefab<T>(StoriesPopups name) where T : StoriesBasePopup
+		{
+			GameObject prefab = Inactive(name.ToString(), null);
+			UnityEngine.Object.DontDestroyOnLoad(prefab);
+			T popup = prefab.AddComponent<T>();
+			GameObject message = new GameObject("Message");
+			message.transform.SetParent(prefab.transform, false);
+			typeof(T).GetField("errorMessage").SetValue(popup, message.AddComponent<Text>());
+			return new PopupFactory.StringGameObjectPair { Key = name.ToString(), Value = prefab };
+		}
+
+		protected static void SetField(object target, string name, object value)
+		{
+			target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+		}
+
+		/// <summary>The start's static flags and callbacks, as a fresh process has them.</summary>
+		static void ResetStatics(Type type)
+		{
+			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+				if (!field.IsInitOnly && !field.IsLiteral)
+					field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+		}
+	}
+}

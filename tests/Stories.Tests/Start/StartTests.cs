@@ -1,0 +1,88 @@
+using AppTemplateMaxi;
+using GarraVel;
+using Xunit;
+
+namespace Stories.Tests.Start
+{
+	public class StartTests : StartTest
+	{
+		[Fact]
+		public void BootAssemblesServicesAndStartsTheFlowOnceThePublisherIsReady()
+		{
+			bool ready = false;
+			Boot();
+			BasicComponentsInitializer.onSpilSDKInitialized += () => ready = true;
+			Assert.NotNull(components.TryGet<StateMachineTicker>());
+			Assert.Null(flow.CurrentState);
+
+			Assert.Equal("initBookViewer", RunToRoute());
+
+			Assert.True(ready && BasicComponentsInitializer.spilSDKInitialized);
+			Assert.NotNull(components.Get<GameConfig>().soundMap["forest"]);
+			Assert.Equal(20, components.Get<PlayerWallet>().diamonds);
+			Assert.Equal(2, components.Get<PlayerInventory>().keys);
+			Assert.Equal(1, components.Get<GameStateDataSynchronizer>().data.loginCount);
+			Assert.False(components.Get<SessionData>().showDailyLogin);
+		}
+
+		/// <summary>A publisher data file that does not parse; a remote config without the game config.</summary>
+		[Theory]
+		[InlineData("{ not json", null)]
+		[InlineData(null, "\"\"")]
+		public void WithoutAGameConfigTheFlowDoesNotStart(string dataFile, string gameConfig)
+		{
+			if (gameConfig != null)
+				WriteSpilData(gameConfig);
+			else
+				System.IO.File.WriteAllText(SpilGames.Unity.Spil.DataFilePath, dataFile);
+			Boot();
+
+			UnityEngine.EngineHost.Run(30);
+
+			Assert.Null(components.TryGet<GameConfig>());
+			Assert.Null(flow.CurrentState);
+		}
+
+		[Fact]
+		public void GameConfigInitSortsChaptersAndMapsSoundsByLastPathPart()
+		{
+			GameConfig config = UnityEngine.JsonUtility.FromJson<GameConfig>(Config);
+			config.Init();
+
+			Assert.Equal(new[] { 1, 2 }, System.Array.ConvertAll(config.GetBook("book1").chapters, c => c.chapterNumber));
+			Assert.Equal("sounds/forest", config.soundMap["forest"].bundleId);
+			Assert.Equal(1, config.GetDefaultAutoSpeed().speedID);
+		}
+
+		/// <summary>Saved screens: 2 = CHAPTER_VIEWER, 3 = GAMEPLAY.</summary>
+		[Theory]
+		[InlineData("", "initBookViewer", null)]
+		[InlineData("{\"currentScreenData\":{\"currentScreen\":2,\"bookId\":\"book1\"}}", "returnToBookViewer", "CHAPTER_VIEWER_DATA")]
+		[InlineData("{\"currentScreenData\":{\"currentScreen\":2,\"bookId\":\"book2\"}}", "initBookViewer", null)]
+		[InlineData("{\"currentScreenData\":{\"currentScreen\":3,\"bookId\":\"book1\",\"chapter\":1}}", "returnToBookViewer", "CHAPTER_VIEWER_DATA")]
+		[InlineData("{\"currentScreenData\":{\"currentScreen\":3,\"bookId\":\"book1\",\"chapter\":1},\"startedBooks\":[{\"bookId\":\"book1\",\"chapters\":[{\"chapterId\":1,\"currentNode\":\"n1\"}]}]}", "initGameplay", "GAMEPLAY_DATA")]
+		public void GuestLoginRoutesBySavedScreen(string saved, string expectedState, string handedOver)
+		{
+			SaveGameState(saved);
+			Boot();
+
+			Assert.Equal(expectedState, RunToRoute());
+
+			if (handedOver != null)
+				Assert.NotNull(flow.GetObject<object>(handedOver));
+			Assert.False(components.Get<SessionData>().isFBLogged);
+		}
+
+		[Theory]
+		[InlineData(false, "initTutorialChooseBook")]
+		[InlineData(true, "initBookViewer")]
+		public void ConfiguredTutorialBookComesFirstUntilItsScreenWasSeen(bool seen, string expectedState)
+		{
+			WriteSpilData(Config.Replace("\"tutorialBooks\": []", "\"tutorialBooks\": [ { \"bookId\": \"book1\" } ]"));
+			SaveGameState("{\"tutorialData\":{\"bookTuturialScreen\":" + (seen ? "true" : "false") + "}}");
+			Boot();
+
+			Assert.Equal(expectedState, RunToRoute());
+		}
+	}
+}

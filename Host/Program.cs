@@ -36,7 +36,7 @@ static class Program
 		// The player's version (Host.csproj <Version>): the bundles are served under AssetBundles/<version>/.
 		Application.version = typeof(Program).Assembly.GetCustomAttribute<AssemblyInformationalVersionAttribute>().InformationalVersion.Split('+')[0];
 
-		foreach (GameObject go in FirstScene())
+		foreach (GameObject go in FirstScene(new Uri(Path.Combine(AppContext.BaseDirectory, "AssetBundles")).AbsoluteUri))
 			go.SetActive(true);
 
 		for (int frame = 0; !EngineHost.QuitRequested && (frames < 0 || frame < frames); frame++)
@@ -47,15 +47,16 @@ static class Program
 		Environment.Exit(0);
 	}
 
-	/// <summary>The first scene's objects, created inactive, in the order the scene activates them.</summary>
-	static List<GameObject> FirstScene()
+	/// <summary>The first scene's objects (Bootstrap first), created inactive, in the order the scene activates them;
+	/// the asset bundles are served from <paramref name="bundlesUrl"/>/&lt;version&gt;/.</summary>
+	internal static List<GameObject> FirstScene(string bundlesUrl)
 	{
 		ComponentsProvider provider = ScriptableObject.CreateInstance<ComponentsProvider>();
 
 		AssetBundlesConfig bundles = ScriptableObject.CreateInstance<AssetBundlesConfig>();
 		bundles.includeAppVersionInUrl = true;
 		bundles.compression = AssetBundlesConfig.CompressionType.LZ4;
-		SetField(bundles, "_urlRemoteBasePath", new Uri(Path.Combine(AppContext.BaseDirectory, "AssetBundles")).AbsoluteUri);
+		SetField(bundles, "_urlRemoteBasePath", bundlesUrl);
 		SetField(bundles, "entries", new AssetBundlesConfig.StringAssetBundleConfigEntryDictionary());
 
 		GameObject root = Inactive("Bootstrap", null);
@@ -119,7 +120,7 @@ static class Program
 		return go;
 	}
 
-	static void Registerer(GameObject go, ComponentsProvider provider, params MonoBehaviour[] components)
+	internal static void Registerer(GameObject go, ComponentsProvider provider, params MonoBehaviour[] components)
 	{
 		GameComponentRegisterer registerer = go.AddComponent<GameComponentRegisterer>();
 		registerer.componentProvider = provider;

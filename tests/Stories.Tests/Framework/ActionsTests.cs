@@ -1,5 +1,7 @@
 using GarraVel;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Stories.Tests.Framework
@@ -93,6 +95,40 @@ namespace Stories.Tests.Framework
 			MoveTo.Get(new Vector3(5f, 0f, 0f), 0.1f).Start(go);
 			EngineHost.Run(20);
 			Assert.Equal(new Vector3(5f, 0f, 0f), go.transform.position);
+		}
+
+		[Fact]
+		public void RotationHelperTurnsByItsAngleEveryDurationAndLoops()
+		{
+			var go = new GameObject("wheel");
+			var helper = go.AddComponent<RotationHelper>();
+			helper.rotation = 90;
+			helper.duration = 1f;
+
+			EngineHost.Run(31);
+			Assert.InRange(go.transform.localEulerAngles.x, 44f, 46f);
+
+			EngineHost.Run(60);
+			Assert.InRange(go.transform.localEulerAngles.x, 44f, 46f);
+		}
+
+		[Fact]
+		public void MultiClickSecuredButtonDropsATapWithinASecondOfTheLastOne()
+		{
+			var go = new GameObject("play");
+			go.AddComponent<Image>();
+			var button = go.AddComponent<MultiClickSecuredButton>();
+			int clicks = 0;
+			button.onClick.AddListener(() => clicks++);
+			EngineHost.Run(61);
+
+			Assert.True(ExecuteEvents.Click(go));
+			ExecuteEvents.Click(go);
+			Assert.Equal(1, clicks);
+
+			EngineHost.Run(61);
+			ExecuteEvents.Click(go);
+			Assert.Equal(2, clicks);
 		}
 	}
 }

@@ -5,12 +5,8 @@ using System.IO.Compression;
 using System.Reflection;
 using AppTemplateMaxi;
 using GarraVel;
-using GarraVel.AssetBundles;
-using GarraVel.SFX;
 using SpilGames.Unity;
 using UnityEngine;
-using UnityEngine.Audio;
-using UnityEngine.UI;
 
 namespace Stories.Tests.Start
 {
@@ -72,60 +68,19 @@ namespace Stories.Tests.Start
 			Spil.Instance.SetPrivateGameState(json);
 		}
 
-		/// <summary>Builds and activates the first scene (Bootstrap first), as the start program does.</summary>
+		/// <summary>Builds the first scene with the start program's own code (Program.FirstScene), adds the
+		/// test's extras under the inactive Bootstrap root and activates it in scene order.</summary>
 		protected void Boot()
 		{
 			string bundles = Path.Combine(dataFolder, "AssetBundles");
 			WriteBundle(Path.Combine(bundles, Application.version, "android", "android"), "AssetBundleManifest", "{\"bundles\": {}}");
 
-			provider = ScriptableObject.CreateInstance<ComponentsProvider>();
-			AssetBundlesConfig config = ScriptableObject.CreateInstance<AssetBundlesConfig>();
-			config.includeAppVersionInUrl = true;
-			SetField(config, "_urlRemoteBasePath", new Uri(bundles).AbsoluteUri);
-			SetField(config, "entries", new AssetBundlesConfig.StringAssetBundleConfigEntryDictionary());
-
-			GameObject root = Inactive("Bootstrap", null);
-			GameObject spilObject = Inactive("SpilSDK", root);
-			Spil spil = spilObject.AddComponent<Spil>();
-			bootstrap = root.AddComponent<Bootstrap>();
-			bootstrap.applicationType = Bootstrap.ApplicationType.MULTI_SCENE;
-			bootstrap.componentsProvider = provider;
-			bootstrap.assetBubdleConfig = config;
-			bootstrap.spil = spil;
-
-			GameObject popups = Inactive("Popups", root);
-			PopupManager popupManager = popups.AddComponent<PopupManager>();
-			popupManager.popupsLayer = new GameObject("PopupsLayer");
-			popupManager.popupsLayer.transform.SetParent(popups.transform, false);
-			PopupFactory popupFactory = popups.AddComponent<PopupFactory>();
-			popupFactory.popupPrefabs = new List<PopupFactory.StringGameObjectPair>
-			{
-				PopupPrefab<InitializationErrorPopup>(StoriesPopups.InitializationErrorPopup),
-				PopupPrefab<ConnectionErrorPopup>(StoriesPopups.ConnectionErrorPopup),
-			};
-			popupFactory.dynamicLoadedPopups = new List<PopupFactory.StringStringPair>();
-			PopupManagerSetup popupSetup = popups.AddComponent<PopupManagerSetup>();
-			popupSetup.popupMoveInCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
-			popupSetup.popupMoveOutCurve = popupSetup.popupMoveInCurve;
-			Registerer(popups, popupManager, popupFactory);
-
-			GameObject sounds = Inactive("SoundManager", root);
-			AudioMixer mixer = new AudioMixer();
-			SoundManager soundManager = sounds.AddComponent<SoundManager>();
-			soundManager.masterMixer = mixer;
-			soundManager.soundGroup = new AudioMixerGroup { audioMixer = mixer };
-			soundManager.musicGroup = new AudioMixerGroup { audioMixer = mixer };
-			soundManager.soundList = ScriptableObject.CreateInstance<SoundList>();
-			Registerer(sounds, soundManager);
-
+			List<GameObject> scene = Program.FirstScene(new Uri(bundles).AbsoluteUri);
+			bootstrap = scene[0].GetComponent<Bootstrap>();
+			provider = bootstrap.componentsProvider;
 			if (firstSceneExtras != null)
-				firstSceneExtras(root);
-
-			// The actions' runner lives in the first scene and is kept across scene loads.
-			GameObject actions = Inactive("ActionManager", null);
-			actions.AddComponent<ActionManager>().dontDestroyOnLoad = true;
-
-			foreach (GameObject go in new[] { root, spilObject, popups, sounds, actions })
+				firstSceneExtras(scene[0]);
+			foreach (GameObject go in scene)
 				go.SetActive(true);
 		}
 
@@ -172,36 +127,9 @@ namespace Stories.Tests.Start
 				writer.Write(text);
 		}
 
-		static GameObject Inactive(string name, GameObject parent)
-		{
-			GameObject go = new GameObject(name);
-			go.SetActive(false);
-			if (parent != null)
-				go.transform.SetParent(parent.transform, false);
-			return go;
-		}
-
 		protected void Registerer(GameObject go, params MonoBehaviour[] list)
 		{
-			GameComponentRegisterer registerer = go.AddComponent<GameComponentRegisterer>();
-			registerer.componentProvider = provider;
-			registerer.components = list;
-		}
-
-		static PopupFactory.StringGameObjectPair PopupPrefab<T>(StoriesPopups name) where T : StoriesBasePopup
-		{
-			GameObject prefab = Inactive(name.ToString(), null);
-			UnityEngine.Object.DontDestroyOnLoad(prefab);
-			T popup = prefab.AddComponent<T>();
-			GameObject message = new GameObject("Message");
-			message.transform.SetParent(prefab.transform, false);
-			typeof(T).GetField("errorMessage").SetValue(popup, message.AddComponent<Text>());
-			return new PopupFactory.StringGameObjectPair { Key = name.ToString(), Value = prefab };
-		}
-
-		protected static void SetField(object target, string name, object value)
-		{
-			target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+			Program.Registerer(go, provider, list);
 		}
 
 		/// <summary>The start's static flags and callbacks, as a fresh process has them.</summary>

@@ -485,6 +485,7 @@ namespace Stories
 				string errMessage = "Chapter " + data.chapter + " not found in book " + data.bookId;
 				Debug.LogError(errMessage);
 				AbortInit(errMessage, string.Empty);
+				return;
 			}
 			
 			if (data != null)

@@ -74,26 +74,11 @@ namespace Stories.Tests.Start
 			return layout;
 		}
 
-		static GameObject Inactive(string name, Scene scene)
-		{
-			GameObject go = new GameObject(name);
-			go.SetActive(false);
-			SceneManager.MoveGameObjectToScene(go, scene);
-			return go;
-		}
-
 		/// <summary>An asset, not a scene object: scene loads leave it.</summary>
 		static GameObject Prefab(string name)
 		{
 			GameObject go = new GameObject(name);
 			Object.DontDestroyOnLoad(go);
-			return go;
-		}
-
-		static GameObject Child(string name, GameObject parent)
-		{
-			GameObject go = new GameObject(name);
-			go.transform.SetParent(parent.transform, false);
 			return go;
 		}
 

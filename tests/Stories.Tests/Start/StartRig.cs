@@ -7,6 +7,7 @@ using AppTemplateMaxi;
 using GarraVel;
 using SpilGames.Unity;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace Stories.Tests.Start
 {
@@ -125,6 +126,22 @@ namespace Stories.Tests.Start
 			using (ZipArchive zip = ZipFile.Open(path, ZipArchiveMode.Create))
 			using (StreamWriter writer = new StreamWriter(zip.CreateEntry(asset).Open()))
 				writer.Write(text);
+		}
+
+		/// <summary>An object of a scene being built, inactive until the scene is complete.</summary>
+		protected static GameObject Inactive(string name, Scene scene)
+		{
+			GameObject go = new GameObject(name);
+			go.SetActive(false);
+			SceneManager.MoveGameObjectToScene(go, scene);
+			return go;
+		}
+
+		protected static GameObject Child(string name, GameObject parent)
+		{
+			GameObject go = new GameObject(name);
+			go.transform.SetParent(parent.transform, false);
+			return go;
 		}
 
 		protected void Registerer(GameObject go, params MonoBehaviour[] list)

@@ -16,6 +16,12 @@ namespace Stories.Tests.Economy
 			StartServices();
 		}
 
+		public override void Dispose()
+		{
+			base.Dispose();
+			UnityPurchasing.TestReset();
+		}
+
 		[Fact]
 		public void DiamondsAndTicketsAddedAndSpentAreKeptByThePublisherAndSeenAfterARestart()
 		{
@@ -89,6 +95,25 @@ namespace Stories.Tests.Economy
 			Assert.Equal(20, wallet.diamonds);
 			Assert.Equal(20, Spil.PlayerData.GetCurrencyBalance(Diamonds));
 			Assert.Empty(UnityPurchasing.TestConfirmedPurchases);
+		}
+
+		[Fact]
+		public void APurchaseTheStoreLetsSucceedCreditsThePackageDiamondsAndIsConfirmed()
+		{
+			UnityPurchasing.TestReset();
+			UnityPurchasing.TestSetPurchaseSucceeds("diamonds_small");
+			// The app flow, as the start registers it (here on no screen yet).
+			components.Register(new GarraVel.StateMachine());
+			var iap = new IAPManager(components);
+			iap.Init(events);
+			EngineHost.Run(2);
+
+			iap.BuyProductID("diamonds_small");
+			EngineHost.Run(2);
+
+			Assert.Equal(70, wallet.diamonds);
+			Assert.Equal(70, Spil.PlayerData.GetCurrencyBalance(Diamonds));
+			Assert.Equal(new[] { "diamonds_small" }, UnityPurchasing.TestConfirmedPurchases);
 		}
 	}
 }

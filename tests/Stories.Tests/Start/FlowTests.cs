@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
 using AppTemplateMaxi;
 using GarraVel;
 using Stories.BookViewer;
@@ -11,11 +13,13 @@ namespace Stories.Tests.Start
 {
 	/// <summary>
 	/// The screen flow from the start to the library: the loading scene, the library scene loaded
-	/// additively, its view switched on. The scenes' objects are made as the scenes would hold them.
+	/// additively, its view switched on, or the chapter list of a saved book. The scenes' objects are
+	/// made as the scenes would hold them.
 	/// </summary>
 	public class FlowTests : StartTest
 	{
 		GameObject bookViewerView, chapterViewerView;
+		UIChapterViewer chapterList;
 		LoadingProgressScreen loadingScreen;
 		readonly List<string> loadedScenes = new List<string>();
 
@@ -44,19 +48,26 @@ namespace Stories.Tests.Start
 			else if (scene.name == "BookViewer")
 			{
 				GameObject root = Inactive("Views", scene);
+				root.AddComponent<Canvas>();
 				bookViewerView = Child("BookViewer", root);
 				chapterViewerView = Child("ChapterViewer", root);
 				ViewManager views = root.AddComponent<ViewManager>();
 				views.views = new List<GameObject> { bookViewerView, chapterViewerView };
+				views.loader = Part<LoadingProgressScreen>(root, "Loader").gameObject;
 
 				UIBookViewer library = bookViewerView.AddComponent<UIBookViewer>();
 				library.componentsProvider = provider;
 				library.standardLayout = Layout("Standard", bookViewerView);
 				library.bookCoverLayout = Layout("BookCover", bookViewerView);
 
+				chapterList = Part<UIChapterViewer>(chapterViewerView, "ChapterList");
+				chapterList.chapterImage.image.sprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
+				chapterList.chapterScrollRect.viewport = chapterList.paginationContainer;
+				chapterList.chapterPaginationPrefab = Part<UIChapterPaginatorDot>(Prefab("Dot"), "Dot");
+
 				GameComponentRegisterer registerer = root.AddComponent<GameComponentRegisterer>();
 				registerer.componentProvider = provider;
-				registerer.components = new MonoBehaviour[] { views, library };
+				registerer.components = new MonoBehaviour[] { views, library, chapterList };
 				root.SetActive(true);
 			}
 		}
@@ -72,6 +83,35 @@ namespace Stories.Tests.Start
 			layout.promoContainer.loadingImage = layout.promoContainer.gameObject.AddComponent<Image>();
 			layout.promoContainer.uiPromoImage = layout.promoContainer.gameObject.AddComponent<UISwipeImage>();
 			return layout;
+		}
+
+		/// <summary>A part of a scene's UI: every unset object field given a child of its type, the project's own parts built the same way one level down.</summary>
+		T Part<T>(GameObject parent, string name) where T : Component
+		{
+			return (T)Part(typeof(T), parent, name);
+		}
+
+		Component Part(System.Type type, GameObject parent, string name, bool inner = true)
+		{
+			GameObject go = new GameObject(name, typeof(RectTransform));
+			go.transform.SetParent(parent.transform, false);
+			Component part = typeof(Transform).IsAssignableFrom(type) ? go.transform : go.AddComponent(type);
+			if (!inner)
+				return part;
+			foreach (FieldInfo field in type.GetFields(BindingFlags.Public | BindingFlags.Instance))
+			{
+				if (field.GetValue(part) is UnityEngine.Object set && set != null)
+					continue;
+				if (field.FieldType == typeof(GameObject))
+					field.SetValue(part, Child(field.Name, go));
+				else if (field.FieldType == typeof(ComponentsProvider))
+					field.SetValue(part, provider);
+				else if (field.FieldType.IsArray)
+					field.SetValue(part, System.Array.CreateInstance(field.FieldType.GetElementType(), 0));
+				else if (typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract)
+					field.SetValue(part, Part(field.FieldType, go, field.Name, field.FieldType.Assembly == type.Assembly));
+			}
+			return part;
 		}
 
 		/// <summary>An asset, not a scene object: scene loads leave it.</summary>
@@ -113,6 +153,33 @@ namespace Stories.Tests.Start
 			Assert.False(components.Get<SessionData>().showDailyLogin);
 			Assert.InRange(askedAt - shownAt, 2f, 2.1f);
 			Assert.Equal("Book Viewer", flow.CurrentStateName);
+		}
+
+		/// <summary>Book 1's chapter 1 costs the 2 tickets a new player has.</summary>
+		[Fact]
+		public void PlayOnTheChapterListSpendsTheChapterTicketsAndStartsIt()
+		{
+			WriteSpilData(Config.Replace("{ \"chapterNumber\": 1,", "{ \"chapterNumber\": 1, \"isReleased\": true, \"playCost\": 2,"));
+			SaveGameState("{\"currentScreenData\":{\"currentScreen\":2,\"bookId\":\"book1\"}}");
+			Boot();
+			Assert.Equal("returnToBookViewer", RunToRoute());
+			// Offline: the chapter banner the list waits for arrives as the publisher SDK answers a finished download.
+			Assert.True(EngineHost.RunUntil(() => { AnswerChapterImages(); return flow.CurrentStateName == "ChapterViewer"; }, 600), "the chapter list did not open: " + flow.CurrentStateName);
+
+			chapterList.OnPlayChapterClicked();
+			EngineHost.Run(2);
+
+			Assert.Equal("initGameplay", flow.CurrentStateName);
+			Assert.Equal(0, components.Get<PlayerInventory>().keys);
+			GameplayStateData started = flow.GetObject<GameplayStateData>("GAMEPLAY_DATA");
+			Assert.True(started.bookId == "book1" && started.chapter == 1 && !started.restart);
+		}
+
+		void AnswerChapterImages()
+		{
+			foreach (string url in Framework.Fields.Get<List<string>>(components.Get<ImageLoader>(), "loadedAssets").ToArray())
+				if (url.Contains("/chapterImages/"))
+					Raise("OnImageLoaded", new Texture2D(4, 4), url);
 		}
 	}
 }

@@ -277,7 +277,7 @@ namespace GarraVel.SFX
 		#region PlayMusic
 		public void PLayMusic(string musicId, bool skipIfSame = true, bool loop = true)
 		{
-			// The two numbers are passed to the music channel as they stand.
+			// The two trailing numbers are passed to the music channel as they stand.
 			musicChannel.PlayMusic(soundList.GetSounds(musicId), skipIfSame, 3f, 1f, loop);
 		}
 		public void PlayMusic<T>(T musicId, bool skipIfSame = true, bool loop = true) where T : struct, IConvertible

@@ -8,8 +8,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net.Http;
-using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SpilGames.Unity.Base.SDK;
@@ -18,6 +16,7 @@ using SpilGames.Unity.Helpers.IAPPackages;
 using SpilGames.Unity.Helpers.PlayerData;
 using SpilGames.Unity.Helpers.Promotions;
 using UnityEngine;
+using UnityEngine.Networking;
 
 namespace SpilGames.Unity.Base.Implementations
 {
@@ -44,8 +43,6 @@ namespace SpilGames.Unity.Base.Implementations
 		public event Action<string, string> OnUserDataMergeFailed;
 		public event Action<enumAdType> OnAdAvailable, OnAdNotAvailable;
 		public event Action<SpilAdFinishedResponse> OnAdFinished;
-
-		static readonly HttpClient http = new HttpClient();
 
 		List<Action> pending = new List<Action>();
 		DataFile data;
@@ -353,35 +350,20 @@ namespace SpilGames.Unity.Base.Implementations
 
 		public void LoadImage(MonoBehaviour gameObject, string imageUrl, int width = 512, int height = 512, TextureFormat format = TextureFormat.RGBA32)
 		{
-			Task.Run(() => Fetch(imageUrl)).ContinueWith(t => Later(() =>
+			// Fetched by the engine stand-in's web request (file:// or this machine's http://).
+			UnityWebRequest request = UnityWebRequest.Get(imageUrl);
+			request.SendWebRequest().completed += operation =>
 			{
-				if (t.IsFaulted)
+				if (request.isNetworkError || request.isHttpError)
 				{
-					Exception e = t.Exception.GetBaseException();
-					Raise(OnImageLoadFailed, Error("Image " + imageUrl + " could not be loaded: " + e.Message));
+					Raise(OnImageLoadFailed, Error("Image " + imageUrl + " could not be loaded: " + request.error));
 				}
 				else if (OnImageLoaded != null)
 				{
 					OnImageLoaded(new Texture2D(width, height), imageUrl);
 				}
-			}));
-		}
-
-		static async Task<byte[]> Fetch(string url)
-		{
-			Uri uri = new Uri(url);
-			if (uri.IsFile)
-			{
-				return File.ReadAllBytes(uri.LocalPath);
-			}
-			if (uri.Scheme == "http" || uri.Scheme == "https")
-			{
-				// The network reaches only this machine: another host is offline.
-				if (!LocalNetwork.Reaches(url))
-					throw new HttpRequestException("Cannot resolve destination host");
-				return await http.GetByteArrayAsync(uri);
-			}
-			throw new NotSupportedException("unsupported URL scheme " + uri.Scheme);
+				request.Dispose();
+			};
 		}
 
 		#endregion

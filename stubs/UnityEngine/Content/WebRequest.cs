@@ -175,7 +175,9 @@ namespace UnityEngine.Networking
 
 		async Task Http(Result res, CancellationToken ct)
 		{
-			if (!LocalNetwork.Reaches(url))
+			// The network reaches only this machine: another host is offline.
+			Uri target;
+			if (!Uri.TryCreate(url, UriKind.Absolute, out target) || !target.IsLoopback)
 			{
 				res.error = "Cannot resolve destination host";
 				return;
@@ -391,18 +393,5 @@ namespace UnityEngine
 		public static string EscapeURL(string s) { return s == null ? null : WebUtility.UrlEncode(s); }
 
 		public void Dispose() { request.Dispose(); }
-	}
-}
-
-namespace UnityEngine
-{
-	/// <summary>The stand-in's network: only hosts on this machine (loopback) are reached.</summary>
-	internal static class LocalNetwork
-	{
-		internal static bool Reaches(string url)
-		{
-			Uri uri;
-			return Uri.TryCreate(url, UriKind.Absolute, out uri) && uri.IsLoopback;
-		}
 	}
 }

@@ -74,7 +74,7 @@ static class Program
 
 		GameObject popups = Inactive("Popups", root);
 		PopupManager popupManager = popups.AddComponent<PopupManager>();
-		popupManager.popupsLayer = new GameObject("PopupsLayer");
+		popupManager.popupsLayer = new GameObject("PopupsLayer", typeof(RectTransform));
 		popupManager.popupsLayer.transform.SetParent(popups.transform, false);
 		PopupFactory popupFactory = popups.AddComponent<PopupFactory>();
 		popupFactory.popupPrefabs = new List<PopupFactory.StringGameObjectPair>

@@ -43,6 +43,26 @@ namespace Stories.Tests.Start
 			Assert.Null(flow.CurrentState);
 		}
 
+		/// <summary>Each failed start shows its error popup (popups after the first one in the run too); Retry
+		/// with good data starts the flow.</summary>
+		[Fact]
+		public void RetryAfterAFailedStartShowsTheNextErrorAndStartsOnceTheDataIsGood()
+		{
+			SpilGames.Unity.Spil.DataFilePath = System.IO.Path.Combine(dataFolder, "Unreadable.json");
+			System.IO.File.WriteAllText(SpilGames.Unity.Spil.DataFilePath, "{ not json");
+			Boot();
+			PopupManager popups = components.Get<PopupManager>();
+			InitializationErrorPopup first = null, second = null;
+			Assert.True(UnityEngine.EngineHost.RunUntil(() => (first = popups.CurrentPopup as InitializationErrorPopup) != null && first.popupState == PopupState.Showed, 120));
+
+			first.OnRetry();
+			Assert.True(UnityEngine.EngineHost.RunUntil(() => (second = popups.CurrentPopup as InitializationErrorPopup) != null && second != first && second.popupState == PopupState.Showed, 120));
+
+			WriteSpilData(Config);
+			second.OnRetry();
+			Assert.Equal("initBookViewer", RunToRoute());
+		}
+
 		[Fact]
 		public void GameConfigInitSortsChaptersAndMapsSoundsByLastPathPart()
 		{

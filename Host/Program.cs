@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using AppTemplateMaxi;
+using Garravel.Console;
 using GarraVel;
 using GarraVel.AssetBundles;
 using GarraVel.SFX;
@@ -89,6 +90,15 @@ static class Program
 		popupSetup.popupMoveOutCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
 		Registerer(popups, provider, popupManager, popupFactory);
 
+		// The console goes along with Bootstrap too, on its own canvas; its prefab starts hidden.
+		GameObject console = Inactive("SmartConsole", root);
+		console.AddComponent<Canvas>();
+		SmartConsoleManager consoleManager = console.AddComponent<SmartConsoleManager>();
+		consoleManager.componentProvider = provider;
+		consoleManager.smartConsolePrefab = Inactive("SmartConsolePrefab", null).AddComponent<SmartConsole>();
+		UnityEngine.Object.DontDestroyOnLoad(consoleManager.smartConsolePrefab.gameObject); // an asset, as the popup prefabs
+		consoleManager.canvasTransform = console.transform;
+
 		GameObject sounds = Inactive("SoundManager", null);
 		AudioMixer mixer = new AudioMixer();
 		foreach (string volume in new[] { "masterVolume", "soundVolume", "musicVolume" })
@@ -108,7 +118,7 @@ static class Program
 		detector.matchStrategy = MatchStrategy.PreferClosest;
 		detector.setList = new[] { Resolutions(GeneralPlatform.Android), Resolutions(GeneralPlatform.iOS), Resolutions(GeneralPlatform.Standalone) };
 
-		return new List<GameObject> { root, spilObject, actions, popups, sounds, resolution };
+		return new List<GameObject> { root, spilObject, actions, popups, console, sounds, resolution };
 	}
 
 	static GameObject Inactive(string name, GameObject parent)

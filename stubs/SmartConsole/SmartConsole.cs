@@ -1,6 +1,6 @@
-// Stand-in for the SmartConsole in-game console plug-in (Garravel.Console): commands registered by name with a
-// usage example and help text; a typed command line runs the command named by its first word, which receives the
-// whole line. Showing and hiding switch the console's game object on and off.
+// Stand-in for the SmartConsole in-game console plug-in (Garravel.Console): commands registered by name (the
+// usage example and help text are taken and not shown); a typed command line runs the command named by its first
+// word, which receives the whole line. Showing and hiding switch the console's game object on and off.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -10,19 +10,11 @@ namespace Garravel.Console
     {
         public delegate void ConsoleCommandFunction(string parameters);
 
-        class Command
-        {
-            public string name;
-            public string exampleUsage;
-            public string helpText;
-            public ConsoleCommandFunction callback;
-        }
-
-        readonly Dictionary<string, Command> commands = new Dictionary<string, Command>();
+        readonly Dictionary<string, ConsoleCommandFunction> commands = new Dictionary<string, ConsoleCommandFunction>();
 
         public void RegisterCommand(string name, string exampleUsage, string helpText, ConsoleCommandFunction callback)
         {
-            commands[name] = new Command { name = name, exampleUsage = exampleUsage, helpText = helpText, callback = callback };
+            commands[name] = callback;
         }
 
         public void Show()
@@ -41,14 +33,14 @@ namespace Garravel.Console
             line = (line ?? string.Empty).Trim();
             int space = line.IndexOf(' ');
             string name = space < 0 ? line : line.Substring(0, space);
-            Command command;
+            ConsoleCommandFunction command;
             if (!commands.TryGetValue(name, out command))
             {
                 Debug.Log("Unrecognised command: " + name);
                 return false;
             }
             Debug.Log("> " + line);
-            command.callback(line);
+            command(line);
             return true;
         }
     }

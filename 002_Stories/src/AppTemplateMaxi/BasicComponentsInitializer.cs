@@ -224,12 +224,6 @@ namespace AppTemplateMaxi
         gameComponents.Register(new ConsoleCheats(_gameComponents));
       }
 
-      // The commands are added once a console is registered; Init runs only once.
-      if (gameComponents.TryGet<Garravel.Console.SmartConsole>() != null)
-      {
-        gameComponents.Get<ConsoleCheats>().Init();
-      }
-
     }
 
     static void OnPackagesNotAvailable()

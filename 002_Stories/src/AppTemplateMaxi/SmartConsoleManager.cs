@@ -1,6 +1,7 @@
 using Garravel.Console;
 using GarraVel;
 using GarraVel.Debugging;
+using Stories;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -21,6 +22,16 @@ namespace AppTemplateMaxi
         public override void Init()
         {
             base.Init();
+            smartConsole = Instantiate(smartConsolePrefab, canvasTransform);
+            componentProvider.components.Register(smartConsole);
+
+            eventDispatcher = componentProvider.components.Get<IEventDispatcher>();
+            eventDispatcher.Register(SmartConsoleEvent.SHOW_CONSOLE, OnShowConsole);
+            eventDispatcher.Register(SmartConsoleEvent.HIDE_CONSOLE, OnHideConsole);
+            eventDispatcher.Register(SmartConsoleEvent.TOGGLE_CONSOLE, OnToggleConsole);
+            smartConsole.RegisterCommand("close", "close", "Closes the console", OnCloseCommand);
+
+            componentProvider.components.Get<ConsoleCheats>().Init();
         }
 
         private void OnShowConsole(Event basicEvent)

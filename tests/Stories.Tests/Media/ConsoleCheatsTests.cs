@@ -1,33 +1,24 @@
+using AppTemplateMaxi;
 using Garravel.Console;
 using GarraVel;
-using SpilGames.Unity;
-using Stories.Tests.Framework;
-using UnityEngine;
+using Stories.Tests.Start;
 using Xunit;
 
 namespace Stories.Tests.Media
 {
-	public class ConsoleCheatsTests : EngineTest
+	public class ConsoleCheatsTests : StartTest
 	{
+		/// <summary>The console and its cheats come with the start's first scene.</summary>
 		[Fact]
-		public void CheatsRunByNameChangeWalletInventoryAndConfig()
+		public void AfterBootCheatsRunByNameAndTheConsoleToggles()
 		{
-			Fields.SetStatic(typeof(Spil), "instance", null);
-			var dispatcher = new EventDispatcher("app");
-			var wallet = new PlayerWallet();
-			wallet.Init(dispatcher);
-			var inventory = new PlayerInventory();
-			inventory.Init(dispatcher);
-			var config = new GameConfig();
-			var console = new GameObject("SmartConsole").AddComponent<SmartConsole>();
-			var components = new GameComponents();
-			components.Register(dispatcher, typeof(IEventDispatcher));
-			components.Register(wallet);
-			components.Register(inventory);
-			components.Register(config);
-			components.Register(console);
+			Boot();
+			RunToRoute();
+			var console = components.Get<SmartConsole>();
+			var wallet = components.Get<PlayerWallet>();
+			var inventory = components.Get<PlayerInventory>();
+			var config = components.Get<GameConfig>();
 			int diamonds = wallet.diamonds, keys = inventory.keys;
-			new ConsoleCheats(components).Init();
 
 			Assert.True(console.ExecuteLine("Add_Diamonds 25"));
 			Assert.True(console.ExecuteLine("Spent_Diamonds 5"));
@@ -39,9 +30,15 @@ namespace Stories.Tests.Media
 			Assert.Equal(keys + 3 + 18, inventory.keys);
 			Assert.Equal(0f, config.CLICK_DELAY);
 			Assert.True(config.INSTANT_BACKGROUND_ENABLED);
-
 			console.ExecuteLine("Reset_Keys");
 			Assert.Equal(0, inventory.keys);
+
+			var events = components.Get<IEventDispatcher>();
+			Assert.False(console.gameObject.activeSelf);
+			events.Dispatch(new SmartConsoleEvent(SmartConsoleEvent.TOGGLE_CONSOLE));
+			Assert.True(console.gameObject.activeSelf);
+			events.Dispatch(new SmartConsoleEvent(SmartConsoleEvent.TOGGLE_CONSOLE));
+			Assert.False(console.gameObject.activeSelf);
 		}
 	}
 }

@@ -1,6 +1,7 @@
 // The start (issue 12): does the engine's part for the game's first scene and no more. It points the
 // engine stand-in's folders at a data folder, creates the first scene's objects with the settings the
-// scene gives them, activates them in scene order (Bootstrap first) and runs frames, printing the log.
+// scene gives them, activates them in scene order (Bootstrap first) and runs frames, printing the log,
+// with the replacement server of the outside servers (stubs/LocalServer) running beside it.
 //   Host [--data DIR] [--frames N]    (DIR defaults to <temp>/Stories; without N it runs until quit)
 using System;
 using System.Collections.Generic;
@@ -36,6 +37,9 @@ static class Program
 		// The player's version (Host.csproj <Version>): the bundles are served under AssetBundles/<version>/.
 		Application.version = typeof(Program).Assembly.GetCustomAttribute<AssemblyInformationalVersionAttribute>().InformationalVersion.Split('+')[0];
 
+		// The outside servers the game names answer from this machine, on the port that Data/NetworkHosts.json and
+		// Resources/ZallezoConfig.json name; the server ends with the program.
+		LocalServer.Server.Start(Path.Combine(AppContext.BaseDirectory, "LocalServer"), 8789);
 		foreach (GameObject go in FirstScene(new Uri(Path.Combine(AppContext.BaseDirectory, "AssetBundles")).AbsoluteUri))
 			go.SetActive(true);
 

@@ -1,34 +1,33 @@
 // Stand-in for the Unity engine (UnityEngine.Networking: UnityWebRequest, download handlers; and
 // UnityEngine.WWW). Requests are real: file:// URLs and plain paths read the file, http:// and
 // https:// go through .NET's HttpClient on a background task. This device's network reaches only this
-// machine: a request to any other host fails at once, as on a device offline, and sends nothing. The result is applied on a later
-// frame. With no network a request ends with a network error, as on a device offline. A
-// GetAssetBundle request with a valid hash (or a version) keeps the bundle in Caching and later
-// serves it from there.
+// machine: a host named in the host map shipped with the run data (Data/NetworkHosts.json under
+// Application.dataPath: {"<host name>": "<address>:<port>", ...}) is sent to that address as plain http,
+// loopback URLs go as they are, and any other host fails at once, as on a device offline, sending
+// nothing. The result is applied on a later frame. A GetAssetBundle request with a valid hash (or a
+// version) keeps the bundle in Caching and later serves it from there; a downloaded bundle is named as
+// it was built: its path below the folder of the manifest bundle downloaded before it (e.g.
+// "sounds/forest"), else the last part of its URL.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using Newtonsoft.Json;
 
 namespace UnityEngine.Networking
 {
 	public class UnityWebRequestAsyncOperation : AsyncOperation
 	{
-		public UnityWebRequest webRequest { get; internal set; }
 	}
 
 	public class UnityWebRequest : IDisposable
 	{
-		public const string kHttpVerbGET = "GET";
-
 		static readonly HttpClient client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
 
-		readonly Dictionary<string, string> requestHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 		UnityWebRequestAsyncOperation operation;
 		CancellationTokenSource cancel;
 		Result pending;
@@ -47,21 +46,17 @@ namespace UnityEngine.Networking
 			public long received;
 		}
 
-		public UnityWebRequest() { method = kHttpVerbGET; disposeDownloadHandlerOnDispose = true; }
-		public UnityWebRequest(string url) : this() { this.url = url; }
-		public UnityWebRequest(string url, string method) : this(url) { this.method = method; }
-
-		public UnityWebRequest(string url, string method, DownloadHandler downloadHandler) : this(url, method)
+		/// <summary>A GET request of the URL.</summary>
+		UnityWebRequest(string url, DownloadHandler downloadHandler)
 		{
+			this.url = url;
 			this.downloadHandler = downloadHandler;
 		}
 
-		public string url { get; set; }
-		public string method { get; set; }
+		public string url { get; private set; }
 		/// <summary>Seconds; 0 means no timeout.</summary>
 		public int timeout { get; set; }
-		public DownloadHandler downloadHandler { get; set; }
-		public bool disposeDownloadHandlerOnDispose { get; set; }
+		public DownloadHandler downloadHandler { get; private set; }
 
 		public bool isDone { get; private set; }
 		public bool isNetworkError { get; private set; }
@@ -80,23 +75,15 @@ namespace UnityEngine.Networking
 			}
 		}
 
-		public static UnityWebRequest Get(string uri) { return new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer()); }
+		public static UnityWebRequest Get(string uri) { return new UnityWebRequest(uri, new DownloadHandlerBuffer()); }
 
-		public static UnityWebRequest GetAssetBundle(string uri) { return GetAssetBundle(uri, 0u); }
-		public static UnityWebRequest GetAssetBundle(string uri, uint crc) { return new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerAssetBundle(uri, crc)); }
 		public static UnityWebRequest GetAssetBundle(string uri, uint version, uint crc) { return GetAssetBundle(uri, new Hash128(0, 0, 0, version), crc); }
 
 		public static UnityWebRequest GetAssetBundle(string uri, Hash128 hash, uint crc)
 		{
-			var r = new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerAssetBundle(uri, hash, crc));
+			var r = new UnityWebRequest(uri, new DownloadHandlerAssetBundle(uri));
 			r.cacheHash = hash;
 			return r;
-		}
-
-		public void SetRequestHeader(string name, string value)
-		{
-			if (operation != null) throw new InvalidOperationException("UnityWebRequest has already been sent and its request headers cannot be altered");
-			requestHeaders[name] = value;
 		}
 
 		public UnityWebRequestAsyncOperation Send() { return SendWebRequest(); }
@@ -105,7 +92,7 @@ namespace UnityEngine.Networking
 		public UnityWebRequestAsyncOperation SendWebRequest()
 		{
 			if (operation != null) throw new InvalidOperationException("UnityWebRequest has already been sent; cannot begin request");
-			operation = new UnityWebRequestAsyncOperation { webRequest = this };
+			operation = new UnityWebRequestAsyncOperation();
 			pending = new Result();
 			cancel = new CancellationTokenSource();
 			if (timeout > 0) cancel.CancelAfter(TimeSpan.FromSeconds(timeout));
@@ -175,18 +162,20 @@ namespace UnityEngine.Networking
 
 		async Task Http(Result res, CancellationToken ct)
 		{
-			// The network reaches only this machine: another host is offline.
+			// The network reaches only this machine: a mapped host is sent here, another host is offline.
 			Uri target;
-			if (!Uri.TryCreate(url, UriKind.Absolute, out target) || !target.IsLoopback)
+			string address;
+			if (Uri.TryCreate(url, UriKind.Absolute, out target) && HostMap().TryGetValue(target.Host, out address))
+				target = new Uri("http://" + address + target.PathAndQuery);
+			else if (target == null || !target.IsLoopback)
 			{
 				res.error = "Cannot resolve destination host";
 				return;
 			}
 			try
 			{
-				using (var msg = new HttpRequestMessage(new HttpMethod(method ?? kHttpVerbGET), url))
+				using (var msg = new HttpRequestMessage(HttpMethod.Get, target))
 				{
-					foreach (var h in requestHeaders) msg.Headers.TryAddWithoutValidation(h.Key, h.Value);
 					using (var resp = await client.SendAsync(msg, HttpCompletionOption.ResponseHeadersRead, ct).ConfigureAwait(false))
 					{
 						res.code = (long)resp.StatusCode;
@@ -223,6 +212,13 @@ namespace UnityEngine.Networking
 			}
 		}
 
+		/// <summary>The host map shipped with the run data; empty when there is none.</summary>
+		static Dictionary<string, string> HostMap()
+		{
+			string path = Path.Combine(Application.dataPath, "Data", "NetworkHosts.json");
+			return File.Exists(path) ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(path)) : new Dictionary<string, string>();
+		}
+
 		/// <summary>On the main thread: applies the result and finishes the operation.</summary>
 		void Finish()
 		{
@@ -249,52 +245,33 @@ namespace UnityEngine.Networking
 			operation.Complete();
 		}
 
-		/// <summary>Ends the request at once with a "Request aborted" network error.</summary>
-		public void Abort()
+		/// <summary>A request still running ends at once with a "Request aborted" network error.</summary>
+		public void Dispose()
 		{
 			if (operation == null || isDone) return;
 			aborted = true;
-			if (cancel != null) cancel.Cancel();
+			cancel.Cancel();
 			pending.error = "Request aborted";
 			Finish();
 		}
-
-		public void Dispose()
-		{
-			if (!isDone && operation != null) Abort();
-			if (disposeDownloadHandlerOnDispose && downloadHandler != null) downloadHandler.Dispose();
-		}
 	}
 
-	public class DownloadHandler : IDisposable
+	public class DownloadHandler
 	{
 		protected byte[] m_Data;
 
-		public bool isDone { get; private set; }
 		public byte[] data { get { return GetData(); } }
-		public string text { get { return GetText(); } }
 
 		protected virtual byte[] GetData() { return m_Data; }
-
-		protected virtual string GetText()
-		{
-			if (m_Data == null) return null;
-			var s = Encoding.UTF8.GetString(m_Data);
-			return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s;
-		}
 
 		internal virtual void Receive(byte[] bytes)
 		{
 			m_Data = bytes;
-			isDone = true;
 		}
-
-		public virtual void Dispose() { }
 	}
 
 	public sealed class DownloadHandlerBuffer : DownloadHandler
 	{
-		public DownloadHandlerBuffer() { }
 	}
 
 	/// <summary>Makes the downloaded bytes into an AssetBundle; the raw bytes are not readable, as in Unity.</summary>
@@ -303,33 +280,27 @@ namespace UnityEngine.Networking
 		readonly string url;
 		AssetBundle bundle;
 
-		public DownloadHandlerAssetBundle(string url, uint crc) { this.url = url; }
-		public DownloadHandlerAssetBundle(string url, uint version, uint crc) { this.url = url; }
-		public DownloadHandlerAssetBundle(string url, Hash128 hash, uint crc) { this.url = url; }
+		internal DownloadHandlerAssetBundle(string url) { this.url = url; }
 
 		protected override byte[] GetData() { throw new NotSupportedException("Raw data access is not supported for asset bundles"); }
-		protected override string GetText() { throw new NotSupportedException("String access is not supported for asset bundles"); }
+
+		/// <summary>The folders of the manifest bundles downloaded so far: the bundles below one are named by their path there.</summary>
+		static readonly List<string> bundleFolders = new List<string>();
 
 		internal override void Receive(byte[] bytes)
 		{
 			base.Receive(bytes);
-			if (bytes != null) bundle = AssetBundle.FromBytes(bytes, BundleName(url));
+			string path = url.Split('?', '#')[0];
+			string folder = bundleFolders.FindLast(f => path.StartsWith(f, StringComparison.Ordinal));
+			if (bytes != null) bundle = AssetBundle.FromBytes(bytes, folder != null ? path.Substring(folder.Length) : Path.GetFileName(path));
+			if (bundle != null && bundle.Contains("AssetBundleManifest")) bundleFolders.Add(path.Substring(0, path.LastIndexOf('/') + 1));
 			m_Data = null;
 		}
-
-		static string BundleName(string u)
-		{
-			if (u == null) return string.Empty;
-			int q = u.IndexOfAny(new[] { '?', '#' });
-			return Path.GetFileName(q >= 0 ? u.Substring(0, q) : u);
-		}
-
-		public AssetBundle assetBundle { get { return bundle; } }
 
 		public static AssetBundle GetContent(UnityWebRequest www)
 		{
 			var h = www.downloadHandler as DownloadHandlerAssetBundle;
-			return h != null ? h.assetBundle : null;
+			return h != null ? h.bundle : null;
 		}
 	}
 }
@@ -342,8 +313,6 @@ namespace UnityEngine
 	public class WWW : CustomYieldInstruction, IDisposable
 	{
 		readonly UnityWebRequest request;
-		AssetBundle bundle;
-		Texture2D tex;
 
 		public WWW(string url)
 		{
@@ -353,8 +322,6 @@ namespace UnityEngine
 
 		public override bool keepWaiting { get { return !request.isDone; } }
 		public bool isDone { get { return request.isDone; } }
-		public float progress { get { return request.isDone ? 1f : Mathf.Max(0f, request.downloadProgress); } }
-		public string url { get { return request.url; } }
 
 		/// <summary>Null on success; the network error, or "404 Not Found" style text for an HTTP error.</summary>
 		public string error
@@ -369,26 +336,6 @@ namespace UnityEngine
 		}
 
 		public byte[] bytes { get { return request.isDone && request.downloadHandler.data != null ? request.downloadHandler.data : new byte[0]; } }
-		public string text { get { return request.isDone ? request.downloadHandler.text ?? string.Empty : string.Empty; } }
-
-		public AssetBundle assetBundle
-		{
-			get
-			{
-				if (bundle == null && request.isDone && error == null) bundle = AssetBundle.LoadFromMemory(bytes);
-				return bundle;
-			}
-		}
-
-		/// <summary>A blank texture of the downloaded PNG's size.</summary>
-		public Texture2D texture
-		{
-			get
-			{
-				if (tex == null) tex = AssetBundle.MakeTexture(Path.GetFileNameWithoutExtension(url ?? string.Empty), bytes);
-				return tex;
-			}
-		}
 
 		public static string EscapeURL(string s) { return s == null ? null : WebUtility.UrlEncode(s); }
 

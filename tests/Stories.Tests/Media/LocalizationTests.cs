@@ -54,6 +54,29 @@ namespace Stories.Tests.Media
 			Assert.Equal("Wird geladen... 1%", Zallezo.GetString("LOADING_PROGRESS", "fallback", 1));
 		}
 
+		/// <summary>The shipped settings with the backend host at the replacement server (stubs/LocalServer), which checks the request's signature.</summary>
+		[Fact]
+		public void UpdateFromTheBackendKeepsItsNewStrings()
+		{
+			using LocalServer.Server server = LocalServer.Server.Start(Path.Combine(System.AppContext.BaseDirectory, "LocalServer"), 0);
+			string resources = Path.Combine(Application.dataPath, "Resources");
+			string shipped = Path.Combine(MediaScene.RepoRoot(), "002_Stories", "Resources");
+			Directory.CreateDirectory(resources);
+			File.Copy(Path.Combine(shipped, "ZallezoSettings.bytes"), Path.Combine(resources, "ZallezoSettings.bytes"));
+			File.WriteAllText(Path.Combine(resources, "ZallezoConfig.json"), File.ReadAllText(Path.Combine(shipped, "ZallezoConfig.json")).Replace("127.0.0.1:8789", "127.0.0.1:" + server.Port));
+			EngineHost.ResourcesPath = resources;
+			Application.systemLanguage = SystemLanguage.German;
+			MediaScene.RestartZallezo();
+			bool? answer = null;
+
+			Zallezo.Update(ok => answer = ok);
+
+			Assert.True(MediaScene.StepUntil(() => answer != null));
+			Assert.True(answer.Value);
+			Assert.Equal("Tipp: Jede Woche erscheinen neue Kapitel. Schau bald wieder vorbei!", Zallezo.GetString("LOADING_TIP3", "fallback"));
+			Assert.Equal("Wird geladen... 1%", Zallezo.GetString("LOADING_PROGRESS", "fallback", 1));
+		}
+
 		[Fact]
 		public void MissingSettingsLeaveTheFacadeUninitializedWithDefaults()
 		{

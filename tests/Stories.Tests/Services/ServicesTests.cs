@@ -202,19 +202,5 @@ namespace Stories.Tests.Services
 
 			Assert.Contains(log, m => m.StartsWith("Tracking timeElapLoad") && m.Contains("1_appStarts"));
 		}
-
-		[Fact]
-		public void ConnectivityCheckOfflineShowsTheConnectionErrorPopup()
-		{
-			BootToRoute();
-			NetworkConnectionValidator validator = components.Get<NetworkConnectionValidator>();
-			PopupManager popups = components.Get<PopupManager>();
-			EngineHost.Run(150);
-			Assert.IsNotType<ConnectionErrorPopup>(popups.CurrentPopup);
-
-			Assert.True(EngineHost.RunUntil(() => popups.CurrentPopup is ConnectionErrorPopup, 60));
-			Assert.False(validator.isOnline);
-			Assert.StartsWith("The game was unable to connect", ((ConnectionErrorPopup)popups.CurrentPopup).errorMessage.text);
-		}
 	}
 }

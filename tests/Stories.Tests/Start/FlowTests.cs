@@ -155,16 +155,31 @@ namespace Stories.Tests.Start
 			Assert.Equal("Book Viewer", flow.CurrentStateName);
 		}
 
+		/// <summary>A saved player on book 1's chapter list (banner1, served by the image host) starts there.</summary>
+		void BootToTheChapterList(string config)
+		{
+			WriteSpilData(config.Replace("\"bookId\": \"book1\",", "\"bookId\": \"book1\", \"bookBannerId\": \"banner1\","));
+			SaveGameState("{\"currentScreenData\":{\"currentScreen\":2,\"bookId\":\"book1\"}}");
+			ServeOutsideHosts();
+			Boot();
+			Assert.Equal("returnToBookViewer", RunToRoute());
+			Assert.True(Media.MediaScene.StepUntil(() => flow.CurrentStateName == "ChapterViewer"), "the chapter list did not open: " + flow.CurrentStateName);
+		}
+
+		[Fact]
+		public void ChapterListOpensOnceItsBannerArrivesFromTheImageHost()
+		{
+			BootToTheChapterList(Config);
+
+			Assert.NotNull(components.Get<ImageLoader>().GetLoadedImage("https://storage.googleapis.com/assets.stories.example/books/chapterImages/book1/hd/banner1.png"));
+			Assert.True(chapterViewerView.activeSelf);
+		}
+
 		/// <summary>Book 1's chapter 1 costs the 2 tickets a new player has.</summary>
 		[Fact]
 		public void PlayOnTheChapterListSpendsTheChapterTicketsAndStartsIt()
 		{
-			WriteSpilData(Config.Replace("{ \"chapterNumber\": 1,", "{ \"chapterNumber\": 1, \"isReleased\": true, \"playCost\": 2,"));
-			SaveGameState("{\"currentScreenData\":{\"currentScreen\":2,\"bookId\":\"book1\"}}");
-			Boot();
-			Assert.Equal("returnToBookViewer", RunToRoute());
-			// Offline: the chapter banner the list waits for arrives as the publisher SDK answers a finished download.
-			Assert.True(EngineHost.RunUntil(() => { AnswerChapterImages(); return flow.CurrentStateName == "ChapterViewer"; }, 600), "the chapter list did not open: " + flow.CurrentStateName);
+			BootToTheChapterList(Config.Replace("{ \"chapterNumber\": 1,", "{ \"chapterNumber\": 1, \"isReleased\": true, \"playCost\": 2,"));
 
 			chapterList.OnPlayChapterClicked();
 			EngineHost.Run(2);
@@ -173,13 +188,6 @@ namespace Stories.Tests.Start
 			Assert.Equal(0, components.Get<PlayerInventory>().keys);
 			GameplayStateData started = flow.GetObject<GameplayStateData>("GAMEPLAY_DATA");
 			Assert.True(started.bookId == "book1" && started.chapter == 1 && !started.restart);
-		}
-
-		void AnswerChapterImages()
-		{
-			foreach (string url in Framework.Fields.Get<List<string>>(components.Get<ImageLoader>(), "loadedAssets").ToArray())
-				if (url.Contains("/chapterImages/"))
-					Raise("OnImageLoaded", new Texture2D(4, 4), url);
 		}
 	}
 }

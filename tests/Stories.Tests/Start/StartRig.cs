@@ -34,6 +34,7 @@ namespace Stories.Tests.Start
 		protected Action<GameObject> firstSceneExtras;
 		protected Bootstrap bootstrap;
 		readonly string spilDataPath = Spil.DataFilePath;
+		LocalServer.Server server;
 
 		protected StartTest()
 		{
@@ -48,6 +49,8 @@ namespace Stories.Tests.Start
 		{
 			base.Dispose();
 			Spil.DataFilePath = spilDataPath;
+			if (server != null)
+				server.Dispose();
 			ResetStatics(typeof(BasicComponentsInitializer));
 		}
 
@@ -61,6 +64,17 @@ namespace Stories.Tests.Start
 			Directory.CreateDirectory(dataFolder);
 			Spil.DataFilePath = Path.Combine(dataFolder, "SpilGameData.json");
 			File.WriteAllText(Spil.DataFilePath, "{ \"config\": { \"GameConfig\": " + gameConfig + " }, " + GameData + " }");
+		}
+
+		/// <summary>The replacement server (stubs/LocalServer) on a free port, and a host map that sends the connectivity
+		/// check's and the image host's names there.</summary>
+		protected void ServeOutsideHosts()
+		{
+			server = LocalServer.Server.Start(Path.Combine(AppContext.BaseDirectory, "LocalServer"), 0);
+			string address = "\"127.0.0.1:" + server.Port + "\"";
+			Directory.CreateDirectory(Path.Combine(Application.dataPath, "Data"));
+			File.WriteAllText(Path.Combine(Application.dataPath, "Data", "NetworkHosts.json"),
+				"{ \"clients3.google.com\": " + address + ", \"storage.googleapis.com\": " + address + " }");
 		}
 
 		/// <summary>The player's saved game state, as the SDK keeps it.</summary>

@@ -152,14 +152,31 @@ namespace Stories.Tests.Story
 			return container;
 		}
 
-		/// <summary>Serves the chapter bundle (a two-line chapter) from the local bundles folder, listed in the manifest.</summary>
-		void ServeChapter(int chapterInBundle = 1)
+		string bundlesFolder { get { return Path.Combine(dataFolder, "AssetBundles", Application.version, "android"); } }
+
+		/// <summary>Serves the chapter bundle (by default a two-line chapter) from the local bundles folder, listed in the manifest with the other bundle named.</summary>
+		void ServeChapter(int chapterInBundle = 1, string book = null, string otherBundle = null)
 		{
-			string folder = Path.Combine(dataFolder, "AssetBundles", Application.version, "android");
-			WriteBundle(Path.Combine(folder, "android"), "AssetBundleManifest",
-				"{\"bundles\": {\"c_book1_ch1\": {\"hash\": \"0123456789abcdef0123456789abcdef\", \"dependencies\": []}}}");
-			WriteBundle(Path.Combine(folder, "c_book1_ch1"), "Assets/Books/book1_ch1.json",
-				Book.Of("", Book.Chapter(chapterInBundle, "L1"), Book.Line("L1", "Hello", "L2"), Book.Line("L2", "Goodbye", "CH")));
+			WriteBundle(Path.Combine(bundlesFolder, "android"), "AssetBundleManifest", "{\"bundles\": {\"c_book1_ch1\": {\"hash\": \"0123456789abcdef0123456789abcdef\", \"dependencies\": []}"
+				+ (otherBundle == null ? "" : ", \"" + otherBundle + "\": {\"hash\": \"00112233445566778899aabbccddeeff\", \"dependencies\": []}") + "}}");
+			WriteBundle(Path.Combine(bundlesFolder, "c_book1_ch1"), "Assets/Books/book1_ch1.json",
+				book ?? Book.Of("", Book.Chapter(chapterInBundle, "L1"), Book.Line("L1", "Hello", "L2"), Book.Line("L2", "Goodbye", "CH")));
+		}
+
+		/// <summary>The first line plays the sound "forest" of the bundle "sounds/forest", built in a folder.</summary>
+		[Fact]
+		public void ChapterWhoseSoundBundleIsInAFolderOpensAndPlaysTheSound()
+		{
+			WriteSpilData(GameplayConfig.Replace("\"soundList\": []", "\"soundList\": [ { \"bundleId\": \"sounds/forest\" } ]"));
+			SaveGameState(Saved);
+			Boot();
+			ServeChapter(1, Book.WithEnums("", "{\"Class\":\"Enum\",\"Type\":\"Sounds\",\"Values\":{\"NONE\":1,\"forest\":2}}", Book.Chapter(1, "L1"),
+				Book.Node("SimpleDialogue", "L1", "Hello", "", "", "{\"DialogueData\":{},\"CharacterAnimation\":{},\"PlaySound\":{\"Sound_1\":2}}", "CH")), "sounds/forest");
+			WriteBundle(Path.Combine(bundlesFolder, "sounds", "forest"), "Assets/Sounds/forest.wav", "not decoded");
+
+			Assert.True(EngineHost.RunUntil(() => flow.CurrentStateName == "Gameplay", 600), "gameplay did not start: " + flow.CurrentStateName);
+			Assert.True(EngineHost.RunUntil(() => narratorText.text == "Hello", 300));
+			Assert.Contains(components.Get<GarraVel.SFX.SoundManager>().GetComponents<AudioSource>(), s => s.isPlaying && s.clip.name == "forest");
 		}
 
 		[Fact]

@@ -5,8 +5,9 @@ using Microsoft.Data.Sqlite;
 namespace BranoVex.Unity
 {
 	/// <summary>
-	/// Keeps the strings in a SQLite file in the database directory. A language with no rows is
-	/// filled from its language file unpacked from the settings archive.
+	/// Keeps the strings in a SQLite file in the database directory. A language's strings from its
+	/// language file unpacked from the settings archive are added on load where it has no row yet,
+	/// so rows stored by an update stay.
 	/// </summary>
 	internal class ALDBFactorySQLite : IALDBFactory
 	{
@@ -19,12 +20,10 @@ namespace BranoVex.Unity
 		public Dictionary<string, string> LoadStrings (string databaseDir, string language)
 		{
 			using(SqliteConnection connection = Open(databaseDir)) {
-				if(CountStrings(connection, language) == 0) {
-					string languageFile = ALDBFactoryMem.LanguageFilePath(databaseDir, language);
-					if(File.Exists(languageFile)) {
-						ALLog.Debug ("Filling language {0} from {1}", language, languageFile);
-						Store(connection, language, ALDBFactoryMem.ParseStrings(File.ReadAllText(languageFile)));
-					}
+				string languageFile = ALDBFactoryMem.LanguageFilePath(databaseDir, language);
+				if(File.Exists(languageFile)) {
+					ALLog.Debug ("Filling language {0} from {1}", language, languageFile);
+					Store(connection, language, ALDBFactoryMem.ParseStrings(File.ReadAllText(languageFile)), false);
 				}
 				var strings = new Dictionary<string, string>();
 				using(SqliteCommand command = connection.CreateCommand()) {
@@ -43,7 +42,7 @@ namespace BranoVex.Unity
 		public void StoreStrings (string databaseDir, string language, Dictionary<string, string> strings)
 		{
 			using(SqliteConnection connection = Open(databaseDir)) {
-				Store(connection, language, strings);
+				Store(connection, language, strings, true);
 			}
 		}
 
@@ -62,21 +61,15 @@ namespace BranoVex.Unity
 			return connection;
 		}
 
-		private static long CountStrings (SqliteConnection connection, string language)
-		{
-			using(SqliteCommand command = connection.CreateCommand()) {
-				command.CommandText = "SELECT COUNT(*) FROM strings WHERE language = $language";
-				command.Parameters.AddWithValue("$language", language);
-				return (long) command.ExecuteScalar();
-			}
-		}
-
-		private static void Store (SqliteConnection connection, string language, Dictionary<string, string> strings)
+		/// <summary>
+		/// With replace the given strings win over the kept rows, without it the kept rows win.
+		/// </summary>
+		private static void Store (SqliteConnection connection, string language, Dictionary<string, string> strings, bool replace)
 		{
 			using(SqliteTransaction transaction = connection.BeginTransaction())
 			using(SqliteCommand command = connection.CreateCommand()) {
 				command.Transaction = transaction;
-				command.CommandText = "INSERT OR REPLACE INTO strings (language, key, value) VALUES ($language, $key, $value)";
+				command.CommandText = (replace ? "INSERT OR REPLACE" : "INSERT OR IGNORE") + " INTO strings (language, key, value) VALUES ($language, $key, $value)";
 				SqliteParameter languageParameter = command.Parameters.Add("$language", SqliteType.Text);
 				SqliteParameter keyParameter = command.Parameters.Add("$key", SqliteType.Text);
 				SqliteParameter valueParameter = command.Parameters.Add("$value", SqliteType.Text);

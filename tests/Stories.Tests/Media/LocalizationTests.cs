@@ -1,5 +1,9 @@
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using BranoVex.Unity;
 using UnityEngine;
 using Xunit;
@@ -52,6 +56,50 @@ namespace Stories.Tests.Media
 			Assert.True(MediaScene.StepUntil(() => answer != null));
 			Assert.False(answer.Value);
 			Assert.Equal("Wird geladen... 1%", Zallezo.GetString("LOADING_PROGRESS", "fallback", 1));
+		}
+
+		[Fact]
+		public void LanguageWithAnUpdatedRowStillGetsItsArchiveStrings()
+		{
+			string resources = Path.Combine(Application.dataPath, "Resources");
+			Directory.CreateDirectory(resources);
+			string shipped = Path.Combine(MediaScene.RepoRoot(), "002_Stories", "Resources");
+			File.Copy(Path.Combine(shipped, "ZallezoSettings.bytes"), Path.Combine(resources, "ZallezoSettings.bytes"));
+			var backend = new TcpListener(IPAddress.Loopback, 0);
+			backend.Start();
+			File.WriteAllText(Path.Combine(resources, "ZallezoConfig.json"), File.ReadAllText(Path.Combine(shipped, "ZallezoConfig.json"))
+				.Replace("http://127.0.0.1:8789", "http://127.0.0.1:" + ((IPEndPoint)backend.LocalEndpoint).Port));
+			Task answered = Task.Run(() => Answer(backend, "{\"de\": {\"LOADING_PROGRESS\": \"Neu: {0}%\"}}"));
+			EngineHost.ResourcesPath = resources;
+			Application.systemLanguage = SystemLanguage.English;
+			MediaScene.RestartZallezo();
+			bool? updated = null;
+			Zallezo.Update(ok => updated = ok);
+			Assert.True(MediaScene.StepUntil(() => updated != null));
+			Assert.True(updated.Value);
+			answered.Wait();
+			backend.Stop();
+
+			Application.systemLanguage = SystemLanguage.German;
+			MediaScene.RestartZallezo();
+
+			Assert.Equal("Neu: 5%", Zallezo.GetString("LOADING_PROGRESS", "fallback", 5));
+			Assert.Equal("Geschichte wird heruntergeladen... 5%", Zallezo.GetString("LOADING_DOWNLOAD", "fallback", 5));
+		}
+
+		/// <summary>Answers one HTTP request on listener with body.</summary>
+		static void Answer(TcpListener listener, string body)
+		{
+			using (TcpClient client = listener.AcceptTcpClient())
+			using (NetworkStream stream = client.GetStream())
+			{
+				var request = new StreamReader(stream);
+				while (!string.IsNullOrEmpty(request.ReadLine())) { }
+				byte[] content = Encoding.UTF8.GetBytes(body);
+				byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: application/json\r\nContent-Length: " + content.Length + "\r\nConnection: close\r\n\r\n");
+				stream.Write(head, 0, head.Length);
+				stream.Write(content, 0, content.Length);
+			}
 		}
 
 		[Fact]

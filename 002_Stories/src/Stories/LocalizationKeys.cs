@@ -263,15 +263,15 @@ namespace Stories
         AUTOPLAY_TUTORIAL_MESSAGE_2,
         
         /// <summary>
-        /// These values run 3400 to 3403. The explicit 3403 on LOCAL_NOTIFICATION_TRY_BOOK_TITLE
-        /// equals what it would get implicitly, so adding a member above it would make two names
-        /// share 3403.
+        /// These values run 3400 to 3405. The explicit 3404 on LOCAL_NOTIFICATION_TRY_BOOK_TITLE
+        /// follows LOCAL_NOTIFICATION_RETURN_TO_BOOK_MESSAGE (3403), so adding a member above it
+        /// would make two names share 3404.
         /// </summary>
         LOCAL_NOTIFICATION_TICKETS_TITLE = 3400,
         LOCAL_NOTIFICATION_TICKETS_MESSAGE,
         LOCAL_NOTIFICATION_RETURN_TO_BOOK_TITLE,
         LOCAL_NOTIFICATION_RETURN_TO_BOOK_MESSAGE,
-        LOCAL_NOTIFICATION_TRY_BOOK_TITLE = 3403,
+        LOCAL_NOTIFICATION_TRY_BOOK_TITLE = 3404,
         LOCAL_NOTIFICATION_TRY_BOOK_MESSAGE,
 
         DOWNLOAD_BUNDLES_POPUP_TITLE = 3500,

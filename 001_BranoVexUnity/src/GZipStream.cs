@@ -3,12 +3,11 @@ using System.IO;
 namespace BranoVex.IO.Compression
 {
 	/// <summary>
-	/// Whether a GZipStream packs or unpacks.
+	/// How a GZipStream works: the settings archive is only unpacked.
 	/// </summary>
 	internal enum CompressionMode
 	{
-		Decompress,
-		Compress
+		Decompress
 	}
 
 	/// <summary>
@@ -20,9 +19,7 @@ namespace BranoVex.IO.Compression
 
 		public GZipStream (Stream stream, CompressionMode mode, bool leaveOpen)
 		{
-			inner = new System.IO.Compression.GZipStream(stream,
-				mode == CompressionMode.Compress ? System.IO.Compression.CompressionMode.Compress : System.IO.Compression.CompressionMode.Decompress,
-				leaveOpen);
+			inner = new System.IO.Compression.GZipStream(stream, System.IO.Compression.CompressionMode.Decompress, leaveOpen);
 		}
 
 		public override bool CanRead { get { return inner.CanRead; } }

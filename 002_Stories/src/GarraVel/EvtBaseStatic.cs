@@ -38,14 +38,5 @@ namespace GarraVel
                 }
             }
         }
-
-        /// <summary>
-        /// A copy of the listeners of eventName, so they may unregister while being called.
-        /// </summary>
-        public static TDelegate[] Enumerate(string eventName)
-        {
-            List<TDelegate> list;
-            return listeners.TryGetValue(eventName, out list) ? list.ToArray() : new TDelegate[0];
-        }
     }
 }

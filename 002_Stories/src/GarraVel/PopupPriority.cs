@@ -7,6 +7,5 @@ namespace GarraVel
     {
         High,
         Normal,
-        Low,
     }
 }

@@ -9,8 +9,6 @@ namespace GarraVel
         {
             /// <summary> Hours, then two-digit minutes and seconds: 3725 gives "1:02:05". </summary>
             H_M_S,
-            /// <summary> Minutes, then two-digit seconds: 3725 gives "62:05". </summary>
-            M_S,
         }
 
         private static readonly DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
@@ -52,13 +50,7 @@ namespace GarraVel
                 seconds = 0;
             }
             long s = seconds % 60;
-            switch (format)
-            {
-                case Format.M_S:
-                    return (seconds / 60) + separator + s.ToString("00");
-                default:
-                    return (seconds / 3600) + separator + (seconds / 60 % 60).ToString("00") + separator + s.ToString("00");
-            }
+            return (seconds / 3600) + separator + (seconds / 60 % 60).ToString("00") + separator + s.ToString("00");
         }
     }
 }

@@ -35,7 +35,7 @@ namespace Stories
 		public TweenImageColor fadeOverlay;
 
 		public bool isShown { get; protected set; }
-		public bool isOverlayShown { get; protected set; }
+		private bool isOverlayShown { get; set; }
 
 		protected float textCharsPerSecond;
 		protected GameObject currentIcon;

@@ -10,7 +10,7 @@ namespace Stories
     /// The standard box for player, NPC, narrator and establishing-shot lines: the line is typed out
     /// once the box has appeared. A box animation can take the place of the text.
     /// </summary>
-    public class UISimpleDialogBox : UIDialogBoxBase, IUIFrameBox
+    public class UISimpleDialogBox : UITypingDialogBox, IUIFrameBox
     {
         /// <summary>
         /// Raised when the line is fully typed, or when a box animation shown instead has ended.
@@ -18,10 +18,7 @@ namespace Stories
         public Action onTextAnimationComplete;
 
         public Text speakerName;
-        public TextTypewriteEffect boxText;
         public ContentSizeController bgSizeController;
-        public TweenBase showAnimation;
-        public GameObject header;
         public RectTransform animationContainer;
         public GameObject frameCharacterContainer;
         public RectTransform framedCharacterView;
@@ -34,51 +31,22 @@ namespace Stories
         {
             base.Init(textCharsPerSecond);
 
-            if (framedCharacterView != null)
-            {
-                framedContainerInitPosition = framedCharacterView.anchoredPosition;
-            }
-
-            if (boxText != null)
-            {
-                boxText.charsPerSecond = textCharsPerSecond;
-                boxText.onComplete -= OnTextComplete;
-                boxText.onComplete += OnTextComplete;
-            }
-        }
-
-        public override void SetCharactersPerSecond(float charactersPerSecond)
-        {
-            base.SetCharactersPerSecond(charactersPerSecond);
-            if (boxText != null)
-            {
-                boxText.charsPerSecond = textCharsPerSecond;
-            }
+            framedContainerInitPosition = framedCharacterView.anchoredPosition;
+            boxText.onComplete -= OnTextComplete;
+            boxText.onComplete += OnTextComplete;
         }
 
         public override void SetSpeakerName(string locKey)
         {
-            if (speakerName != null)
-            {
-                speakerName.text = locKey;
-            }
+            speakerName.text = locKey;
         }
 
-        /// <summary>
-        /// While the show tween runs, typing waits for it to end; otherwise it starts at once.
-        /// </summary>
         public override void SetText(string text)
         {
             ClearBoxAnimation();
 
-            if (boxText != null)
-            {
-                boxText.SetText(text, !IsShowTweenPlaying());
-            }
-            if (bgSizeController != null)
-            {
-                bgSizeController.ForceUpdate();
-            }
+            base.SetText(text);
+            bgSizeController.ForceUpdate();
         }
 
         /// <summary>
@@ -88,13 +56,9 @@ namespace Stories
         {
             ClearBoxAnimation();
 
-            if (boxText != null)
-            {
-                boxText.SetText(string.Empty, false);
-            }
+            boxText.SetText(string.Empty, false);
 
-            Transform parent = animationContainer != null ? animationContainer : transform;
-            GameObject instance = Instantiate(animationPrefab, parent);
+            GameObject instance = Instantiate(animationPrefab, animationContainer);
             boxAnimation = instance.GetComponent<IBoxAnimation>();
             if (boxAnimation == null)
             {
@@ -108,47 +72,26 @@ namespace Stories
             boxAnimation.Play();
         }
 
-        public override void Show(bool useLongAnimation)
+        /// <summary>
+        /// A box animation shown in place of the text is not followed by typing.
+        /// </summary>
+        protected override void StartTyping()
         {
-            gameObject.SetActive(true);
-
-            if (useLongAnimation && showAnimation != null)
+            if (boxAnimation == null)
             {
-                showAnimation.Reset();
-                showAnimation.StartIn();
-                showAnimation.onComplete = () =>
-                {
-                    if (boxText != null && boxAnimation == null)
-                    {
-                        boxText.StartAnimate();
-                    }
-                    onShowComplete?.Invoke(this);
-                };
-            }
-            else
-            {
-                onShowComplete?.Invoke(this);
+                base.StartTyping();
             }
         }
 
         public override void Hide()
         {
-            base.Hide();
             ClearBoxAnimation();
-            gameObject.SetActive(false);
-        }
-
-        public override void ShowHeader(bool value)
-        {
-            if (header != null)
-            {
-                header.SetActive(value);
-            }
+            base.Hide();
         }
 
         public override bool IsAnimating()
         {
-            return (boxText != null && boxText.isAnimating) || IsShowTweenPlaying() ||
+            return base.IsAnimating() ||
                    (boxAnimation != null && !boxAnimationDone && boxAnimation.IsAnimating());
         }
 
@@ -157,26 +100,19 @@ namespace Stories
         /// </summary>
         public override void SkipAnimations()
         {
-            if (IsShowTweenPlaying())
-            {
-                showAnimation.FastForwardIn(true);
-            }
-            else if (boxAnimation != null && !boxAnimationDone)
+            if (!IsShowTweenPlaying() && boxAnimation != null && !boxAnimationDone)
             {
                 OnBoxAnimationComplete();
             }
-            else if (boxText != null)
+            else
             {
-                boxText.ForceFinish();
+                base.SkipAnimations();
             }
         }
 
         public void SetFramedCharacter(bool isFramed)
         {
-            if (frameCharacterContainer != null)
-            {
-                frameCharacterContainer.SetActive(isFramed);
-            }
+            frameCharacterContainer.SetActive(isFramed);
         }
 
         /// <summary>
@@ -185,17 +121,9 @@ namespace Stories
         public void SetFramedCharacter(bool isFramed, Vector2 offset)
         {
             SetFramedCharacter(isFramed);
-            if (framedCharacterView != null)
-            {
-                Vector3 scale = framedCharacterView.localScale;
-                framedCharacterView.anchoredPosition = new Vector2(framedContainerInitPosition.x + offset.x * scale.x,
-                    framedContainerInitPosition.y + offset.y * scale.y);
-            }
-        }
-
-        protected bool IsShowTweenPlaying()
-        {
-            return showAnimation != null && showAnimation.isPlaying;
+            Vector3 scale = framedCharacterView.localScale;
+            framedCharacterView.anchoredPosition = new Vector2(framedContainerInitPosition.x + offset.x * scale.x,
+                framedContainerInitPosition.y + offset.y * scale.y);
         }
 
         void OnTextComplete()

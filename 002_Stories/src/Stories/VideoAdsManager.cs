@@ -10,7 +10,6 @@ namespace Stories
     /// </summary>
     public class VideoAdsManager
     {
-        private GameComponents gameComponents;
         private IEventDispatcher eventDispatcher;
 
         /// <summary>
@@ -25,7 +24,6 @@ namespace Stories
 
         public VideoAdsManager(GameComponents gameComponents)
         {
-            this.gameComponents = gameComponents;
             eventDispatcher = gameComponents.TryGet<IEventDispatcher>();
 
             SpilGames.Unity.Spil.Instance.OnAdAvailable += OnAdAvailable;
@@ -91,14 +89,7 @@ namespace Stories
             adPending = false;
             Debug.Log("VIDEO AD FINISHED, success: " + success);
 
-            if (eventDispatcher == null)
-            {
-                eventDispatcher = gameComponents.TryGet<IEventDispatcher>();
-            }
-            if (eventDispatcher != null)
-            {
-                eventDispatcher.Dispatch(new VideoAdsEvent(success ? VideoAdsEvent.AD_FINISHED_SUCCESS : VideoAdsEvent.AD_FINISHED_FAIL));
-            }
+            eventDispatcher.Dispatch(new VideoAdsEvent(success ? VideoAdsEvent.AD_FINISHED_SUCCESS : VideoAdsEvent.AD_FINISHED_FAIL));
 
             // Asks for the next video so it is ready for the next reward.
             RequestRewardVideos();

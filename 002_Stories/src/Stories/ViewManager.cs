@@ -34,17 +34,11 @@ namespace Stories
             }
             isInitialized = true;
 
-            if (loader != null)
-            {
-                loader.SetActive(false);
-            }
+            loader.SetActive(false);
 
-            if (views != null)
+            foreach (var view in views)
             {
-                foreach (var view in views)
-                {
-                    view.SetActive(false);
-                }
+                view.SetActive(false);
             }
         }
 
@@ -52,10 +46,7 @@ namespace Stories
         {
             Initialize();
 
-            if (loader != null)
-            {
-                loader.SetActive(true);
-            }
+            loader.SetActive(true);
         }
 
         /// <summary>
@@ -67,15 +58,12 @@ namespace Stories
             Initialize();
 
             GameObject nextView = null;
-            if (views != null)
+            foreach (var view in views)
             {
-                foreach (var view in views)
+                if (view.name == viewName)
                 {
-                    if (view.name == viewName)
-                    {
-                        nextView = view;
-                        break;
-                    }
+                    nextView = view;
+                    break;
                 }
             }
 
@@ -85,10 +73,7 @@ namespace Stories
                 return;
             }
 
-            if (loader != null)
-            {
-                loader.SetActive(false);
-            }
+            loader.SetActive(false);
 
             if (currentView != null && currentView != nextView)
             {

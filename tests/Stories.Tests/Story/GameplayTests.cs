@@ -75,16 +75,15 @@ namespace Stories.Tests.Story
 			boxes.componentsProvider = provider;
 			boxes.hazeColors = new UIDialogBoxesManager.ColorDictionary();
 			boxes.boxAnimations = new UIDialogBoxesManager.AnimationDictionary();
-			UISimpleDialogBox narrator = Box<UISimpleDialogBox>("Narrator", root);
-			narrator.boxText = Child("Text", narrator.gameObject).AddComponent<TextTypewriteEffect>();
-			narratorText = narrator.boxText.label = narrator.boxText.gameObject.AddComponent<Text>();
+			UISimpleDialogBox narrator = SimpleBox("Narrator", root);
+			narratorText = narrator.boxText.label;
 			boxes.narratorDialogBox = narrator;
-			boxes.playerDialogBox = Box<UISimpleDialogBox>("Player", root);
-			boxes.playerThougtBox = Box<UISimpleDialogBox>("Thought", root);
-			boxes.npcDialogBox = Box<UISimpleDialogBox>("Npc", root);
-			boxes.npcDialogBoxLeft = Box<UISimpleDialogBox>("NpcLeft", root);
-			boxes.establishShotBox = Box<UISimpleDialogBox>("EstablishShot", root);
-			boxes.bgCharacterDialogBox = Box<UISimpleDialogBox>("BgCharacter", root);
+			boxes.playerDialogBox = SimpleBox("Player", root);
+			boxes.playerThougtBox = SimpleBox("Thought", root);
+			boxes.npcDialogBox = SimpleBox("Npc", root);
+			boxes.npcDialogBoxLeft = SimpleBox("NpcLeft", root);
+			boxes.establishShotBox = SimpleBox("EstablishShot", root);
+			boxes.bgCharacterDialogBox = SimpleBox("BgCharacter", root);
 			boxes.optionDialogBox = Box<UIOptionDialogBox>("Options", root);
 			boxes.narratorOptionDialogBox = Box<UIOptionDialogBox>("NarratorOptions", root);
 			boxes.establishShotOptionDialogBox = Box<UIOptionDialogBox>("EstablishShotOptions", root);
@@ -92,10 +91,15 @@ namespace Stories.Tests.Story
 			boxes.customizationBox = Box<UICustomizationBox>("Customization", root);
 			boxes.confirmCustomizationBox = Box<UIConfirmCustomizationBox>("Confirm", root);
 			boxes.customizeNameBox = Box<UICustomizeNameBox>("Name", root);
-			boxes.tutorialDialogBox = Box<UITutorialDialogBox>("Tutorial", root);
+			UITutorialDialogBox tutorial = boxes.tutorialDialogBox = Box<UITutorialDialogBox>("Tutorial", root);
+			tutorial.headerText = Child("Title", tutorial.gameObject).AddComponent<Text>();
+			tutorial.header = tutorial.headerText.gameObject;
+			tutorial.boxText = Typewriter(tutorial.gameObject);
+			tutorial.showAnimation = ShowTween(tutorial.gameObject);
+			tutorial.premiumDecoration = Child("Premium", tutorial.gameObject);
 			boxes.itemCloseupBox = Box<UIItemCloseupBox>("Closeup", root);
 			boxes.itemChoiceDialogBox = Box<UIItemChooseDialogBox>("ItemChoice", root);
-			boxes.itemChoiceDialogBox.dialogBox = Box<UISimpleDialogBox>("ItemChoiceText", root);
+			boxes.itemChoiceDialogBox.dialogBox = SimpleBox("ItemChoiceText", root);
 			boxes.messanger = Unused<UIMessanger>("Messanger", root);
 			boxes.messanger.options = Unused<UIMessangerOptions>("Options", root);
 			boxes.chirrup = Unused<UIChirrup>("Chirrup", root);
@@ -129,11 +133,48 @@ namespace Stories.Tests.Story
 		/// <summary>A dialogue box as the scene holds it: a UI object with no haze images.</summary>
 		static T Box<T>(string name, GameObject parent) where T : UIDialogBoxBase
 		{
-			GameObject go = new GameObject(name, typeof(RectTransform));
-			go.transform.SetParent(parent.transform, false);
-			T box = go.AddComponent<T>();
+			T box = Rect(name, parent).gameObject.AddComponent<T>();
 			box.hazeEffects = new Image[0];
 			return box;
+		}
+
+		/// <summary>A line box with the parts its prefab gives it.</summary>
+		static UISimpleDialogBox SimpleBox(string name, GameObject parent)
+		{
+			UISimpleDialogBox box = Box<UISimpleDialogBox>(name, parent);
+			GameObject go = box.gameObject;
+			box.speakerName = Child("Speaker", go).AddComponent<Text>();
+			box.header = box.speakerName.gameObject;
+			box.boxText = Typewriter(go);
+			box.bgSizeController = go.AddComponent<GarraVel.UI.ContentSizeController>();
+			box.showAnimation = ShowTween(go);
+			box.animationContainer = Rect("Animation", go);
+			box.frameCharacterContainer = Child("Frame", go);
+			box.framedCharacterView = Rect("FramedCharacter", box.frameCharacterContainer);
+			return box;
+		}
+
+		/// <summary>A box's scale-in tween with its curves, as the serialized prefab holds them.</summary>
+		static TweenScale ShowTween(GameObject box)
+		{
+			TweenScale tween = box.AddComponent<TweenScale>();
+			tween.animationIn = tween.animationOut = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+			tween.endScale = Vector3.one;
+			return tween;
+		}
+
+		static RectTransform Rect(string name, GameObject parent)
+		{
+			RectTransform rect = new GameObject(name, typeof(RectTransform)).GetComponent<RectTransform>();
+			rect.SetParent(parent.transform, false);
+			return rect;
+		}
+
+		static TextTypewriteEffect Typewriter(GameObject box)
+		{
+			TextTypewriteEffect text = Child("Text", box).AddComponent<TextTypewriteEffect>();
+			text.label = text.gameObject.AddComponent<Text>();
+			return text;
 		}
 
 		/// <summary>A part this chapter does not show: it stays inactive, as the scene keeps it until used.</summary>

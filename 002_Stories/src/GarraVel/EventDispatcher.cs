@@ -55,11 +55,6 @@ namespace GarraVel
             }
         }
 
-        public void Register(string name, Action<Event> listener)
-        {
-            Register(name, listener, 0);
-        }
-
         public void Register(string name, Action<Event> listener, int priority)
         {
             if (String.IsNullOrEmpty(name))

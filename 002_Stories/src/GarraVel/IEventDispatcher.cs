@@ -8,7 +8,6 @@ namespace GarraVel
     /// </summary>
     public interface IEventDispatcher
     {
-        void Register(string name, Action<Event> listener);
         void Register(string name, Action<Event> listener, int priority);
         void Unregister(string name, Action<Event> listener);
         void Dispatch(Event value);

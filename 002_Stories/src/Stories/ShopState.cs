@@ -1,5 +1,4 @@
 using GarraVel;
-using static GarraVel.DebugUtils;
 using Stories.Store;
 using SpilGames.Unity.Base.Implementations.Tracking;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using GarraVel;
 using GarraVel.AssetBundles;
-using static GarraVel.DebugUtils;
 using SpilGames.Unity.Base.Implementations.Tracking;
 using UnityEngine;
 

@@ -1,3 +1,4 @@
+using GarraVel;
 using UnityEngine;
 using IEventDispatcher = GarraVel.IEventDispatcher;
 

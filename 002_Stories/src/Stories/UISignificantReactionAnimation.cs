@@ -26,8 +26,8 @@ namespace Stories
 
 		public void Awake()
 		{
-			// The tween reports completion for both directions; only the STOPPED state counts as
-			// the whole animation ending.
+			// The tween reports completion once, from TweenBase.Finish after it has set STOPPED,
+			// when the run Show starts has ended; so this check always holds.
 			tweenPosition.onComplete += () =>
 			{
 				if (tweenPosition.currentState == TweenBase.TweenState.STOPPED)

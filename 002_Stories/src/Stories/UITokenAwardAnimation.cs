@@ -58,8 +58,8 @@ namespace Stories
 
 		public void Awake()
 		{
-			// textPosition is the last step of the animation, so its STOPPED completion marks the
-			// end.
+			// textPosition is the last step of the animation, so its completion marks the end;
+			// TweenBase.Finish sets STOPPED before it reports, so this check always holds.
 			textPosition.onComplete += () =>
 			{
 				if (textPosition.currentState == TweenBase.TweenState.STOPPED)

@@ -21,6 +21,7 @@ namespace SpilGames.Unity.Helpers.PlayerData
 			public Dictionary<int, int> wallet = new Dictionary<int, int>();
 			public Dictionary<int, int> inventory = new Dictionary<int, int>();
 			public string privateGameState = string.Empty;
+			public List<string> claimedTokens = new List<string>();
 		}
 
 		readonly SpilUnityImplementationBase sdk;
@@ -101,6 +102,20 @@ namespace SpilGames.Unity.Helpers.PlayerData
 				bundle.Items.Select(i => new KeyValuePair<int, int>(i.Id, i.Amount)), reason);
 		}
 
+		/// <summary>Credits a reward token's currencies and items, once per player: false once it was claimed.</summary>
+		internal bool ClaimToken(string token, List<RewardObject> reward, string reason)
+		{
+			if (store.claimedTokens.Contains(token))
+			{
+				return false;
+			}
+			store.claimedTokens.Add(token);
+			ILookup<bool, KeyValuePair<int, int>> deltas = reward.Select(r => new KeyValuePair<int, int>(int.Parse(r.id), r.amount))
+				.ToLookup(d => GameData.GetCurrency(d.Key) != null);
+			Change(deltas[true], deltas[false], reason);
+			return true;
+		}
+
 		/// <summary>Applies all deltas or none; reports what changed through OnPlayerDataUpdated.</summary>
 		internal void Change(IEnumerable<KeyValuePair<int, int>> currencyDeltas, IEnumerable<KeyValuePair<int, int>> itemDeltas, string reason)
 		{
@@ -115,8 +130,9 @@ namespace SpilGames.Unity.Helpers.PlayerData
 					sdk.PlayerDataError(SpilUnityImplementationBase.Error(problem));
 					return;
 				}
-				updated.currencies.Add(new PlayerCurrencyData { id = d.Key, name = currency.Name, delta = d.Value, currentBalance = GetCurrencyBalance(d.Key) + d.Value });
+				updated.currencies.Add(new PlayerCurrencyData { id = d.Key, name = currency.Name, delta = d.Value });
 			}
+			Dictionary<int, int> amounts = new Dictionary<int, int>();
 			foreach (KeyValuePair<int, int> d in itemDeltas)
 			{
 				Item item = GameData.GetItem(d.Key);
@@ -127,10 +143,10 @@ namespace SpilGames.Unity.Helpers.PlayerData
 					sdk.PlayerDataError(SpilUnityImplementationBase.Error(problem));
 					return;
 				}
-				updated.items.Add(new PlayerItemData { id = d.Key, name = item.Name, delta = d.Value, amount = GetItemAmount(d.Key) + d.Value });
+				amounts[d.Key] = GetItemAmount(d.Key) + d.Value;
 			}
-			foreach (PlayerCurrencyData c in updated.currencies) store.wallet[c.id] = c.currentBalance;
-			foreach (PlayerItemData i in updated.items) store.inventory[i.id] = i.amount;
+			foreach (PlayerCurrencyData c in updated.currencies) store.wallet[c.id] = GetCurrencyBalance(c.id) + c.delta;
+			foreach (KeyValuePair<int, int> i in amounts) store.inventory[i.Key] = i.Value;
 			Save();
 			sdk.PlayerDataUpdated(reason, updated);
 		}

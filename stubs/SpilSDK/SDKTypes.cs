@@ -7,30 +7,18 @@ namespace SpilGames.Unity.Base.SDK
 {
 	public class SpilErrorMessage
 	{
-		public int id;
-		public string name;
 		public string message;
 	}
 
 	public class PlayerDataUpdatedData
 	{
 		public List<PlayerCurrencyData> currencies = new List<PlayerCurrencyData>();
-		public List<PlayerItemData> items = new List<PlayerItemData>();
 	}
 
 	public class PlayerCurrencyData
 	{
 		public int id;
 		public string name;
-		public int currentBalance;
-		public int delta;
-	}
-
-	public class PlayerItemData
-	{
-		public int id;
-		public string name;
-		public int amount;
 		public int delta;
 	}
 
@@ -84,8 +72,7 @@ namespace SpilGames.Unity.Base.SDK
 
 	public enum enumAdType
 	{
-		RewardVideo,
-		Interstitial
+		RewardVideo
 	}
 }
 

@@ -2,9 +2,13 @@
 // the client of the publisher's game server, ad, billing and sign-in services. None of them can be
 // had, so: config and game data come from the data file shipped with the game, player data and the
 // private game state are kept in a local file, the server time is this machine's clock, ads never
-// fill, daily bonus and splash screens are not available, sign-in refuses, token claims fail (no
-// server to validate them) and dialogs are logged. Answers arrive on later frames, as the real
-// SDK's would, through the events below (delivered by the Spil component's Update).
+// fill, daily bonus and splash screens are not available, sign-in refuses and dialogs are logged.
+// Reward tokens are listed in the data file ("rewardTokens": token -> the currencies and items it
+// grants); a claim credits a known token once per player. Answers arrive on later frames, as the
+// real SDK's would, through the events below (delivered by the Spil component's Update).
+// The device's part (the phone is not rebuilt): OpenDeepLink(url) is a deep link that opened the
+// game and ReceivePushNotification(payload) a push notification that arrived; each runs the SDK's
+// own handling of it. The start program and tests call them as the device would.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -27,8 +31,7 @@ namespace SpilGames.Unity.Base.Implementations
 			OnDailyBonusOpen, OnDailyBonusClosed, OnSplashScreenOpen, OnSplashScreenClosed, OnSplashScreenNotAvailable,
 			OnSplashScreenOpenShop, OnLogoutSuccessful, OnRequestLogin, OnUserDataMergeSuccessful, OnUserDataSyncError;
 		public event Action<SpilErrorMessage> OnConfigError, OnUserDataError, OnSpilGameDataError, OnServerTimeRequestFailed,
-			OnDailyBonusError, OnSplashScreenError, OnLoginFailed, OnLogoutFailed, OnAuthenticationError,
-			OnPlayerDataError, OnImageLoadFailed;
+			OnDailyBonusError, OnSplashScreenError, OnLoginFailed, OnLogoutFailed, OnAuthenticationError;
 		public event Action<string> OnSplashScreenData, OnIAPRequestPurchase, OnUserDataHandleMerge;
 		public event Action<bool> OnPrivacyPolicyStatus;
 		public event Action<long> OnServerTimeRequestSuccess;
@@ -56,6 +59,7 @@ namespace SpilGames.Unity.Base.Implementations
 			public SpilGameDataHelper gameData = new SpilGameDataHelper();
 			public List<Package> packages = new List<Package>();
 			public List<Promotion> promotions = new List<Promotion>();
+			public Dictionary<string, List<RewardObject>> rewardTokens = new Dictionary<string, List<RewardObject>>();
 			public string error;
 		}
 
@@ -173,7 +177,6 @@ namespace SpilGames.Unity.Base.Implementations
 		internal void PlayerDataError(SpilErrorMessage error)
 		{
 			Debug.LogWarning("Spil player data: " + error.message);
-			Later(() => Raise(OnPlayerDataError, error));
 		}
 
 		static void Raise(Action e)
@@ -272,10 +275,15 @@ namespace SpilGames.Unity.Base.Implementations
 			Later(() => { if (OnUserDataMergeFailed != null) OnUserDataMergeFailed(mergeData, mergeType); });
 		}
 
+		/// <summary>Credits a known token's reward once ("Deeplink From Client" player data update); else the claim fails.</summary>
 		public void ClaimToken(string token, string rewardType)
 		{
-			Debug.Log("Spil: ClaimToken " + token + " (" + rewardType + ") - no server to validate it");
-			SpilErrorMessage error = Error("Reward token " + token + " could not be validated: no server");
+			List<RewardObject> reward;
+			if (Data.rewardTokens.TryGetValue(token, out reward) && PlayerData.ClaimToken(token, reward, "Deeplink From Client"))
+			{
+				return;
+			}
+			SpilErrorMessage error = Error("Reward token " + token + (reward == null ? " is not known" : " was already claimed"));
 			Later(() => { if (OnRewardTokenClaimFailed != null) OnRewardTokenClaimFailed(rewardType, error); });
 		}
 
@@ -305,7 +313,7 @@ namespace SpilGames.Unity.Base.Implementations
 
 		#endregion
 
-		#region Daily bonus, splash screens, ads, push
+		#region Daily bonus, splash screens, ads
 
 		public void RequestDailyBonus()
 		{
@@ -332,6 +340,10 @@ namespace SpilGames.Unity.Base.Implementations
 			Later(() => { if (OnAdNotAvailable != null) OnAdNotAvailable(enumAdType.RewardVideo); });
 		}
 
+		#endregion
+
+		#region Push notifications and deep links (the device's part: OpenDeepLink, ReceivePushNotification)
+
 		public void EnablePushNotifications()
 		{
 			pushEnabled = true;
@@ -342,6 +354,40 @@ namespace SpilGames.Unity.Base.Implementations
 		{
 			pushEnabled = false;
 			Debug.Log("Spil: push notifications disabled");
+		}
+
+		/// <summary>A deep link opened the game (e.g. "stories://reward?token=gift1"): its reward token, if the data file
+		/// knows it, is announced with its reward through OnRewardTokenReceived.</summary>
+		public void OpenDeepLink(string url)
+		{
+			string token = null;
+			foreach (string part in new Uri(url).Query.TrimStart('?').Split('&'))
+			{
+				if (part.StartsWith("token="))
+				{
+					token = Uri.UnescapeDataString(part.Substring("token=".Length));
+				}
+			}
+			List<RewardObject> reward;
+			if (token == null || !Data.rewardTokens.TryGetValue(token, out reward))
+			{
+				Debug.LogWarning("Spil: deep link " + url + " holds no known reward token");
+				return;
+			}
+			Later(() => { if (OnRewardTokenReceived != null) OnRewardTokenReceived(token, reward, "deeplink"); });
+		}
+
+		/// <summary>A push notification arrived with the publisher's JSON payload; one with a reward
+		/// ({"data":{"eventData":{"currencyId":..,"currencyName":..,"reward":..}}}) reaches the game through OnReward
+		/// while push notifications are enabled.</summary>
+		public void ReceivePushNotification(string payload)
+		{
+			Debug.Log("Spil: push notification " + payload + (pushEnabled ? "" : " (push notifications disabled)"));
+			PushNotificationRewardResponse push = JsonConvert.DeserializeObject<PushNotificationRewardResponse>(payload);
+			if (pushEnabled && push.data != null && push.data.eventData != null)
+			{
+				Later(() => { if (OnReward != null) OnReward(push); });
+			}
 		}
 
 		#endregion
@@ -356,7 +402,7 @@ namespace SpilGames.Unity.Base.Implementations
 			{
 				if (request.isNetworkError || request.isHttpError)
 				{
-					Raise(OnImageLoadFailed, Error("Image " + imageUrl + " could not be loaded: " + request.error));
+					Debug.LogWarning("Spil: image " + imageUrl + " could not be loaded: " + request.error);
 				}
 				else if (OnImageLoaded != null)
 				{

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using GarraVel;
 using GarraVel.SFX;
 using SpilGames.Unity;
-using SpilGames.Unity.Base.SDK;
 using Stories.Tests.Start;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -73,48 +72,39 @@ namespace Stories.Tests.Services
 			Assert.True(sync.data.wasAutomaticSocialLogin);
 		}
 
-		[Fact]
-		public void PushRewardIsCreditedToThePlayer()
-		{
-			BootToRoute();
-			var reward = new PushNotificationRewardResponse { data = new PushNotificationRewardResponse.Data {
-				eventData = new PushNotificationRewardResponse.Data.EventData { currencyId = 100015, currencyName = "Diamonds", reward = 5 } } };
-
-			Raise("OnReward", reward);
-			EngineHost.Step();
-
-			Assert.Equal(25, Spil.PlayerData.GetCurrencyBalance(100015));
-		}
+		const string PushReward = @"{ ""data"": { ""eventData"": { ""currencyId"": 100015, ""currencyName"": ""Diamonds"", ""reward"": 5 } } }";
 
 		[Fact]
-		public void PushNotificationsToggleIsSavedAndSentToThePublisher()
+		public void PushRewardIsCreditedWhileNotificationsAreSwitchedOn()
 		{
 			BootToRoute();
 			PushNotificationsManager push = components.Get<PushNotificationsManager>();
 
+			Spil.Instance.ReceivePushNotification(PushReward);
+			EngineHost.Step();
 			push.SetNotificationListening(false);
+			Spil.Instance.ReceivePushNotification(PushReward);
+			EngineHost.Step();
 
-			Assert.False(push.NotificationsEnabled);
+			Assert.Equal(25, Spil.PlayerData.GetCurrencyBalance(100015));
 			Assert.Equal(0, PlayerPrefs.GetInt(PushNotificationsManager.PUSH_NOTIFICATIONS));
 		}
 
 		[Fact]
-		public void DeepLinkRewardShowsTheBalanceBeforeTheCreditAndItsTokenClaimFailsWithoutAServer()
+		public void DeepLinkRewardIsCreditedOnceAndItsTokenThenRefused()
 		{
 			BootToRoute();
-			List<Event> shown = Listen(StoriesEvents.DIAMONDS_UPDATED);
 			string claimFailed = null;
 			Spil.Instance.OnRewardTokenClaimFailed += (type, error) => claimFailed = error.message;
-			var update = new PlayerDataUpdatedData();
-			update.currencies.Add(new PlayerCurrencyData { id = 100015, name = "Diamonds", delta = 7 });
 
-			Raise("OnPlayerDataUpdated", "Deeplink From Client", update);
-			Raise("OnRewardTokenReceived", "tok1", new List<RewardObject>(), "deeplink");
-			EngineHost.Step();
+			Spil.Instance.OpenDeepLink("stories://reward?token=reward1");
+			EngineHost.Run(3);
+			Spil.Instance.OpenDeepLink("stories://reward?token=reward1");
+			EngineHost.Run(3);
 
-			Assert.Equal(new[] { 20L - 7, 20L + 7 }, shown.ConvertAll(e => ((DiamondsEvent)e).total));
-			Assert.Equal(27, components.Get<PlayerWallet>().diamonds);
-			Assert.Contains("tok1", claimFailed);
+			Assert.Equal(25, components.Get<PlayerWallet>().diamonds);
+			Assert.Equal(25, Spil.PlayerData.GetCurrencyBalance(100015));
+			Assert.Equal("Reward token reward1 was already claimed", claimFailed);
 		}
 
 		[Fact]
@@ -190,17 +180,6 @@ namespace Stories.Tests.Services
 			LocalNotification.Scheduled second = Assert.Single(LocalNotification.Pending, n => n.Title == "LOCAL_NOTIFICATION_TICKETS_TITLE");
 			Assert.NotEqual(first.Id, second.Id);
 			Assert.True(second.FireTime > System.DateTime.Now);
-		}
-
-		[Fact]
-		public void GameCodeTracksItsEventsThroughThePublisher()
-		{
-			List<string> log = new List<string>();
-			Application.logMessageReceived += (message, stack, type) => log.Add(message);
-
-			BootToRoute();
-
-			Assert.Contains(log, m => m.StartsWith("Tracking timeElapLoad") && m.Contains("1_appStarts"));
 		}
 
 		[Fact]

@@ -27,7 +27,8 @@ namespace Stories.Tests.Start
 
 		protected const string GameData = @"""gameData"": { ""currencies"": [ { ""id"": 100015, ""name"": ""Diamonds"", ""initialValue"": 20 } ],
 			""items"": [ { ""id"": 100284, ""name"": ""Ticket"", ""initialValue"": 2 }, { ""id"": 100285, ""name"": ""Bookmark"", ""initialValue"": 0 } ], ""bundles"": [] },
-			""packages"": [ { ""packageId"": ""diamonds_small"", ""items"": [ { ""id"": ""100015"", ""value"": ""50.0"" } ] } ], ""promotions"": []";
+			""packages"": [ { ""packageId"": ""diamonds_small"", ""items"": [ { ""id"": ""100015"", ""value"": ""50.0"" } ] } ], ""promotions"": [],
+			""rewardTokens"": { ""reward1"": [ { ""id"": ""100015"", ""amount"": 5 } ] }";
 
 		protected ComponentsProvider provider;
 		/// <summary>More objects for the first scene (under the inactive Bootstrap root), made before it starts.</summary>
@@ -118,14 +119,15 @@ namespace Stories.Tests.Start
 			return flow.CurrentStateName;
 		}
 
-		/// <summary>An asset bundle file: a zip of its assets.</summary>
-		protected static void WriteBundle(string path, string asset, string text)
+		/// <summary>An asset bundle file: a zip of its assets (asset name, text, asset name, text...).</summary>
+		protected static void WriteBundle(string path, params string[] assetsAndTexts)
 		{
 			Directory.CreateDirectory(Path.GetDirectoryName(path));
 			File.Delete(path);
 			using (ZipArchive zip = ZipFile.Open(path, ZipArchiveMode.Create))
-			using (StreamWriter writer = new StreamWriter(zip.CreateEntry(asset).Open()))
-				writer.Write(text);
+				for (int i = 0; i < assetsAndTexts.Length; i += 2)
+					using (StreamWriter writer = new StreamWriter(zip.CreateEntry(assetsAndTexts[i]).Open()))
+						writer.Write(assetsAndTexts[i + 1]);
 		}
 
 		/// <summary>An object of a scene being built, inactive until the scene is complete.</summary>

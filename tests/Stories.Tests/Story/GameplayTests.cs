@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using AppTemplateMaxi;
 using GarraVel;
@@ -14,7 +15,7 @@ namespace Stories.Tests.Story
 	/// <summary>
 	/// Reading a chapter as the flow joins it: a saved player resumes into gameplay, the loading
 	/// scene loads the Gameplay scene (its objects made as the scene holds them), the chapter
-	/// bundle comes from a local folder, and taps lead to the chapter end and its reward claim.
+	/// bundle comes from a local folder, and taps lead to the chapter end and its reward.
 	/// </summary>
 	public class GameplayTests : StartTest
 	{
@@ -32,6 +33,7 @@ namespace Stories.Tests.Story
 
 		GameObject clickArea;
 		Text narratorText;
+		Text hudCurrencyText;
 
 		public GameplayTests()
 		{
@@ -96,6 +98,10 @@ namespace Stories.Tests.Story
 			boxes.itemCloseupBox = Box<UIItemCloseupBox>("Closeup", root);
 			boxes.itemChoiceDialogBox = Box<UIItemChooseDialogBox>("ItemChoice", root);
 			boxes.itemChoiceDialogBox.dialogBox = Box<UISimpleDialogBox>("ItemChoiceText", root);
+			// The balance shown by the boxes that sell with diamonds.
+			boxes.optionDialogBox.currencyText = Child("Balance", boxes.optionDialogBox.gameObject).AddComponent<Text>();
+			boxes.customizationBox.currencyText = Child("Balance", boxes.customizationBox.gameObject).AddComponent<Text>();
+			boxes.itemChoiceDialogBox.diamondsText = Child("Balance", boxes.itemChoiceDialogBox.gameObject).AddComponent<Text>();
 			boxes.messanger = Unused<UIMessanger>("Messanger", root);
 			boxes.messanger.options = Unused<UIMessangerOptions>("Options", root);
 			boxes.chirrup = Unused<UIChirrup>("Chirrup", root);
@@ -120,6 +126,16 @@ namespace Stories.Tests.Story
 			Framework.Fields.Set(tap, "tapToContinueGO", tapMessage);
 			GameplaySoundsManager sounds = root.AddComponent<GameplaySoundsManager>();
 			sounds.componentsProvider = provider;
+			root.AddComponent<UICurrencyGainAnimation>().componentsProvider = provider;
+
+			UIGameplayTopHUD hud = Child("TopHUD", root).AddComponent<UIGameplayTopHUD>();
+			hud.componentsProvider = provider;
+			hud.bookNameText = Child("BookName", hud.gameObject).AddComponent<Text>();
+			hud.clickTweens = hud.contextualTweens = new TweenBase[0];
+			hud.contextualCurrencyContainer = new GameObject("ContextualCurrency", typeof(RectTransform)).GetComponent<RectTransform>();
+			hud.contextualCurrencyContainer.SetParent(hud.transform, false);
+			hud.contextualCurrencyImage = Child("Icon", hud.contextualCurrencyContainer.gameObject).AddComponent<Image>();
+			hudCurrencyText = hud.contextualCurrencyText = Child("Amount", hud.contextualCurrencyContainer.gameObject).AddComponent<Text>();
 
 			Registerer(root, traverser, area, boxes, characters, backgrounds, tap, sounds,
 				root.AddComponent<UIRenderTextureManager>(), Unused<Stories.Store.UIStoreViewer>("Store", root));
@@ -152,34 +168,74 @@ namespace Stories.Tests.Story
 			return container;
 		}
 
-		/// <summary>Serves the chapter bundle (a two-line chapter) from the local bundles folder, listed in the manifest.</summary>
-		void ServeChapter(int chapterInBundle = 1)
+		/// <summary>The chapter bundle's assets: a two-line chapter.</summary>
+		static string[] TwoLineChapter(int chapterInBundle = 1)
+		{
+			return new[] { "Assets/Books/book1_ch1.json", Book.Of("", Book.Chapter(chapterInBundle, "L1"), Book.Line("L1", "Hello", "L2"), Book.Line("L2", "Goodbye", "CH")) };
+		}
+
+		/// <summary>Serves the chapter bundle from the local bundles folder, listed in the manifest.</summary>
+		void ServeBundle(params string[] assetsAndTexts)
 		{
 			string folder = Path.Combine(dataFolder, "AssetBundles", Application.version, "android");
 			WriteBundle(Path.Combine(folder, "android"), "AssetBundleManifest",
 				"{\"bundles\": {\"c_book1_ch1\": {\"hash\": \"0123456789abcdef0123456789abcdef\", \"dependencies\": []}}}");
-			WriteBundle(Path.Combine(folder, "c_book1_ch1"), "Assets/Books/book1_ch1.json",
-				Book.Of("", Book.Chapter(chapterInBundle, "L1"), Book.Line("L1", "Hello", "L2"), Book.Line("L2", "Goodbye", "CH")));
+			WriteBundle(Path.Combine(folder, "c_book1_ch1"), assetsAndTexts);
+		}
+
+		/// <summary>The gameplay popups of the first scene's popup factory, with the parts their code uses.</summary>
+		void AddPopups()
+		{
+			PopupFactory factory = components.Get<PopupFactory>();
+			ChapterRewardPopup reward = PopupPrefab<ChapterRewardPopup>(factory);
+			reward.diamond = Child("Diamond", reward.gameObject);
+			reward.adButton = Child("AdButton", reward.gameObject);
+			reward.claimButton = new GameObject("ClaimButton", typeof(RectTransform)).GetComponent<RectTransform>();
+			reward.claimButton.SetParent(reward.transform, false);
+			ContextualCurrencyPopup explained = PopupPrefab<ContextualCurrencyPopup>(factory);
+			foreach (string image in new[] { "currencyIconTop", "currencyIconChoice" })
+				Framework.Fields.Set(explained, image, Child(image, explained.gameObject).AddComponent<Image>());
+			foreach (string text in new[] { "messageTextTitle", "messageTextTop", "messageTextMiddle", "messageTextBottom" })
+				Framework.Fields.Set(explained, text, Child(text, explained.gameObject).AddComponent<Text>());
+		}
+
+		/// <summary>A popup prefab (an asset: scene loads leave it), listed in the factory under its class name.</summary>
+		static T PopupPrefab<T>(PopupFactory factory) where T : Popup
+		{
+			GameObject prefab = new GameObject(typeof(T).Name, typeof(RectTransform));
+			prefab.SetActive(false);
+			UnityEngine.Object.DontDestroyOnLoad(prefab);
+			factory.Register(typeof(T).Name, prefab);
+			return prefab.AddComponent<T>();
+		}
+
+		/// <summary>Boots the saved player into chapter 1 (served in a bundle of these assets) and runs frames until its first line shows.</summary>
+		void ResumeIntoTheChapter(string saved, params string[] chapterBundle)
+		{
+			SaveGameState(saved);
+			Boot();
+			ServeBundle(chapterBundle);
+			AddPopups();
+			Assert.Equal("initGameplay", RunToRoute());
+			Assert.True(EngineHost.RunUntil(() => flow.CurrentStateName == "Gameplay", 600), "gameplay did not start: " + flow.CurrentStateName);
+			Assert.True(EngineHost.RunUntil(() => narratorText.text == "Hello", 300));
 		}
 
 		[Fact]
-		public void SavedPlayerResumesIntoTheChapterAndTapsThroughToItsEnd()
+		public void SavedPlayerResumesIntoTheChapterAndItsEndCreditsTheChapterReward()
 		{
-			SaveGameState(Saved);
-			Boot();
-			ServeChapter();
-			Assert.Equal("initGameplay", RunToRoute());
-
-			Assert.True(EngineHost.RunUntil(() => flow.CurrentStateName == "Gameplay", 600), "gameplay did not start: " + flow.CurrentStateName);
-			Assert.True(EngineHost.RunUntil(() => narratorText.text == "Hello", 300));
-			string claimFailed = null;
-			SpilGames.Unity.Spil.Instance.OnRewardTokenClaimFailed += (type, error) => claimFailed = type;
+			ResumeIntoTheChapter(Saved, TwoLineChapter());
+			PopupManager popups = components.Get<PopupManager>();
 
 			Assert.True(TapUntil(() => narratorText.text == "Goodbye"), "the second line was not shown");
-			Assert.True(TapUntil(() => flow.CurrentStateName != "Gameplay"), "the chapter did not end");
+			Assert.True(TapUntil(() => popups.CurrentPopup is ChapterRewardPopup), "the chapter reward was not shown");
+			Assert.Equal(25, SpilGames.Unity.Spil.PlayerData.GetCurrencyBalance(100015));
+			List<GarraVel.Event> shown = Listen(DiamondsEvent.DIAMONDS_UPDATED);
+			popups.CurrentPopup.Close();
+			Assert.True(EngineHost.RunUntil(() => flow.CurrentStateName != "Gameplay", 300), "the chapter was not left");
 
 			Assert.Equal("initGameplayChapterOverview", flow.CurrentStateName);
-			Assert.Equal("deeplink", claimFailed);
+			Assert.Equal(25, ((DiamondsEvent)shown[shown.Count - 1]).total);
 			GameStateDataSynchronizer sync = components.Get<GameStateDataSynchronizer>();
 			Assert.True(sync.data.GetBook("book1").GetChapterData(1).isFinished);
 			Assert.Equal(GameScreen.CHAPTER_VIEWER, sync.data.currentScreenData.currentScreen);
@@ -198,11 +254,37 @@ namespace Stories.Tests.Story
 		}
 
 		[Fact]
+		public void ContextualCurrencyGainedInTheChapterCountsUpInTheTopBarAndIsExplainedOnce()
+		{
+			WriteSpilData(GameplayConfig.Replace(@"""bookName""", @"""contextualCurrency"": ""stars"", ""bookName"""));
+			ResumeIntoTheChapter(Saved.Replace(@"""variables"": []", @"""variables"": [ { ""name"": ""stars"", ""value"": ""1"" } ]"),
+				"Assets/Books/book1_ch1.json", Book.Of(Book.Var("stars", "Integer", "0"), Book.Chapter(1, "L1"),
+					Book.Node("SimpleDialogue", "L1", "Hello", "", "B1.stars=B1.stars+2;", null, "L2"),
+					Book.Node("SimpleDialogue", "L2", "Two", "", "B1.stars=B1.stars+3;", null, "L3"),
+					Book.Line("L3", "Goodbye", "CH")),
+				"Assets/Books/contextualCurrencyIconGameplay.png", "");
+			PopupManager popups = components.Get<PopupManager>();
+			HashSet<ContextualCurrencyPopup> explained = new HashSet<ContextualCurrencyPopup>();
+			popups.onPopupsListChange += () => explained.UnionWith(popups.popupsLayer.GetComponentsInChildren<ContextualCurrencyPopup>(true));
+			Assert.Equal("1", hudCurrencyText.text);
+
+			Assert.True(TapUntil(() => narratorText.text == "Two"));
+			Assert.NotEqual("3", hudCurrencyText.text);
+			Assert.True(EngineHost.RunUntil(() => explained.Count > 0, 120), "the currency was not explained");
+			Assert.Equal("3", hudCurrencyText.text);
+			Assert.True(TapUntil(() => narratorText.text == "Goodbye"));
+			Assert.True(EngineHost.RunUntil(() => hudCurrencyText.text == "6", 120), "the top bar did not count to 6");
+			EngineHost.Run(10);
+
+			Assert.Single(explained);
+		}
+
+		[Fact]
 		public void ChapterMissingFromItsBundleShowsTheLoadErrorAndGoesBackToTheChapterList()
 		{
 			SaveGameState(Saved);
 			Boot();
-			ServeChapter(2);
+			ServeBundle(TwoLineChapter(2));
 			Assert.Equal("initGameplay", RunToRoute());
 
 			PopupManager popups = components.Get<PopupManager>();

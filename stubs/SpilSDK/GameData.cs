@@ -109,7 +109,6 @@ namespace SpilGames.Unity.Helpers.Promotions
 
 	public class ExtraEntity
 	{
-		public string Id { get; set; }
 		public int Amount { get; set; }
 	}
 }

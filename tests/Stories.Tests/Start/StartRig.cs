@@ -96,7 +96,7 @@ namespace Stories.Tests.Start
 			Boot();
 		}
 
-		/// <summary>Raises a publisher SDK event as its servers would (a push reward, a deep link...).</summary>
+		/// <summary>Raises a publisher SDK event as its servers would (an image loaded...).</summary>
 		protected static void Raise(string sdkEvent, params object[] args)
 		{
 			Delegate handlers = (Delegate)typeof(SpilGames.Unity.Base.Implementations.SpilUnityImplementationBase)

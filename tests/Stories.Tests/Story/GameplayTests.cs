@@ -231,7 +231,7 @@ namespace Stories.Tests.Story
 			Assert.True(TapUntil(() => popups.CurrentPopup is ChapterRewardPopup), "the chapter reward was not shown");
 			Assert.Equal(25, SpilGames.Unity.Spil.PlayerData.GetCurrencyBalance(100015));
 			List<GarraVel.Event> shown = Listen(DiamondsEvent.DIAMONDS_UPDATED);
-			popups.CurrentPopup.Close();
+			popups.CurrentPopup.Close(); // its claim button
 			Assert.True(EngineHost.RunUntil(() => flow.CurrentStateName != "Gameplay", 300), "the chapter was not left");
 
 			Assert.Equal("initGameplayChapterOverview", flow.CurrentStateName);

@@ -8,7 +8,7 @@
 // real SDK's would, through the events below (delivered by the Spil component's Update).
 // The device's part (the phone is not rebuilt): OpenDeepLink(url) is a deep link that opened the
 // game and ReceivePushNotification(payload) a push notification that arrived; each runs the SDK's
-// own handling of it. The start program and tests call them as the device would.
+// own handling of it. Tests call them as the device would.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,7 +1,8 @@
 // Stand-in for the publisher SDK's player data (SpilGames.Unity.Helpers.PlayerData: PlayerDataHelper,
 // WalletData, InventoryData). The publisher's server kept the wallet, the inventory, the claimed
-// reward tokens and the private game state; here they are computed on this machine and kept in a local JSON file under
-// Application.persistentDataPath. A new player starts with the initial values of the game data.
+// reward tokens and the private game state; here they are computed on this machine and kept in a
+// local JSON file under Application.persistentDataPath. A new player starts with the initial values
+// of the game data.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -79,15 +79,8 @@ namespace UnityEngine
 		}
 
 		public static AssetBundleCreateRequest LoadFromFileAsync(string path) { return new AssetBundleCreateRequest(() => LoadFromFile(path)); }
-		public static AssetBundleCreateRequest LoadFromFileAsync(string path, uint crc) { return LoadFromFileAsync(path); }
 
 		public static AssetBundle LoadFromMemory(byte[] binary) { return FromBytes(binary, string.Empty); }
-		public static AssetBundle LoadFromMemory(byte[] binary, uint crc) { return LoadFromMemory(binary); }
-
-		public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary) { return new AssetBundleCreateRequest(() => LoadFromMemory(binary)); }
-		public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary, uint crc) { return LoadFromMemoryAsync(binary); }
-
-		public bool isStreamedSceneAssetBundle { get { return paths.Exists(IsScene); } }
 
 		static bool IsScene(string path) { return path.EndsWith(".unity", StringComparison.OrdinalIgnoreCase); }
 
@@ -97,8 +90,6 @@ namespace UnityEngine
 		}
 
 		public string[] GetAllScenePaths() { return paths.FindAll(IsScene).ToArray(); }
-
-		public bool Contains(string name) { return Find(name) != null; }
 
 		/// <summary>The entry path named by a full path or a file name, with or without extension, any case.</summary>
 		string Find(string name)
@@ -123,9 +114,6 @@ namespace UnityEngine
 			return path == null ? null : Make(path, type ?? typeof(Object));
 		}
 
-		public Object[] LoadAllAssets() { return LoadAllAssets(typeof(Object)); }
-		public T[] LoadAllAssets<T>() where T : Object { return Array.ConvertAll(LoadAllAssets(typeof(T)), o => (T)o); }
-
 		public Object[] LoadAllAssets(Type type)
 		{
 			var result = new List<Object>();
@@ -146,7 +134,6 @@ namespace UnityEngine
 			return new AssetBundleRequest(() => { var o = LoadAsset(name, type); return o == null ? new Object[0] : new[] { o }; });
 		}
 
-		public AssetBundleRequest LoadAllAssetsAsync() { return LoadAllAssetsAsync(typeof(Object)); }
 		public AssetBundleRequest LoadAllAssetsAsync<T>() { return LoadAllAssetsAsync(typeof(T)); }
 		public AssetBundleRequest LoadAllAssetsAsync(Type type) { return new AssetBundleRequest(() => LoadAllAssets(type)); }
 

@@ -10,19 +10,8 @@ namespace UnityEngine.AI
 
 namespace UnityEngine.Assertions
 {
-	/// <summary>Checks that throw AssertionException when they fail.</summary>
+	/// <summary>Only its namespace is imported by the project.</summary>
 	public static class Assert
 	{
-		public static void IsTrue(bool condition) { IsTrue(condition, null); }
-
-		public static void IsTrue(bool condition, string message)
-		{
-			if (!condition) throw new AssertionException("Assertion failure. Value was False", message);
-		}
-	}
-
-	public class AssertionException : System.Exception
-	{
-		public AssertionException(string message, string userMessage) : base(userMessage == null ? message : message + "\n" + userMessage) { }
 	}
 }

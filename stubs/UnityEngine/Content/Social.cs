@@ -7,37 +7,26 @@ namespace UnityEngine.SocialPlatforms
 {
 	public interface IUserProfile
 	{
-		string userName { get; }
-		string id { get; }
 	}
 
 	public interface ILocalUser : IUserProfile
 	{
 		void Authenticate(Action<bool> callback);
-		bool authenticated { get; }
 	}
 
 	public interface IAchievement
 	{
-		string id { get; set; }
-		double percentCompleted { get; set; }
-		bool completed { get; }
 	}
 
 	public interface IAchievementDescription
 	{
 		string id { get; set; }
 		string title { get; }
-		string achievedDescription { get; }
 		string unachievedDescription { get; }
 	}
 
 	class LocalUser : ILocalUser
 	{
-		public string userName { get { return string.Empty; } }
-		public string id { get { return "0"; } }
-		public bool authenticated { get { return false; } }
-
 		/// <summary>There is no account to sign in to: the answer is false.</summary>
 		public void Authenticate(Action<bool> callback)
 		{

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.Application, RuntimePlatform, SystemLanguage, NetworkReachability):
+// Stand-in for the Unity engine (UnityEngine.Application, RuntimePlatform, SystemLanguage):
 // real writable data folders (settable), platform and build facts (settable for tests), log events, OpenURL, Quit.
 using System;
 using System.IO;
@@ -12,7 +12,6 @@ namespace UnityEngine
 		OSXPlayer = 1,
 		WindowsPlayer = 2,
 		OSXWebPlayer = 3,
-		OSXDashboardPlayer = 4,
 		WindowsWebPlayer = 5,
 		WindowsEditor = 7,
 		IPhonePlayer = 8,
@@ -22,7 +21,6 @@ namespace UnityEngine
 		NaCl = 12,
 		LinuxPlayer = 13,
 		FlashPlayer = 15,
-		LinuxEditor = 16,
 		WebGLPlayer = 17,
 		WSAPlayerX86 = 18,
 		WSAPlayerX64 = 19,
@@ -36,26 +34,18 @@ namespace UnityEngine
 		XboxOne = 27,
 		SamsungTVPlayer = 28,
 		WiiU = 30,
-		tvOS = 31,
-		Switch = 32
+		tvOS = 31
 	}
 
 	public enum SystemLanguage
 	{
 		Afrikaans = 0, Arabic = 1, Basque = 2, Belarusian = 3, Bulgarian = 4, Catalan = 5, Chinese = 6, Czech = 7,
 		Danish = 8, Dutch = 9, English = 10, Estonian = 11, Faroese = 12, Finnish = 13, French = 14, German = 15,
-		Greek = 16, Hebrew = 17, Hugarian = 18, Icelandic = 19, Indonesian = 20, Italian = 21, Japanese = 22,
+		Greek = 16, Hebrew = 17, Icelandic = 19, Indonesian = 20, Italian = 21, Japanese = 22,
 		Korean = 23, Latvian = 24, Lithuanian = 25, Norwegian = 26, Polish = 27, Portuguese = 28, Romanian = 29,
 		Russian = 30, SerboCroatian = 31, Slovak = 32, Slovenian = 33, Spanish = 34, Swedish = 35, Thai = 36,
 		Turkish = 37, Ukrainian = 38, Vietnamese = 39, ChineseSimplified = 40, ChineseTraditional = 41,
-		Unknown = 42, Hungarian = 18
-	}
-
-	public enum NetworkReachability
-	{
-		NotReachable = 0,
-		ReachableViaCarrierDataNetwork = 1,
-		ReachableViaLocalAreaNetwork = 2
+		Hungarian = 18
 	}
 
 	public static class Application
@@ -103,31 +93,23 @@ namespace UnityEngine
 			set { s_StreamingAssetsPath = value; }
 		}
 
-		public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
+		public static RuntimePlatform platform { get; } = RuntimePlatform.LinuxPlayer;
 
 		public static bool isMobilePlatform
 		{
 			get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer || platform == RuntimePlatform.TizenPlayer || platform == RuntimePlatform.WP8Player; }
 		}
 
-		public static bool isConsolePlatform { get { return false; } }
 		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
-		public static bool isFocused { get { return true; } }
 		public static bool genuine { get { return true; } }
-		public static bool genuineCheckAvailable { get { return true; } }
 
 		public static string version { get; set; } = "1.0";
-		public static string identifier { get; set; } = "com.DefaultCompany.Stories";
-		public static string bundleIdentifier { get { return identifier; } }
-		public static string productName { get; set; } = "Stories";
-		public static string companyName { get; set; } = "DefaultCompany";
+		public static string identifier { get; } = "com.DefaultCompany.Stories";
+		public static string productName { get; } = "Stories";
 		public static string unityVersion { get { return "2017.4.0f1"; } }
-		public static string cloudProjectId { get { return ""; } }
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
-		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
 
 		public static void OpenURL(string url)
 		{
@@ -139,9 +121,6 @@ namespace UnityEngine
 			EngineHost.QuitRequested = true;
 			if (!Engine.InFrame) Engine.HandleQuit();
 		}
-
-		public static void CaptureScreenshot(string filename) { Debug.Log("Application.CaptureScreenshot: " + filename); }
-		public static void CaptureScreenshot(string filename, int superSize) { CaptureScreenshot(filename); }
 
 		internal static void RaiseLog(string message, string stack, LogType type)
 		{

@@ -1,6 +1,6 @@
-// Stand-in for the Unity engine (UnityEngine.YieldInstruction, Coroutine, WaitForSeconds, WaitForSecondsRealtime,
-// WaitForEndOfFrame, WaitForFixedUpdate, WaitUntil, WaitWhile, CustomYieldInstruction, AsyncOperation) and the
-// engine side that steps coroutines each frame and runs Invoke/InvokeRepeating timers.
+// Stand-in for the Unity engine (UnityEngine.YieldInstruction, Coroutine, WaitForSeconds,
+// WaitForEndOfFrame, CustomYieldInstruction, AsyncOperation) and the
+// engine side that steps coroutines each frame and runs InvokeRepeating timers.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -17,46 +17,12 @@ namespace UnityEngine
 
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
-
 	public abstract class CustomYieldInstruction : IEnumerator
 	{
 		public abstract bool keepWaiting { get; }
 		public object Current { get { return null; } }
 		public bool MoveNext() { return keepWaiting; }
 		public virtual void Reset() { }
-	}
-
-	public class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		float m_WaitUntil = -1f;
-		public float waitTime { get; set; }
-		public WaitForSecondsRealtime(float time) { waitTime = time; }
-
-		public override bool keepWaiting
-		{
-			get
-			{
-				if (m_WaitUntil < 0f) m_WaitUntil = Time.realtimeSinceStartup + waitTime;
-				bool wait = Time.realtimeSinceStartup < m_WaitUntil;
-				if (!wait) m_WaitUntil = -1f;
-				return wait;
-			}
-		}
-	}
-
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> m_Predicate;
-		public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
-		public override bool keepWaiting { get { return !m_Predicate(); } }
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> m_Predicate;
-		public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-		public override bool keepWaiting { get { return m_Predicate(); } }
 	}
 
 	public class AsyncOperation : YieldInstruction
@@ -235,7 +201,7 @@ namespace UnityEngine
 		internal static void Clear() { s_Running.Clear(); }
 	}
 
-	/// <summary>Engine side of Invoke/InvokeRepeating.</summary>
+	/// <summary>Engine side of InvokeRepeating.</summary>
 	internal static class Invokes
 	{
 		sealed class Entry
@@ -256,11 +222,6 @@ namespace UnityEngine
 		internal static void Cancel(MonoBehaviour owner, string method)
 		{
 			s_Entries.RemoveAll(e => ReferenceEquals(e.Owner, owner) && (method == null || e.Method == method));
-		}
-
-		internal static bool IsInvoking(MonoBehaviour owner, string method)
-		{
-			return s_Entries.Exists(e => ReferenceEquals(e.Owner, owner) && (method == null || e.Method == method));
 		}
 
 		internal static void Tick()

@@ -22,17 +22,7 @@ namespace UnityEngine
 
 	public interface ILogger : ILogHandler
 	{
-		ILogHandler logHandler { get; set; }
-		bool logEnabled { get; set; }
-		LogType filterLogType { get; set; }
-		bool IsLogTypeAllowed(LogType logType);
 		void Log(LogType logType, object message);
-		void Log(LogType logType, object message, Object context);
-		void Log(LogType logType, string tag, object message);
-		void Log(object message);
-		void Log(string tag, object message);
-		void LogWarning(string tag, object message);
-		void LogError(string tag, object message);
 		void LogFormat(LogType logType, string format, params object[] args);
 		void LogException(Exception exception);
 	}
@@ -67,21 +57,6 @@ namespace UnityEngine
 		{
 			if (IsLogTypeAllowed(logType)) logHandler.LogFormat(logType, null, "{0}", Text(message));
 		}
-
-		public void Log(LogType logType, object message, Object context)
-		{
-			if (IsLogTypeAllowed(logType)) logHandler.LogFormat(logType, context, "{0}", Text(message));
-		}
-
-		public void Log(LogType logType, string tag, object message)
-		{
-			if (IsLogTypeAllowed(logType)) logHandler.LogFormat(logType, null, "{0}: {1}", tag, Text(message));
-		}
-
-		public void Log(object message) { Log(LogType.Log, message); }
-		public void Log(string tag, object message) { Log(LogType.Log, tag, message); }
-		public void LogWarning(string tag, object message) { Log(LogType.Warning, tag, message); }
-		public void LogError(string tag, object message) { Log(LogType.Error, tag, message); }
 
 		public void LogFormat(LogType logType, string format, params object[] args)
 		{
@@ -140,12 +115,9 @@ namespace UnityEngine
 		static ILogger s_Logger = new Logger(new ConsoleLogHandler());
 
 		public static ILogger unityLogger { get { return s_Logger; } }
-		public static ILogger logger { get { return s_Logger; } }
 
-		/// <summary>True in development builds; the start program may set it.</summary>
-		public static bool isDebugBuild { get; set; }
-
-		public static bool developerConsoleVisible { get; set; }
+		/// <summary>True in development builds; this is a player build.</summary>
+		public static bool isDebugBuild { get; }
 
 		internal static void Reset()
 		{
@@ -153,34 +125,8 @@ namespace UnityEngine
 		}
 
 		public static void Log(object message) { s_Logger.Log(LogType.Log, message); }
-		public static void Log(object message, Object context) { s_Logger.Log(LogType.Log, message, context); }
 		public static void LogWarning(object message) { s_Logger.Log(LogType.Warning, message); }
-		public static void LogWarning(object message, Object context) { s_Logger.Log(LogType.Warning, message, context); }
 		public static void LogError(object message) { s_Logger.Log(LogType.Error, message); }
-		public static void LogError(object message, Object context) { s_Logger.Log(LogType.Error, message, context); }
 		public static void LogException(Exception exception) { s_Logger.LogException(exception); }
-		public static void LogException(Exception exception, Object context) { s_Logger.LogException(exception, context); }
-		public static void LogFormat(string format, params object[] args) { s_Logger.LogFormat(LogType.Log, format, args); }
-		public static void LogFormat(Object context, string format, params object[] args) { s_Logger.LogFormat(LogType.Log, context, format, args); }
-		public static void LogWarningFormat(string format, params object[] args) { s_Logger.LogFormat(LogType.Warning, format, args); }
-		public static void LogWarningFormat(Object context, string format, params object[] args) { s_Logger.LogFormat(LogType.Warning, context, format, args); }
-		public static void LogErrorFormat(string format, params object[] args) { s_Logger.LogFormat(LogType.Error, format, args); }
-		public static void LogErrorFormat(Object context, string format, params object[] args) { s_Logger.LogFormat(LogType.Error, context, format, args); }
-		public static void LogAssertion(object message) { s_Logger.Log(LogType.Assert, message); }
-
-		public static void Assert(bool condition) { if (!condition) s_Logger.Log(LogType.Assert, "Assertion failed"); }
-		public static void Assert(bool condition, object message) { if (!condition) s_Logger.Log(LogType.Assert, message); }
-		public static void Assert(bool condition, string message) { if (!condition) s_Logger.Log(LogType.Assert, message); }
-		public static void Assert(bool condition, object message, Object context) { if (!condition) s_Logger.Log(LogType.Assert, message, context); }
-		public static void AssertFormat(bool condition, string format, params object[] args) { if (!condition) s_Logger.LogFormat(LogType.Assert, format, args); }
-
-		public static void Break() { }
-		public static void ClearDeveloperConsole() { }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
 	}
 }

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's player loop (no Unity type of its own): the live objects, message methods found by
-// reflection (Awake, OnEnable, Start, Update, LateUpdate, FixedUpdate, OnDisable, OnDestroy, OnApplication*),
+// reflection (Awake, OnEnable, Start, Update, LateUpdate, FixedUpdate, OnDisable, OnDestroy, OnApplicationQuit),
 // activation, deferred destruction, and EngineHost, the entry the start program and tests drive frames with.
 using System;
 using System.Collections;
@@ -14,7 +14,7 @@ namespace UnityEngine
 	public static class EngineHost
 	{
 		/// <summary>Seconds of game time one frame lasts.</summary>
-		public static float FrameTime { get; set; } = 1f / 60f;
+		public static float FrameTime { get; } = 1f / 60f;
 
 		/// <summary>Set by Application.Quit.</summary>
 		public static bool QuitRequested { get; set; }
@@ -22,31 +22,12 @@ namespace UnityEngine
 		/// <summary>Raised at the start of every frame, before Start/Update.</summary>
 		public static event Action BeforeUpdate;
 
-		/// <summary>Name of the scene the engine starts in.</summary>
-		public static string FirstSceneName
-		{
-			get { return SceneManager.s_FirstSceneName; }
-			set { SceneManager.s_FirstSceneName = value; SceneManager.RenameFirstScene(value); }
-		}
-
 		/// <summary>Folder Resources.Load reads from (default: "Resources" beside the program).</summary>
 		public static string ResourcesPath
 		{
 			get { return Resources.s_Root; }
 			set { Resources.s_Root = value; Resources.ClearCache(); }
 		}
-
-		/// <summary>Makes an object loadable with Resources.Load(path), as a prefab or asset in a Resources folder would be.</summary>
-		public static void AddResource(string path, Object asset) { Resources.s_Registered[Resources.Normalize(path)] = asset; }
-
-		/// <summary>Presses a key for the next frame (GetKeyDown true during that frame, GetKey while held).</summary>
-		public static void PressKey(KeyCode key) { Input.Press(key); }
-
-		/// <summary>Sends OnApplicationPause(paused) to the active behaviours.</summary>
-		public static void SetApplicationPaused(bool paused) { Engine.Broadcast("OnApplicationPause", paused); }
-
-		/// <summary>Sends OnApplicationFocus(focus) to the active behaviours.</summary>
-		public static void SetApplicationFocus(bool focus) { Engine.Broadcast("OnApplicationFocus", focus); }
 
 		public static void Step() { Engine.Step(); }
 
@@ -140,8 +121,6 @@ namespace UnityEngine
 			MonoBehaviour mb = target as MonoBehaviour;
 			if (e != null && mb != null && mb.isActiveAndEnabled) Coroutines.Start(mb, e, null);
 		}
-
-		internal static bool Has(Object target, string name) { return Find(target.GetType(), name, 0) != null; }
 	}
 
 	internal static class Engine
@@ -249,16 +228,6 @@ namespace UnityEngine
 			if (mb == null) return;
 			if (enabled) AwakeAndEnable(mb);
 			else if (mb.m_Awoken) Messages.Send(mb, "OnDisable");
-		}
-
-		internal static void Broadcast(string message, object arg)
-		{
-			foreach (MonoBehaviour mb in s_Behaviours.ToArray())
-			{
-				if (!mb.isActiveAndEnabled || !mb.m_Awoken) continue;
-				MethodInfo m = Messages.Find(mb.GetType(), message, arg == null ? 0 : 1);
-				if (m != null) Messages.Call(mb, m, arg == null ? null : new[] { arg });
-			}
 		}
 
 		internal static bool SendMessageTo(GameObject go, string methodName, object value)

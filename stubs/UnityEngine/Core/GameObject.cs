@@ -49,15 +49,12 @@ namespace UnityEngine
 		public GameObject gameObject { get { return this; } }
 
 		public int layer { get; set; }
-		public bool isStatic { get; set; }
 
 		public string tag
 		{
 			get { return m_Tag; }
 			set { m_Tag = string.IsNullOrEmpty(value) ? "Untagged" : value; }
 		}
-
-		public bool CompareTag(string tag) { return m_Tag == tag; }
 
 		public Scene scene
 		{
@@ -159,13 +156,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in m_Components)
-				if ((object)c != null && !c.m_Destroyed && (c.GetType().Name == type || c.GetType().FullName == type)) return c;
-			return null;
-		}
-
 		public T[] GetComponents<T>()
 		{
 			List<T> list = new List<T>();
@@ -180,17 +170,8 @@ namespace UnityEngine
 				if (Matches(c, typeof(T))) results.Add((T)(object)c);
 		}
 
-		public Component[] GetComponents(Type type)
-		{
-			List<Component> list = new List<Component>();
-			foreach (Component c in m_Components)
-				if (Matches(c, type)) list.Add(c);
-			return list.ToArray();
-		}
-
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
-		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
 
 		public Component GetComponentInChildren(Type type, bool includeInactive)
 		{
@@ -216,21 +197,12 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		public void GetComponentsInChildren<T>(List<T> results) { GetComponentsInChildren(false, results); }
-
 		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
 		{
 			results.Clear();
 			List<Component> found = new List<Component>();
 			CollectInChildren(typeof(T), includeInactive, found);
 			foreach (Component c in found) results.Add((T)(object)c);
-		}
-
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-		{
-			List<Component> found = new List<Component>();
-			CollectInChildren(type, includeInactive, found);
-			return found.ToArray();
 		}
 
 		void CollectInChildren(Type type, bool includeInactive, List<Component> found)
@@ -259,23 +231,7 @@ namespace UnityEngine
 			return null;
 		}
 
-		public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
-
-		public T[] GetComponentsInParent<T>(bool includeInactive)
-		{
-			List<T> list = new List<T>();
-			for (Transform t = m_Transform; t != null; t = t.m_Parent)
-			{
-				if (!includeInactive && !t.gameObject.activeInHierarchy) continue;
-				foreach (Component c in t.gameObject.m_Components)
-					if (Matches(c, typeof(T))) list.Add((T)(object)c);
-			}
-			return list.ToArray();
-		}
-
 		// ---- messages ----
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
@@ -284,8 +240,6 @@ namespace UnityEngine
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
 		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
 
 		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
@@ -297,15 +251,6 @@ namespace UnityEngine
 				received |= Engine.SendMessageTo(go, methodName, parameter);
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-		}
-
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			bool received = false;
-			for (Transform t = m_Transform; t != null; t = t.m_Parent)
-				received |= Engine.SendMessageTo(t.gameObject, methodName, value);
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessageUpwards " + methodName + " has no receiver!");
 		}
 
 		internal void CollectActive(List<GameObject> list)
@@ -339,23 +284,6 @@ namespace UnityEngine
 				}
 			}
 			return null;
-		}
-
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			foreach (GameObject go in Engine.AllGameObjects())
-				if (go.activeInHierarchy && go.m_Tag == tag) return go;
-			return null;
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> list = new List<GameObject>();
-			foreach (GameObject go in Engine.AllGameObjects())
-				if (go.activeInHierarchy && go.m_Tag == tag) list.Add(go);
-			return list.ToArray();
 		}
 
 		internal override void MarkDestroyed()

@@ -8,11 +8,6 @@ using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
 {
-	public class PlayerPrefsException : Exception
-	{
-		public PlayerPrefsException(string error) : base(error) { }
-	}
-
 	public static class PlayerPrefs
 	{
 		static readonly object s_Lock = new object();
@@ -94,11 +89,6 @@ namespace UnityEngine
 		public static void DeleteKey(string key)
 		{
 			lock (s_Lock) if (key != null) Values.Remove(key);
-		}
-
-		public static void DeleteAll()
-		{
-			lock (s_Lock) Values.Clear();
 		}
 
 		public static void Save()

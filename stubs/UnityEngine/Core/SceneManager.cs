@@ -21,29 +21,8 @@ namespace UnityEngine.SceneManagement
 
 		internal SceneManager.SceneData Data { get { return SceneManager.Find(m_Handle); } }
 
-		public int handle { get { return m_Handle; } }
 		public string name { get { var d = Data; return d != null ? d.Name : null; } }
-		public string path { get { var d = Data; return d != null ? "Assets/Scenes/" + d.Name + ".unity" : null; } }
-		public int buildIndex { get { var d = Data; return d != null ? d.BuildIndex : -1; } }
-		public bool isLoaded { get { var d = Data; return d != null && d.Loaded; } }
-		public bool isDirty { get { return false; } }
 		public bool IsValid() { return Data != null; }
-
-		public int rootCount { get { return GetRootGameObjects().Length; } }
-
-		public GameObject[] GetRootGameObjects()
-		{
-			List<GameObject> list = new List<GameObject>();
-			GetRootGameObjects(list);
-			return list.ToArray();
-		}
-
-		public void GetRootGameObjects(List<GameObject> rootGameObjects)
-		{
-			rootGameObjects.Clear();
-			foreach (GameObject go in Engine.AllGameObjects())
-				if (go.transform.parent == null && go.m_Scene.m_Handle == m_Handle) rootGameObjects.Add(go);
-		}
 
 		public static bool operator ==(Scene lhs, Scene rhs) { return lhs.m_Handle == rhs.m_Handle; }
 		public static bool operator !=(Scene lhs, Scene rhs) { return lhs.m_Handle != rhs.m_Handle; }
@@ -59,7 +38,6 @@ namespace UnityEngine.SceneManagement
 		{
 			public int Handle;
 			public string Name;
-			public int BuildIndex;
 			public bool Loaded;
 		}
 
@@ -72,7 +50,6 @@ namespace UnityEngine.SceneManagement
 		}
 
 		internal static string s_FirstSceneName = "Main";
-		static readonly List<string> s_BuildScenes = new List<string>();
 		static readonly List<SceneData> s_Scenes = new List<SceneData>();
 		static readonly List<PendingLoad> s_Pending = new List<PendingLoad>();
 		static readonly List<KeyValuePair<Scene, AsyncOperation>> s_PendingUnloads = new List<KeyValuePair<Scene, AsyncOperation>>();
@@ -91,33 +68,17 @@ namespace UnityEngine.SceneManagement
 			s_Scenes.Clear();
 			s_Pending.Clear();
 			s_PendingUnloads.Clear();
-			s_BuildScenes.Clear();
 			sceneLoaded = null;
 			sceneUnloaded = null;
 			activeSceneChanged = null;
-			s_DontDestroy = new SceneData { Handle = ++s_NextHandle, Name = "DontDestroyOnLoad", BuildIndex = -1, Loaded = true };
+			s_DontDestroy = new SceneData { Handle = ++s_NextHandle, Name = "DontDestroyOnLoad", Loaded = true };
 			SceneData first = NewScene(s_FirstSceneName);
 			s_Active = first.Handle;
 		}
 
-		internal static void RenameFirstScene(string name)
-		{
-			if (s_Scenes.Count == 1 && s_BuildScenes.Count == 1)
-			{
-				s_Scenes[0].Name = name;
-				s_BuildScenes[0] = name;
-			}
-		}
-
 		static SceneData NewScene(string name)
 		{
-			int index = s_BuildScenes.IndexOf(name);
-			if (index < 0)
-			{
-				s_BuildScenes.Add(name);
-				index = s_BuildScenes.Count - 1;
-			}
-			SceneData d = new SceneData { Handle = ++s_NextHandle, Name = name, BuildIndex = index, Loaded = true };
+			SceneData d = new SceneData { Handle = ++s_NextHandle, Name = name, Loaded = true };
 			s_Scenes.Add(d);
 			return d;
 		}
@@ -132,9 +93,6 @@ namespace UnityEngine.SceneManagement
 
 		internal static Scene DontDestroyScene { get { return new Scene(s_DontDestroy.Handle); } }
 
-		public static int sceneCount { get { return s_Scenes.Count; } }
-		public static int sceneCountInBuildSettings { get { return s_BuildScenes.Count; } }
-
 		public static Scene GetActiveScene() { return new Scene(s_Active); }
 
 		public static bool SetActiveScene(Scene scene)
@@ -148,30 +106,11 @@ namespace UnityEngine.SceneManagement
 			return true;
 		}
 
-		public static Scene GetSceneAt(int index) { return new Scene(s_Scenes[index].Handle); }
-
 		public static Scene GetSceneByName(string name)
 		{
 			foreach (SceneData d in s_Scenes)
 				if (d.Name == name) return new Scene(d.Handle);
 			return new Scene(0);
-		}
-
-		public static Scene GetSceneByBuildIndex(int buildIndex)
-		{
-			foreach (SceneData d in s_Scenes)
-				if (d.BuildIndex == buildIndex) return new Scene(d.Handle);
-			return new Scene(0);
-		}
-
-		static string NameOf(int buildIndex)
-		{
-			if (buildIndex < 0 || buildIndex >= s_BuildScenes.Count)
-			{
-				Debug.LogError("Scene with build index: " + buildIndex + " couldn't be loaded because it has not been added to the build settings.");
-				return null;
-			}
-			return s_BuildScenes[buildIndex];
 		}
 
 		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
@@ -181,16 +120,6 @@ namespace UnityEngine.SceneManagement
 			s_Pending.Add(new PendingLoad { Name = sceneName, Mode = mode, Op = null });
 		}
 
-		public static void LoadScene(int sceneBuildIndex) { LoadScene(sceneBuildIndex, LoadSceneMode.Single); }
-
-		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode)
-		{
-			string n = NameOf(sceneBuildIndex);
-			if (n != null) LoadScene(n, mode);
-		}
-
-		public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
-
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
 		{
 			AsyncOperation op = new AsyncOperation();
@@ -198,30 +127,7 @@ namespace UnityEngine.SceneManagement
 			return op;
 		}
 
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single); }
-
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode)
-		{
-			string n = NameOf(sceneBuildIndex);
-			return n != null ? LoadSceneAsync(n, mode) : null;
-		}
-
 		public static bool UnloadScene(string sceneName) { return UnloadNow(GetSceneByName(sceneName)); }
-		public static bool UnloadScene(int sceneBuildIndex) { return UnloadNow(GetSceneByBuildIndex(sceneBuildIndex)); }
-		public static bool UnloadScene(Scene scene) { return UnloadNow(scene); }
-
-		public static AsyncOperation UnloadSceneAsync(string sceneName) { return UnloadAsync(GetSceneByName(sceneName)); }
-		public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) { return UnloadAsync(GetSceneByBuildIndex(sceneBuildIndex)); }
-		public static AsyncOperation UnloadSceneAsync(Scene scene) { return UnloadAsync(scene); }
-
-		static AsyncOperation UnloadAsync(Scene scene)
-		{
-			SceneData d = scene.Data;
-			if (d == null || d == s_DontDestroy || s_Scenes.Count <= 1) return null;
-			AsyncOperation op = new AsyncOperation();
-			s_PendingUnloads.Add(new KeyValuePair<Scene, AsyncOperation>(scene, op));
-			return op;
-		}
 
 		static bool UnloadNow(Scene scene)
 		{
@@ -249,12 +155,6 @@ namespace UnityEngine.SceneManagement
 				return;
 			}
 			go.m_Scene = scene;
-		}
-
-		public static Scene CreateScene(string sceneName)
-		{
-			Scene s = new Scene(NewScene(sceneName).Handle);
-			return s;
 		}
 
 		/// <summary>Runs at the start of each frame: finishes loads and unloads asked for earlier.</summary>
@@ -304,7 +204,6 @@ namespace UnityEngine.SceneManagement
 			{
 				Scene old = new Scene(s_Active);
 				s_Active = nd.Handle;
-				Time.LevelLoaded();
 				activeSceneChanged?.Invoke(old, scene);
 			}
 			sceneLoaded?.Invoke(scene, mode);

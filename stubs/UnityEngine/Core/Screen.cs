@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine.Screen, ScreenOrientation, Resolution, SystemInfo, DeviceType):
-// a phone-sized screen whose values tests may set, and device facts taken from this machine.
+// a phone-sized screen and device facts taken from this machine.
 using System;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
@@ -9,12 +9,7 @@ namespace UnityEngine
 {
 	public enum ScreenOrientation
 	{
-		Unknown = 0,
 		Portrait = 1,
-		PortraitUpsideDown = 2,
-		LandscapeLeft = 3,
-		Landscape = 3,
-		LandscapeRight = 4,
 		AutoRotation = 5
 	}
 
@@ -29,39 +24,23 @@ namespace UnityEngine
 
 	public enum DeviceType
 	{
-		Unknown = 0,
-		Handheld = 1,
-		Console = 2,
 		Desktop = 3
 	}
 
 	public static class Screen
 	{
-		public static int width { get; set; } = 1080;
-		public static int height { get; set; } = 1920;
-		public static float dpi { get; set; } = 320f;
+		public static int width { get; } = 1080;
+		public static int height { get; } = 1920;
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
 		public static bool autorotateToPortrait { get; set; } = true;
 		public static bool autorotateToPortraitUpsideDown { get; set; } = true;
 		public static bool autorotateToLandscapeLeft { get; set; } = true;
 		public static bool autorotateToLandscapeRight { get; set; } = true;
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-		public static bool fullScreen { get; set; } = true;
-
-		public static Rect safeArea { get { return new Rect(0f, 0f, width, height); } }
 
 		public static Resolution currentResolution
 		{
 			get { return new Resolution { width = width, height = height, refreshRate = 60 }; }
-		}
-
-		public static Resolution[] resolutions { get { return new[] { currentResolution }; } }
-
-		public static void SetResolution(int w, int h, bool fullscreen)
-		{
-			width = w;
-			height = h;
-			fullScreen = fullscreen;
 		}
 	}
 
@@ -80,17 +59,13 @@ namespace UnityEngine
 				}
 				return s_DeviceId;
 			}
-			set { s_DeviceId = value; }
 		}
 
-		public static string deviceModel { get; set; } = "PC";
-		public static string deviceName { get; set; } = Environment.MachineName;
-		public static DeviceType deviceType { get; set; } = DeviceType.Desktop;
-		public static string operatingSystem { get; set; } = RuntimeInformation.OSDescription;
-		public static int systemMemorySize { get; set; } = (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024));
-		public static int processorCount { get { return Environment.ProcessorCount; } }
-		public static int maxTextureSize { get; set; } = 8192;
-		public static int graphicsMemorySize { get; set; } = 1024;
-		public static string graphicsDeviceName { get; set; } = "Null Device";
+		public static string deviceModel { get; } = "PC";
+		public static string deviceName { get; } = Environment.MachineName;
+		public static DeviceType deviceType { get; } = DeviceType.Desktop;
+		public static string operatingSystem { get; } = RuntimeInformation.OSDescription;
+		public static int systemMemorySize { get; } = (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024));
+		public static int maxTextureSize { get; } = 8192;
 	}
 }

@@ -20,15 +20,6 @@ namespace UnityEngine
 			return so;
 		}
 
-		public static ScriptableObject CreateInstance(string className)
-		{
-			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-				foreach (Type t in asm.GetTypes())
-					if (t.Name == className && typeof(ScriptableObject).IsAssignableFrom(t)) return CreateInstance(t);
-			Debug.LogError("Instance of " + className + " couldn't be created because there is no script with that name.");
-			return null;
-		}
-
 		internal static ScriptableObject CreateSilently(Type type)
 		{
 			if (type == null || type.IsAbstract || !typeof(ScriptableObject).IsAssignableFrom(type))

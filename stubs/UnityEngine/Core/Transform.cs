@@ -7,7 +7,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum Space { World = 0, Self = 1 }
+	public enum Space { Self = 1 }
 
 	public class Transform : Component, IEnumerable
 	{
@@ -81,8 +81,6 @@ namespace UnityEngine
 			return m_Children[index];
 		}
 
-		public int GetSiblingIndex() { return m_Parent != null ? m_Parent.m_Children.IndexOf(this) : 0; }
-
 		public void SetSiblingIndex(int index)
 		{
 			if (m_Parent == null) return;
@@ -93,7 +91,6 @@ namespace UnityEngine
 			list.Insert(index, this);
 		}
 
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
 		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
 		public Transform Find(string n)
@@ -112,18 +109,11 @@ namespace UnityEngine
 			return t;
 		}
 
-		public Transform FindChild(string n) { return Find(n); }
-
 		public bool IsChildOf(Transform p)
 		{
 			for (Transform t = this; t != null; t = t.m_Parent)
 				if (ReferenceEquals(t, p)) return true;
 			return false;
-		}
-
-		public void DetachChildren()
-		{
-			foreach (Transform c in m_Children.ToArray()) c.SetParent(null, true);
 		}
 
 		public IEnumerator GetEnumerator()
@@ -184,15 +174,6 @@ namespace UnityEngine
 			get { return m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale); }
 		}
 
-		public Vector3 forward
-		{
-			get { return rotation * Vector3.forward; }
-			set { rotation = Quaternion.LookRotation(value); }
-		}
-
-		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
-
 		public Matrix4x4 localToWorldMatrix
 		{
 			get
@@ -210,34 +191,12 @@ namespace UnityEngine
 			return m_Parent == null ? q : m_Parent.TransformPoint(q);
 		}
 
-		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
-
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			Vector3 q = m_Parent == null ? p : m_Parent.InverseTransformPoint(p);
 			Vector3 v = Quaternion.Inverse(m_LocalRotation) * (q - localPosition);
 			return new Vector3(Div(v.x, m_LocalScale.x), Div(v.y, m_LocalScale.y), Div(v.z, m_LocalScale.z));
 		}
-
-		public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
-
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-
-		public Vector3 TransformVector(Vector3 v)
-		{
-			Vector3 q = m_LocalRotation * Vector3.Scale(m_LocalScale, v);
-			return m_Parent == null ? q : m_Parent.TransformVector(q);
-		}
-
-		public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
-
-		public void Translate(Vector3 translation, Space relativeTo)
-		{
-			position = position + (relativeTo == Space.World ? translation : TransformDirection(translation));
-		}
-
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
 
 		public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
 
@@ -246,17 +205,6 @@ namespace UnityEngine
 			Quaternion q = Quaternion.Euler(eulers);
 			if (relativeTo == Space.Self) m_LocalRotation = m_LocalRotation * q;
 			else rotation = q * rotation;
-		}
-
-		public void Rotate(float xAngle, float yAngle, float zAngle) { Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self); }
-
-		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
-
-		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-		{
-			Vector3 dir = worldPosition - position;
-			if (dir != Vector3.zero) rotation = Quaternion.LookRotation(dir, worldUp);
 		}
 
 		/// <summary>Copies local values (for Instantiate).</summary>
@@ -285,7 +233,6 @@ namespace UnityEngine
 	public sealed class RectTransform : Transform
 	{
 		public enum Axis { Horizontal = 0, Vertical = 1 }
-		public enum Edge { Left = 0, Right = 1, Top = 2, Bottom = 3 }
 
 		Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
 		Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
@@ -299,12 +246,6 @@ namespace UnityEngine
 		public Vector2 anchoredPosition { get { return m_AnchoredPosition; } set { m_AnchoredPosition = value; } }
 		public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
 		public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
-
-		public Vector3 anchoredPosition3D
-		{
-			get { return new Vector3(m_AnchoredPosition.x, m_AnchoredPosition.y, m_LocalZ); }
-			set { m_AnchoredPosition = new Vector2(value.x, value.y); m_LocalZ = value.z; }
-		}
 
 		Vector2 ParentSize()
 		{
@@ -380,18 +321,6 @@ namespace UnityEngine
 				m_SizeDelta = new Vector2(size - ps.x * (m_AnchorMax.x - m_AnchorMin.x), m_SizeDelta.y);
 			else
 				m_SizeDelta = new Vector2(m_SizeDelta.x, size - ps.y * (m_AnchorMax.y - m_AnchorMin.y));
-		}
-
-		public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-		{
-			int axis = (edge == Edge.Top || edge == Edge.Bottom) ? 1 : 0;
-			bool end = edge == Edge.Top || edge == Edge.Right;
-			float anchor = end ? 1f : 0f;
-			Vector2 amin = m_AnchorMin, amax = m_AnchorMax, sd = m_SizeDelta, ap = m_AnchoredPosition;
-			float pos = end ? -inset - size * (1f - m_Pivot[axis]) : inset + size * m_Pivot[axis];
-			if (axis == 0) { amin.x = amax.x = anchor; sd.x = size; ap.x = pos; }
-			else { amin.y = amax.y = anchor; sd.y = size; ap.y = pos; }
-			m_AnchorMin = amin; m_AnchorMax = amax; m_SizeDelta = sd; m_AnchoredPosition = ap;
 		}
 
 		public void GetLocalCorners(Vector3[] fourCornersArray)

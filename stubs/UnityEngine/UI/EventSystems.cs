@@ -29,40 +29,27 @@ namespace UnityEngine.EventSystems
 
 	public class BaseEventData
 	{
-		protected readonly EventSystem m_EventSystem;
-
-		public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
+		public BaseEventData(EventSystem eventSystem) { }
 
 		public bool used { get; private set; }
-		public void Use() { used = true; }
 		public void Reset() { used = false; }
-
-		public GameObject selectedObject
-		{
-			get { return m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null; }
-			set { if (m_EventSystem != null) m_EventSystem.SetSelectedGameObject(value, this); }
-		}
 	}
 
 	public class PointerEventData : BaseEventData
 	{
-		public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+		public enum InputButton { Left = 0 }
 
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { eligibleForClick = true; }
 
-		public int pointerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 delta { get; set; }
 		public Vector2 pressPosition { get; set; }
 		public InputButton button { get; set; }
 		public int clickCount { get; set; }
 		public float clickTime { get; set; }
 		public bool eligibleForClick { get; set; }
-		public bool dragging { get; set; }
 		public GameObject pointerEnter { get; set; }
 		public GameObject pointerPress { get; set; }
 		public GameObject rawPointerPress { get; set; }
-		public GameObject pointerDrag { get; set; }
 	}
 
 	/// <summary>Keeps the selected object and sends select/deselect to it.</summary>
@@ -83,11 +70,6 @@ namespace UnityEngine.EventSystems
 			if (current == this) current = null;
 		}
 
-		public void SetSelectedGameObject(GameObject selected)
-		{
-			SetSelectedGameObject(selected, new BaseEventData(this));
-		}
-
 		public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
 		{
 			if (selecting)
@@ -105,10 +87,6 @@ namespace UnityEngine.EventSystems
 			}
 			finally { selecting = false; }
 		}
-
-		/// <summary>No pointer is tracked over UI here, so this is always false.</summary>
-		public bool IsPointerOverGameObject() { return false; }
-		public bool IsPointerOverGameObject(int pointerId) { return false; }
 	}
 
 	public static class ExecuteEvents
@@ -122,17 +100,11 @@ namespace UnityEngine.EventSystems
 			return data as T;
 		}
 
-		public static EventFunction<IPointerEnterHandler> pointerEnterHandler { get; } = (h, d) => h.OnPointerEnter(ValidateEventData<PointerEventData>(d));
-		public static EventFunction<IPointerExitHandler> pointerExitHandler { get; } = (h, d) => h.OnPointerExit(ValidateEventData<PointerEventData>(d));
 		public static EventFunction<IPointerDownHandler> pointerDownHandler { get; } = (h, d) => h.OnPointerDown(ValidateEventData<PointerEventData>(d));
 		public static EventFunction<IPointerUpHandler> pointerUpHandler { get; } = (h, d) => h.OnPointerUp(ValidateEventData<PointerEventData>(d));
 		public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } = (h, d) => h.OnPointerClick(ValidateEventData<PointerEventData>(d));
-		public static EventFunction<IBeginDragHandler> beginDragHandler { get; } = (h, d) => h.OnBeginDrag(ValidateEventData<PointerEventData>(d));
-		public static EventFunction<IDragHandler> dragHandler { get; } = (h, d) => h.OnDrag(ValidateEventData<PointerEventData>(d));
-		public static EventFunction<IEndDragHandler> endDragHandler { get; } = (h, d) => h.OnEndDrag(ValidateEventData<PointerEventData>(d));
 		public static EventFunction<ISelectHandler> selectHandler { get; } = (h, d) => h.OnSelect(d);
 		public static EventFunction<IDeselectHandler> deselectHandler { get; } = (h, d) => h.OnDeselect(d);
-		public static EventFunction<ISubmitHandler> submitHandler { get; } = (h, d) => h.OnSubmit(d);
 
 		/// <summary>The target's active and enabled components that implement T.</summary>
 		static List<T> Handlers<T>(GameObject go) where T : IEventSystemHandler
@@ -230,9 +202,8 @@ namespace UnityEngine.EventSystems
 
 	public enum EventTriggerType
 	{
-		PointerEnter = 0, PointerExit = 1, PointerDown = 2, PointerUp = 3, PointerClick = 4, Drag = 5, Drop = 6,
-		Scroll = 7, UpdateSelected = 8, Select = 9, Deselect = 10, Move = 11, InitializePotentialDrag = 12,
-		BeginDrag = 13, EndDrag = 14, Submit = 15, Cancel = 16
+		PointerEnter = 0, PointerExit = 1, PointerDown = 2, PointerUp = 3, PointerClick = 4, Drag = 5, Select = 9, Deselect = 10,
+		BeginDrag = 13, EndDrag = 14, Submit = 15
 	}
 
 	/// <summary>Calls the entries registered for an event type when that event reaches the object.</summary>
@@ -254,7 +225,6 @@ namespace UnityEngine.EventSystems
 		public List<Entry> triggers
 		{
 			get { if (m_Delegates == null) m_Delegates = new List<Entry>(); return m_Delegates; }
-			set { m_Delegates = value; }
 		}
 
 		void Execute(EventTriggerType id, BaseEventData eventData)

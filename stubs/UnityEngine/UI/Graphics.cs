@@ -48,15 +48,6 @@ namespace UnityEngine.UI
 			canvasRenderer.SetColor(c);
 		}
 
-		public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
-		{
-			canvasRenderer.SetAlpha(alpha);
-		}
-
-		public virtual void SetAllDirty() { }
-		public virtual void SetLayoutDirty() { }
-		public virtual void SetVerticesDirty() { }
-		public virtual void SetMaterialDirty() { }
 		public virtual void SetNativeSize() { }
 	}
 
@@ -66,19 +57,13 @@ namespace UnityEngine.UI
 
 	public class Image : MaskableGraphic
 	{
-		public enum Type { Simple, Sliced, Tiled, Filled }
-		public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
-
 		[SerializeField] Sprite m_Sprite;
 		[NonSerialized] Sprite m_OverrideSprite;
 		[SerializeField] float m_FillAmount = 1f;
 
 		public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
-		public Sprite overrideSprite { get { return m_OverrideSprite != null ? m_OverrideSprite : m_Sprite; } set { m_OverrideSprite = value; } }
-		[field: SerializeField] public Type type { get; set; }
-		[field: SerializeField] public FillMethod fillMethod { get; set; } = FillMethod.Radial360;
+		public Sprite overrideSprite { get { return m_OverrideSprite != null ? m_OverrideSprite : m_Sprite; } }
 		public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
-		[field: SerializeField] public bool preserveAspect { get; set; }
 
 		/// <summary>Sprite pixels per unit over the canvas' reference pixels per unit (100 by default).</summary>
 		public float pixelsPerUnit
@@ -95,8 +80,6 @@ namespace UnityEngine.UI
 
 	public class RawImage : MaskableGraphic
 	{
-		[field: SerializeField] public Texture texture { get; set; }
-		[field: SerializeField] public Rect uvRect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 	}
 
 	public partial class Text : MaskableGraphic
@@ -105,9 +88,7 @@ namespace UnityEngine.UI
 
 		public virtual string text { get { return m_Text; } set { m_Text = value ?? string.Empty; } }
 		[field: SerializeField] public int fontSize { get; set; } = 14;
-		[field: SerializeField] public TextAnchor alignment { get; set; } = TextAnchor.UpperLeft;
-		[field: SerializeField] public float lineSpacing { get; set; } = 1f;
-		[field: SerializeField] public bool resizeTextForBestFit { get; set; }
+		[field: SerializeField] public float lineSpacing { get; } = 1f;
 
 		/// <summary>Rough: half the font size per character of the longest line.</summary>
 		public virtual float preferredWidth
@@ -141,7 +122,6 @@ namespace UnityEngine.UI
 
 	public class Mask : UIBehaviour
 	{
-		[field: SerializeField] public bool showMaskGraphic { get; set; } = true;
 	}
 
 	public abstract class BaseMeshEffect : UIBehaviour
@@ -152,7 +132,6 @@ namespace UnityEngine.UI
 	{
 		[field: SerializeField] public Color effectColor { get; set; } = new Color(0f, 0f, 0f, 0.5f);
 		[field: SerializeField] public Vector2 effectDistance { get; set; } = new Vector2(1f, -1f);
-		[field: SerializeField] public bool useGraphicAlpha { get; set; } = true;
 	}
 
 	public class Outline : Shadow { }

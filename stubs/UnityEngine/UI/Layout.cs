@@ -9,14 +9,10 @@ namespace UnityEngine.UI
 {
 	public interface ILayoutElement
 	{
-		void CalculateLayoutInputHorizontal();
-		void CalculateLayoutInputVertical();
 		float minWidth { get; }
 		float preferredWidth { get; }
-		float flexibleWidth { get; }
 		float minHeight { get; }
 		float preferredHeight { get; }
-		float flexibleHeight { get; }
 		int layoutPriority { get; }
 	}
 
@@ -36,12 +32,8 @@ namespace UnityEngine.UI
 
 	public partial class Text : ILayoutElement
 	{
-		public virtual void CalculateLayoutInputHorizontal() { }
-		public virtual void CalculateLayoutInputVertical() { }
 		public virtual float minWidth { get { return 0f; } }
-		public virtual float flexibleWidth { get { return -1f; } }
 		public virtual float minHeight { get { return 0f; } }
-		public virtual float flexibleHeight { get { return -1f; } }
 		public virtual int layoutPriority { get { return 0; } }
 	}
 
@@ -52,20 +44,14 @@ namespace UnityEngine.UI
 		[field: SerializeField] public virtual float minHeight { get; set; } = -1f;
 		[field: SerializeField] public virtual float preferredWidth { get; set; } = -1f;
 		[field: SerializeField] public virtual float preferredHeight { get; set; } = -1f;
-		[field: SerializeField] public virtual float flexibleWidth { get; set; } = -1f;
-		[field: SerializeField] public virtual float flexibleHeight { get; set; } = -1f;
 		[field: SerializeField] public virtual int layoutPriority { get; set; } = 1;
-
-		public virtual void CalculateLayoutInputHorizontal() { }
-		public virtual void CalculateLayoutInputVertical() { }
 	}
 
 	public abstract class LayoutGroup : UIBehaviour, ILayoutGroup
 	{
 		[SerializeField] protected RectOffset m_Padding = new RectOffset();
 
-		public RectOffset padding { get { return m_Padding; } set { m_Padding = value; } }
-		[field: SerializeField] public TextAnchor childAlignment { get; set; } = TextAnchor.UpperLeft;
+		public RectOffset padding { get { return m_Padding; } }
 
 		public virtual void SetLayoutHorizontal() { }
 		public virtual void SetLayoutVertical() { }
@@ -82,15 +68,14 @@ namespace UnityEngine.UI
 	public class GridLayoutGroup : LayoutGroup
 	{
 		[field: SerializeField] public Vector2 cellSize { get; set; } = new Vector2(100f, 100f);
-		[field: SerializeField] public Vector2 spacing { get; set; }
 	}
 
 	public class ContentSizeFitter : UIBehaviour, ILayoutSelfController
 	{
-		public enum FitMode { Unconstrained, MinSize, PreferredSize }
+		public enum FitMode { Unconstrained, MinSize }
 
-		[field: SerializeField] public FitMode horizontalFit { get; set; }
-		[field: SerializeField] public FitMode verticalFit { get; set; }
+		[field: SerializeField] public FitMode horizontalFit { get; }
+		[field: SerializeField] public FitMode verticalFit { get; }
 
 		/// <summary>Sets the rect's width to the min or preferred width from LayoutUtility.</summary>
 		public virtual void SetLayoutHorizontal() { Fit(0, horizontalFit); }
@@ -110,9 +95,6 @@ namespace UnityEngine.UI
 
 	public class AspectRatioFitter : UIBehaviour
 	{
-		public enum AspectMode { None, WidthControlsHeight, HeightControlsWidth, FitInParent, EnvelopeParent }
-
-		[field: SerializeField] public AspectMode aspectMode { get; set; }
 		[field: SerializeField] public float aspectRatio { get; set; } = 1f;
 	}
 

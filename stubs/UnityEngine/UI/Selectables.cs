@@ -12,14 +12,11 @@ namespace UnityEngine.UI
 	public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler,
 		ISelectHandler, IDeselectHandler
 	{
-		public enum Transition { None, ColorTint, SpriteSwap, Animation }
-
 		[SerializeField] bool m_Interactable = true;
 		[SerializeField] Graphic m_TargetGraphic;
 
-		[field: SerializeField] public Transition transition { get; set; } = Transition.ColorTint;
-		public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
-		public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
+		public Graphic targetGraphic { get { return m_TargetGraphic; } }
+		public Image image { get { return m_TargetGraphic as Image; } }
 		public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
 
 		/// <summary>Interactable, and not inside a CanvasGroup that turns interaction off.</summary>
@@ -56,7 +53,7 @@ namespace UnityEngine.UI
 
 		[SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 
-		public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
+		public ButtonClickedEvent onClick { get { return m_OnClick; } }
 
 		void Press()
 		{
@@ -82,21 +79,6 @@ namespace UnityEngine.UI
 
 		[SerializeField] ToggleGroup m_Group;
 		[SerializeField] bool m_IsOn;
-
-		public ToggleGroup group
-		{
-			get { return m_Group; }
-			set
-			{
-				if (m_Group != null) m_Group.UnregisterToggle(this);
-				m_Group = value;
-				if (m_Group != null)
-				{
-					m_Group.RegisterToggle(this);
-					if (m_IsOn && IsActive()) m_Group.NotifyToggleOn(this);
-				}
-			}
-		}
 
 		public bool isOn { get { return m_IsOn; } set { Set(value, true); } }
 
@@ -137,10 +119,7 @@ namespace UnityEngine.UI
 
 		List<Toggle> toggles { get { return m_Toggles ?? (m_Toggles = new List<Toggle>()); } }
 
-		[field: SerializeField] public bool allowSwitchOff { get; set; }
-
-		public void RegisterToggle(Toggle toggle) { if (!toggles.Contains(toggle)) toggles.Add(toggle); }
-		public void UnregisterToggle(Toggle toggle) { toggles.Remove(toggle); }
+		[field: SerializeField] public bool allowSwitchOff { get; }
 
 		/// <summary>Turns every other toggle of the group off.</summary>
 		public void NotifyToggleOn(Toggle toggle)
@@ -163,22 +142,10 @@ namespace UnityEngine.UI
 		[SerializeField] float m_Value;
 		[SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
 
-		public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-
-		public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value); } }
-		public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value); } }
-		public bool wholeNumbers { get { return m_WholeNumbers; } set { m_WholeNumbers = value; Set(m_Value); } }
-
 		public virtual float value
 		{
 			get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; }
 			set { Set(value); }
-		}
-
-		public float normalizedValue
-		{
-			get { return Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, value); }
-			set { this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value); }
 		}
 
 		/// <summary>Clamps to min/max (either order), rounds for whole numbers, fires onValueChanged on a change.</summary>
@@ -194,8 +161,8 @@ namespace UnityEngine.UI
 
 	public class InputField : Selectable, IPointerClickHandler, ISubmitHandler
 	{
-		public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
-		public enum CharacterValidation { None, Integer, Decimal, Alphanumeric, Name, EmailAddress }
+		public enum ContentType { Password, Pin }
+		public enum CharacterValidation { None }
 
 		public delegate char OnValidateInput(string text, int charIndex, char addedChar);
 
@@ -211,40 +178,12 @@ namespace UnityEngine.UI
 		[SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
 		[SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
 
-		public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
-		public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 		public OnValidateInput onValidateInput { get; set; }
 
-		[field: SerializeField] public Text textComponent { get; set; }
-		[field: SerializeField] public Graphic placeholder { get; set; }
+		[field: SerializeField] public Text textComponent { get; }
+		[field: SerializeField] public Graphic placeholder { get; }
 		[field: SerializeField] public CharacterValidation characterValidation { get; set; }
 		public bool isFocused { get; private set; }
-
-		public int characterLimit
-		{
-			get { return m_CharacterLimit; }
-			set { m_CharacterLimit = Math.Max(0, value); if (m_CharacterLimit > 0 && m_Text.Length > m_CharacterLimit) text = m_Text.Substring(0, m_CharacterLimit); }
-		}
-
-		/// <summary>Setting a content type other than Custom sets the matching character validation.</summary>
-		public ContentType contentType
-		{
-			get { return m_ContentType; }
-			set
-			{
-				m_ContentType = value;
-				switch (value)
-				{
-					case ContentType.IntegerNumber: case ContentType.Pin: characterValidation = CharacterValidation.Integer; break;
-					case ContentType.DecimalNumber: characterValidation = CharacterValidation.Decimal; break;
-					case ContentType.Alphanumeric: characterValidation = CharacterValidation.Alphanumeric; break;
-					case ContentType.Name: characterValidation = CharacterValidation.Name; break;
-					case ContentType.EmailAddress: characterValidation = CharacterValidation.EmailAddress; break;
-					case ContentType.Custom: break;
-					default: characterValidation = CharacterValidation.None; break;
-				}
-			}
-		}
 
 		/// <summary>Cut to characterLimit; fires onValueChanged when the text changes.</summary>
 		public virtual string text
@@ -278,45 +217,6 @@ namespace UnityEngine.UI
 			m_OnEndEdit.Invoke(m_Text);
 		}
 
-		/// <summary>A typed character: checked by onValidateInput (or the character validation) and the limit.</summary>
-		protected virtual void Append(char input)
-		{
-			if (m_CharacterLimit > 0 && m_Text.Length >= m_CharacterLimit) return;
-			if (onValidateInput != null) input = onValidateInput(m_Text, m_Text.Length, input);
-			else if (characterValidation != CharacterValidation.None) input = Validate(m_Text, m_Text.Length, input);
-			if (input == 0) return;
-			text = m_Text + input;
-		}
-
-		protected virtual void Append(string input)
-		{
-			foreach (char c in input) Append(c);
-		}
-
-		protected char Validate(string text, int pos, char ch)
-		{
-			switch (characterValidation)
-			{
-				case CharacterValidation.Integer:
-					if (ch >= '0' && ch <= '9') return ch;
-					return ch == '-' && pos == 0 && !text.Contains("-") ? ch : '\0';
-				case CharacterValidation.Decimal:
-					if (ch >= '0' && ch <= '9') return ch;
-					if (ch == '.' && !text.Contains(".")) return ch;
-					return ch == '-' && pos == 0 && !text.Contains("-") ? ch : '\0';
-				case CharacterValidation.Alphanumeric:
-					return (ch >= 'a' && ch <= 'z') || (ch >= 'A' && ch <= 'Z') || (ch >= '0' && ch <= '9') ? ch : '\0';
-				case CharacterValidation.Name:
-					if (char.IsLetter(ch) || ch == '\'') return ch;
-					return ch == ' ' && pos > 0 && text[pos - 1] != ' ' ? ch : '\0';
-				case CharacterValidation.EmailAddress:
-					if (char.IsLetterOrDigit(ch) && ch < 128) return ch;
-					if (ch == '@') return text.IndexOf('@') == -1 ? ch : '\0';
-					return "!#$%&'*+-/=?^_`{|}~.".IndexOf(ch) >= 0 ? ch : '\0';
-			}
-			return ch;
-		}
-
 		public virtual void OnPointerClick(PointerEventData eventData)
 		{
 			if (eventData.button != PointerEventData.InputButton.Left) return;
@@ -343,13 +243,10 @@ namespace UnityEngine.UI
 		[SerializeField] Vector2 m_NormalizedPosition = new Vector2(0f, 1f);
 		[SerializeField] ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 
-		[field: SerializeField] public RectTransform content { get; set; }
+		[field: SerializeField] public RectTransform content { get; }
 		[field: SerializeField] public RectTransform viewport { get; set; }
-		[field: SerializeField] public bool horizontal { get; set; } = true;
 		[field: SerializeField] public bool vertical { get; set; } = true;
 		public Vector2 velocity { get; set; }
-
-		public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
 		/// <summary>Kept as set (the content is not moved); a change fires onValueChanged.</summary>
 		public Vector2 normalizedPosition
@@ -363,18 +260,10 @@ namespace UnityEngine.UI
 			}
 		}
 
-		public float horizontalNormalizedPosition
-		{
-			get { return m_NormalizedPosition.x; }
-			set { normalizedPosition = new Vector2(value, m_NormalizedPosition.y); }
-		}
-
 		public float verticalNormalizedPosition
 		{
 			get { return m_NormalizedPosition.y; }
 			set { normalizedPosition = new Vector2(m_NormalizedPosition.x, value); }
 		}
-
-		public virtual void StopMovement() { velocity = Vector2.zero; }
 	}
 }

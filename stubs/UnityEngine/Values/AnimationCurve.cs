@@ -20,10 +20,10 @@ namespace UnityEngine
 			m_Time = time; m_Value = value; m_InTangent = inTangent; m_OutTangent = outTangent;
 		}
 
-		public float time { get { return m_Time; } set { m_Time = value; } }
-		public float value { get { return m_Value; } set { m_Value = value; } }
-		public float inTangent { get { return m_InTangent; } set { m_InTangent = value; } }
-		public float outTangent { get { return m_OutTangent; } set { m_OutTangent = value; } }
+		public float time { get { return m_Time; } }
+		public float value { get { return m_Value; } }
+		public float inTangent { get { return m_InTangent; } }
+		public float outTangent { get { return m_OutTangent; } }
 	}
 
 	[Serializable]
@@ -45,8 +45,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int length { get { return m_Keys.Count; } }
-
 		/// Inserts the key in time order; a key at an existing time is refused (-1), as in Unity.
 		public int AddKey(Keyframe key)
 		{
@@ -56,8 +54,6 @@ namespace UnityEngine
 			m_Keys.Insert(i, key);
 			return i;
 		}
-
-		public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
 
 		public float Evaluate(float time)
 		{

@@ -9,17 +9,12 @@ namespace UnityEngine
 {
 	public enum AudioRolloffMode
 	{
-		Logarithmic = 0,
-		Linear = 1,
 		Custom = 2
 	}
 
 	public enum AudioSourceCurveType
 	{
-		CustomRolloff = 0,
-		SpatialBlend = 1,
-		ReverbZoneMix = 2,
-		Spread = 3
+		CustomRolloff = 0
 	}
 
 	public sealed class AudioClip : Object
@@ -42,9 +37,6 @@ namespace UnityEngine
 			clip.frequency = frequency;
 			return clip;
 		}
-
-		/// One second of silence, for placeholder assets made by the stand-ins.
-		internal static AudioClip CreatePlaceholder(string name) { return Create(name, 44100, 1, 44100, false); }
 	}
 
 	public sealed class AudioSource : Behaviour
@@ -63,10 +55,8 @@ namespace UnityEngine
 
 		public AudioClip clip { get; set; }
 		public bool loop { get; set; }
-		public bool mute { get; set; }
 		public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
 		public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
-		public float pitch { get { return m_Pitch; } set { m_Pitch = value; } }
 		public float spatialBlend { get; set; }
 		public float minDistance { get { return m_MinDistance; } set { m_MinDistance = value; } }
 		public float maxDistance { get { return m_MaxDistance; } set { m_MaxDistance = value; } }
@@ -74,18 +64,6 @@ namespace UnityEngine
 		public AudioMixerGroup outputAudioMixerGroup { get; set; }
 
 		private static float Clock { get { return Time.realtimeSinceStartup; } }
-
-		/// Seconds of the clip played so far (wrapped for a looping clip).
-		public float time
-		{
-			get
-			{
-				if (!m_Started || clip == null) return 0f;
-				float t = m_Paused ? m_PausedAt : (Clock - m_StartClock) * Math.Abs(m_Pitch);
-				if (loop && clip.length > 0f) t %= clip.length;
-				return Math.Min(t, clip.length);
-			}
-		}
 
 		public bool isPlaying
 		{
@@ -129,19 +107,9 @@ namespace UnityEngine
 		}
 
 		public void SetCustomCurve(AudioSourceCurveType type, AnimationCurve curve) { m_Curves[type] = curve; }
-
-		public AnimationCurve GetCustomCurve(AudioSourceCurveType type)
-		{
-			AnimationCurve c;
-			return m_Curves.TryGetValue(type, out c) ? c : null;
-		}
 	}
 
 	public sealed class AudioListener : Behaviour
 	{
-		private static float s_Volume = 1f;
-
-		public static float volume { get { return s_Volume; } set { s_Volume = value; } }
-		public static bool pause { get; set; }
 	}
 }

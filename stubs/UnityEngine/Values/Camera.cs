@@ -29,9 +29,9 @@ namespace UnityEngine
 
 		public static Camera current { get { return null; } }
 
-		public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
+		public bool orthographic { get { return m_Orthographic; } }
 		public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
-		public float fieldOfView { get { return m_FieldOfView; } set { m_FieldOfView = value; } }
+		public float fieldOfView { get { return m_FieldOfView; } }
 
 		public int pixelWidth { get { return Screen.width; } }
 		public int pixelHeight { get { return Screen.height; } }
@@ -52,21 +52,6 @@ namespace UnityEngine
 			if (halfH == 0f) return new Vector3(pixelWidth * 0.5f, pixelHeight * 0.5f, v.z);
 			float nx = v.x / (halfH * aspect), ny = v.y / halfH;
 			return new Vector3((nx + 1f) * 0.5f * pixelWidth, (ny + 1f) * 0.5f * pixelHeight, v.z);
-		}
-
-		public Vector3 ScreenToWorldPoint(Vector3 position)
-		{
-			float halfH = HalfHeight(position.z);
-			float nx = pixelWidth > 0 ? position.x / pixelWidth * 2f - 1f : 0f;
-			float ny = pixelHeight > 0 ? position.y / pixelHeight * 2f - 1f : 0f;
-			Vector3 v = new Vector3(nx * halfH * aspect, ny * halfH, position.z);
-			Transform t = transform;
-			return t.position + t.rotation * v;
-		}
-
-		public Vector3 ViewportToWorldPoint(Vector3 position)
-		{
-			return ScreenToWorldPoint(new Vector3(position.x * pixelWidth, position.y * pixelHeight, position.z));
 		}
 	}
 

@@ -5,21 +5,12 @@ namespace UnityEngine
 {
 	public enum TextAnchor
 	{
-		UpperLeft = 0,
-		UpperCenter = 1,
-		UpperRight = 2,
-		MiddleLeft = 3,
-		MiddleCenter = 4,
-		MiddleRight = 5,
-		LowerLeft = 6,
-		LowerCenter = 7,
-		LowerRight = 8
+		MiddleLeft = 3
 	}
 
 	public class GUIContent
 	{
 		public GUIContent() { text = string.Empty; }
-		public GUIContent(string text) { this.text = text; }
 
 		public string text { get; set; }
 	}

@@ -65,7 +65,5 @@ namespace UnityEngine
 
 		public static bool operator ==(Hash128 a, Hash128 b) { return a.Equals(b); }
 		public static bool operator !=(Hash128 a, Hash128 b) { return !a.Equals(b); }
-		public static bool operator <(Hash128 a, Hash128 b) { return a.CompareTo(b) < 0; }
-		public static bool operator >(Hash128 a, Hash128 b) { return a.CompareTo(b) > 0; }
 	}
 }

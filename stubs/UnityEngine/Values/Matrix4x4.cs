@@ -135,8 +135,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static Matrix4x4 Inverse(Matrix4x4 m) { return m.inverse; }
-
 		public bool Equals(Matrix4x4 o)
 		{
 			for (int i = 0; i < 16; i++) if (!this[i].Equals(o[i])) return false;
@@ -151,8 +149,5 @@ namespace UnityEngine
 			for (int i = 0; i < 16; i++) h = h * 31 + this[i].GetHashCode();
 			return h;
 		}
-
-		public static bool operator ==(Matrix4x4 lhs, Matrix4x4 rhs) { return lhs.Equals(rhs); }
-		public static bool operator !=(Matrix4x4 lhs, Matrix4x4 rhs) { return !lhs.Equals(rhs); }
 	}
 }

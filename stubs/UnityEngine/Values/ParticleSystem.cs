@@ -19,7 +19,6 @@ namespace UnityEngine
 		{
 			private ParticleSystemCurveMode m_Mode;
 			private float m_CurveMultiplier;
-			private AnimationCurve m_CurveMin;
 			private AnimationCurve m_CurveMax;
 			private float m_ConstantMin;
 			private float m_ConstantMax;
@@ -28,7 +27,6 @@ namespace UnityEngine
 			{
 				m_Mode = ParticleSystemCurveMode.Constant;
 				m_CurveMultiplier = 0f;
-				m_CurveMin = null;
 				m_CurveMax = null;
 				m_ConstantMin = 0f;
 				m_ConstantMax = constant;
@@ -38,8 +36,6 @@ namespace UnityEngine
 			public float curveMultiplier { get { return m_CurveMultiplier; } set { m_CurveMultiplier = value; } }
 			/// The single curve is the max curve, as in Unity.
 			public AnimationCurve curve { get { return m_CurveMax; } set { m_CurveMax = value; } }
-			public AnimationCurve curveMin { get { return m_CurveMin; } set { m_CurveMin = value; } }
-			public AnimationCurve curveMax { get { return m_CurveMax; } set { m_CurveMax = value; } }
 			/// The single constant is the max constant, as in Unity.
 			public float constant { get { return m_ConstantMax; } set { m_ConstantMax = value; } }
 			public float constantMin { get { return m_ConstantMin; } set { m_ConstantMin = value; } }
@@ -74,7 +70,7 @@ namespace UnityEngine
 			public float meshScale { get { return m_System.m_ShapeMeshScale; } set { m_System.m_ShapeMeshScale = value; } }
 			public float normalOffset { get { return m_System.m_ShapeNormalOffset; } set { m_System.m_ShapeNormalOffset = value; } }
 			public float radius { get { return m_System.m_ShapeRadius; } set { m_System.m_ShapeRadius = value; } }
-			public float radiusSpread { get { return m_System.m_ShapeRadiusSpread; } set { m_System.m_ShapeRadiusSpread = value; } }
+			public float radiusSpread { get { return m_System.m_ShapeRadiusSpread; } }
 			public MinMaxCurve arcSpeed { get { return m_System.m_ShapeArcSpeed; } set { m_System.m_ShapeArcSpeed = value; } }
 			public MinMaxCurve radiusSpeed { get { return m_System.m_ShapeRadiusSpeed; } set { m_System.m_ShapeRadiusSpeed = value; } }
 		}
@@ -95,8 +91,8 @@ namespace UnityEngine
 			private readonly ParticleSystem m_System;
 			internal RotationOverLifetimeModule(ParticleSystem system) { m_System = system; }
 
-			public bool enabled { get { return m_System.m_RolEnabled; } set { m_System.m_RolEnabled = value; } }
-			public bool separateAxes { get { return m_System.m_RolSeparateAxes; } set { m_System.m_RolSeparateAxes = value; } }
+			public bool enabled { get { return m_System.m_RolEnabled; } }
+			public bool separateAxes { get { return m_System.m_RolSeparateAxes; } }
 			public MinMaxCurve x { get { return m_System.m_RolX; } set { m_System.m_RolX = value; } }
 			public MinMaxCurve y { get { return m_System.m_RolY; } set { m_System.m_RolY = value; } }
 			public MinMaxCurve z { get { return m_System.m_RolZ; } set { m_System.m_RolZ = value; } }
@@ -140,8 +136,6 @@ namespace UnityEngine
 
 		public void Play() { m_Playing = true; m_Paused = false; }
 		public void Pause() { if (m_Playing) { m_Playing = false; m_Paused = true; } }
-		public void Stop() { m_Playing = false; m_Paused = false; }
-		public void Clear() { m_Particles = new Particle[0]; }
 
 		public int GetParticles(Particle[] particles)
 		{

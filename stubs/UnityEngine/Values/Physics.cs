@@ -5,20 +5,19 @@ namespace UnityEngine
 {
 	public struct ContactPoint
 	{
-		public Vector3 point { get; internal set; }
-		public Vector3 normal { get; internal set; }
+		public Vector3 normal { get; }
 	}
 
 	public class Collision
 	{
 		private ContactPoint[] m_Contacts = new ContactPoint[0];
 
-		public ContactPoint[] contacts { get { return m_Contacts; } internal set { m_Contacts = value ?? new ContactPoint[0]; } }
+		public ContactPoint[] contacts { get { return m_Contacts; } }
 	}
 
 	public class Rigidbody : Component
 	{
-		public Vector3 velocity { get; set; }
+		public Vector3 velocity { get; }
 
 		/// Forces only act in a simulation step, and none runs here.
 		public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier) { }
@@ -26,9 +25,6 @@ namespace UnityEngine
 
 	public class Collider : Component
 	{
-		private bool m_Enabled = true;
-
-		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 		public bool isTrigger { get; set; }
 	}
 
@@ -36,7 +32,6 @@ namespace UnityEngine
 	{
 		private float m_Radius = 0.5f;
 
-		public Vector3 center { get; set; }
 		public float radius { get { return m_Radius; } set { m_Radius = value; } }
 	}
 

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine.Random): the engine's shared random generator
-// (int Range excludes max, float Range includes both ends), seedable through InitState.
+// (int Range excludes max, float Range includes both ends).
 using System;
 
 namespace UnityEngine
@@ -7,8 +7,6 @@ namespace UnityEngine
 	public static class Random
 	{
 		private static System.Random s_Rng = new System.Random();
-
-		public static void InitState(int seed) { s_Rng = new System.Random(seed); }
 
 		/// A float in [0, 1], both ends included.
 		public static float value { get { return (float)(s_Rng.Next(0, 0x1000001) / (double)0x1000000); } }

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (renderers, materials, shaders, textures, sprites, meshes, lights):
-// these keep the values set on them and give them back; nothing is drawn. Textures have no pixels:
-// LoadImage keeps the bytes and reads the size from a PNG header.
+// these keep the values set on them and give them back; nothing is drawn. Textures have no pixels.
 using System;
 using System.Collections.Generic;
 
@@ -39,8 +38,6 @@ namespace UnityEngine
 		/// The renderer whose own copy this is (made by Renderer.material), if any.
 		internal Renderer owner;
 
-		public Material(Shader shader) { this.shader = shader; }
-
 		public Material(Material source)
 		{
 			shader = source.shader;
@@ -51,7 +48,7 @@ namespace UnityEngine
 		public Shader shader { get; set; }
 
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-		public Texture mainTexture { get { return Get<Texture>(Shader.PropertyToID("_MainTex")); } set { m_Values[Shader.PropertyToID("_MainTex")] = value; } }
+		public Texture mainTexture { get { return Get<Texture>(Shader.PropertyToID("_MainTex")); } }
 
 		private T Get<T>(int id)
 		{
@@ -69,10 +66,7 @@ namespace UnityEngine
 		public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
 		public float GetFloat(int nameID) { return Get<float>(nameID); }
 
-		public void SetVector(string name, Vector4 value) { SetVector(Shader.PropertyToID(name), value); }
 		public void SetVector(int nameID, Vector4 value) { m_Values[nameID] = value; }
-		public Vector4 GetVector(string name) { return GetVector(Shader.PropertyToID(name)); }
-		public Vector4 GetVector(int nameID) { return Get<Vector4>(nameID); }
 	}
 
 	public class Texture : Object
@@ -88,8 +82,6 @@ namespace UnityEngine
 
 	public sealed class Texture2D : Texture
 	{
-		private byte[] m_Png;
-
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 
 		public Texture2D(int width, int height, TextureFormat format, bool mipChain)
@@ -100,31 +92,6 @@ namespace UnityEngine
 		}
 
 		public TextureFormat format { get; private set; }
-
-		/// Reads the size from a PNG header and keeps the bytes; other data fails and leaves an
-		/// 8x8 texture, as the engine does for images it cannot decode.
-		public bool LoadImage(byte[] data)
-		{
-			if (data != null && data.Length >= 24 && data[0] == 0x89 && data[1] == (byte)'P' && data[2] == (byte)'N' && data[3] == (byte)'G'
-				&& data[12] == (byte)'I' && data[13] == (byte)'H' && data[14] == (byte)'D' && data[15] == (byte)'R')
-			{
-				m_Width = BigEndian(data, 16);
-				m_Height = BigEndian(data, 20);
-				m_Png = (byte[])data.Clone();
-				return true;
-			}
-			m_Width = 8;
-			m_Height = 8;
-			m_Png = null;
-			return false;
-		}
-
-		/// The PNG last loaded, or null when the texture was not loaded from one.
-		public byte[] EncodeToPNG() { return m_Png == null ? null : (byte[])m_Png.Clone(); }
-
-		public void Apply() { }
-
-		private static int BigEndian(byte[] d, int o) { return (d[o] << 24) | (d[o + 1] << 16) | (d[o + 2] << 8) | d[o + 3]; }
 	}
 
 	public sealed class Sprite : Object
@@ -136,16 +103,6 @@ namespace UnityEngine
 		/// In pixels from the bottom-left of rect.
 		public Vector2 pivot { get; private set; }
 		public float pixelsPerUnit { get; private set; }
-
-		public Bounds bounds
-		{
-			get
-			{
-				Vector2 size = rect.size / pixelsPerUnit;
-				Vector2 center = (rect.size * 0.5f - pivot) / pixelsPerUnit;
-				return new Bounds(center, size);
-			}
-		}
 
 		/// pivot is relative to rect (0..1); a rect outside the texture fails with null.
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
@@ -191,7 +148,6 @@ namespace UnityEngine
 				}
 				return m_SharedMaterial;
 			}
-			set { m_SharedMaterial = value; }
 		}
 	}
 
@@ -199,7 +155,7 @@ namespace UnityEngine
 	{
 		private Color m_Color = Color.white;
 
-		public Sprite sprite { get; set; }
+		public Sprite sprite { get; }
 		public Color color { get { return m_Color; } set { m_Color = value; } }
 	}
 
@@ -230,7 +186,7 @@ namespace UnityEngine
 	{
 		private Mesh m_SharedMesh;
 
-		public Mesh sharedMesh { get { return m_SharedMesh; } set { m_SharedMesh = value; } }
+		public Mesh sharedMesh { get { return m_SharedMesh; } }
 
 		/// The first read gives this filter its own copy of the shared mesh.
 		public Mesh mesh
@@ -247,7 +203,6 @@ namespace UnityEngine
 				}
 				return m_SharedMesh;
 			}
-			set { m_SharedMesh = value; }
 		}
 	}
 

@@ -3,7 +3,7 @@
 // No store is reached and nothing is paid: a purchase fails with PurchasingUnavailable unless a
 // test's own call (UnityPurchasing.TestSetPurchaseSucceeds) has set that product to succeed; then
 // ProcessPurchase gets a product with a "fake" store receipt. Confirmed purchases are recorded in
-// UnityPurchasing.TestConfirmedPurchases. Prices are empty unless a test sets them.
+// UnityPurchasing.TestConfirmedPurchases. Prices are empty.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Purchasing.Extension;
@@ -15,14 +15,13 @@ namespace UnityEngine.Purchasing.Extension
 
 namespace UnityEngine.Purchasing
 {
-	public enum ProductType { Consumable, NonConsumable, Subscription }
-	public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+	public enum ProductType { Consumable }
+	public enum InitializationFailureReason { NoProductsAvailable }
 	public enum PurchaseProcessingResult { Complete, Pending }
 
 	public enum PurchaseFailureReason
 	{
-		PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid,
-		UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown
+		PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, DuplicateTransaction
 	}
 
 	public class ProductDefinition
@@ -72,7 +71,6 @@ namespace UnityEngine.Purchasing
 		public bool availableToPurchase { get; internal set; }
 		public string transactionID { get; internal set; }
 		public string receipt { get; internal set; }
-		public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
 	}
 
 	public class ProductCollection
@@ -82,10 +80,8 @@ namespace UnityEngine.Purchasing
 		internal ProductCollection(Product[] products) { this.products = products; }
 
 		public Product[] all { get { return products; } }
-		public HashSet<Product> set { get { return new HashSet<Product>(products); } }
 
 		public Product WithID(string id) { return Array.Find(products, p => p.definition.id == id); }
-		public Product WithStoreSpecificID(string id) { return Array.Find(products, p => p.definition.storeSpecificId == id); }
 	}
 
 	public class PurchaseEventArgs
@@ -107,7 +103,6 @@ namespace UnityEngine.Purchasing
 	{
 		ProductCollection products { get; }
 		void InitiatePurchase(Product product);
-		void InitiatePurchase(string productId);
 		void ConfirmPendingPurchase(Product product);
 	}
 
@@ -158,7 +153,6 @@ namespace UnityEngine.Purchasing
 	public static class UnityPurchasing
 	{
 		static readonly HashSet<string> succeeding = new HashSet<string>();
-		static readonly Dictionary<string, string> prices = new Dictionary<string, string>();
 		static readonly List<string> confirmed = new List<string>();
 
 		/// <summary>Answers the listener on a later frame: initialized with the products, or failed when there are none.</summary>
@@ -167,9 +161,7 @@ namespace UnityEngine.Purchasing
 			var list = new List<Product>();
 			foreach (var d in builder.products)
 			{
-				string price;
-				prices.TryGetValue(d.id, out price);
-				list.Add(new Product(d, new ProductMetadata(price ?? string.Empty, string.Empty, string.Empty, string.Empty, 0m)) { availableToPurchase = true });
+				list.Add(new Product(d, new ProductMetadata(string.Empty, string.Empty, string.Empty, string.Empty, 0m)) { availableToPurchase = true });
 			}
 			EngineHost.OnNextFrame(() =>
 			{
@@ -181,9 +173,6 @@ namespace UnityEngine.Purchasing
 		/// <summary>Test only: purchases of this product succeed (with a fake receipt) until TestReset.</summary>
 		public static void TestSetPurchaseSucceeds(string productId) { succeeding.Add(productId); }
 
-		/// <summary>Test only: the localized price string products with this id get at Initialize.</summary>
-		public static void TestSetPrice(string productId, string localizedPriceString) { prices[productId] = localizedPriceString; }
-
 		/// <summary>Test only: the ids of the products whose purchases were confirmed, in order.</summary>
 		public static IList<string> TestConfirmedPurchases { get { return confirmed.AsReadOnly(); } }
 
@@ -191,7 +180,6 @@ namespace UnityEngine.Purchasing
 		public static void TestReset()
 		{
 			succeeding.Clear();
-			prices.Clear();
 			confirmed.Clear();
 		}
 
@@ -207,8 +195,6 @@ namespace UnityEngine.Purchasing
 			}
 
 			public ProductCollection products { get; private set; }
-
-			public void InitiatePurchase(string productId) { InitiatePurchase(products.WithID(productId)); }
 
 			public void InitiatePurchase(Product product)
 			{

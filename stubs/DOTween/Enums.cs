@@ -26,7 +26,6 @@ namespace DG.Tweening
     public enum RotateMode
     {
         Fast,
-        FastBeyond360,
         WorldAxisAdd,
         LocalAxisAdd,
     }

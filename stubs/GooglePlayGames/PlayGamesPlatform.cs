@@ -80,7 +80,7 @@ namespace GooglePlayGames.BasicApi
     /// <summary>An achievement as the service holds it for the player.</summary>
     public class Achievement
     {
-        public int CurrentSteps { get; set; }
+        public int CurrentSteps { get; }
     }
 
     /// <summary>Result codes of service calls; positive codes are successes.</summary>

@@ -27,11 +27,6 @@ namespace I2.Loc
     {
         [SerializeField] string mTerm = string.Empty;
 
-        public string Term
-        {
-            get { return mTerm; }
-        }
-
         public void SetTerm(string primary)
         {
             mTerm = primary;

@@ -7,9 +7,4 @@ public static class UniPasteBoard
     {
         clipboard = text;
     }
-
-    public static string GetClipBoardString()
-    {
-        return clipboard;
-    }
 }

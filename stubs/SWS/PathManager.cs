@@ -7,9 +7,6 @@ using UnityEngine;
 
 namespace SWS
 {
-    /// <summary>Raised when a mover reaches or heads for a waypoint.</summary>
-    public delegate void ChangedWaypointHandler(int waypointIndex);
-
     /// <summary>Every path in the scenes, by game object name.</summary>
     public class WaypointManager : MonoBehaviour
     {

@@ -58,12 +58,6 @@ namespace Spine
             tracks.Clear();
         }
 
-        public TrackEntry GetCurrent(int trackIndex)
-        {
-            TrackEntry entry;
-            return tracks.TryGetValue(trackIndex, out entry) ? entry : null;
-        }
-
         /// <summary>Advances every track; fires Complete for each cycle finished in this step.</summary>
         public void Update(float delta)
         {

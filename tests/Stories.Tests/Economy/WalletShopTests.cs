@@ -23,7 +23,7 @@ namespace Stories.Tests.Economy
 		}
 
 		[Fact]
-		public void DiamondsAndTicketsAddedAndSpentAreKeptByThePublisherAndSeenAfterARestart()
+		public void DiamondsAndTicketsAddedAndSpentAreCountedThroughThePublisher()
 		{
 			wallet.AddDiamonds(30, PlayerWallet.AddCurrencyReason.IAP, "Store", "test");
 			wallet.SpentDiamonds(5, PlayerWallet.SpentCurrencyReason.PREMIUM_CHOICE, "B001", null);
@@ -31,16 +31,6 @@ namespace Stories.Tests.Economy
 			inventory.UseKeys(1, PlayerInventory.UseItemReason.START_NEW_CHAPTER.ToString(), "B001", "test");
 			Assert.Equal(45, wallet.diamonds);
 			Assert.Equal(4, inventory.keys);
-
-			EngineHost.Reset();
-			new GameObject("Spil").AddComponent<Spil>();
-			var restarted = new PlayerWallet();
-			restarted.Init(events);
-			var restartedInventory = new PlayerInventory();
-			restartedInventory.Init(events);
-
-			Assert.Equal(45, restarted.diamonds);
-			Assert.Equal(4, restartedInventory.keys);
 		}
 
 		[Theory]

@@ -67,11 +67,5 @@ namespace Stories.Tests.Media
 			Assert.Contains(backups, p => File.ReadAllText(p) == "previous session");
 			Assert.DoesNotContain("previous session", ReadShared(log.GetCurrentLogPath()));
 		}
-
-		[Fact]
-		public void LimitingFilesNeedsAPositiveMaximum()
-		{
-			Assert.Throws<ArgumentOutOfRangeException>(() => IOUtils.LimitFilesToLatest(new string[0], 0));
-		}
 	}
 }

@@ -65,7 +65,6 @@ namespace UnityEngine
 
 		internal MonoBehaviour m_Owner;
 		internal IEnumerator m_Routine;
-		internal string m_MethodName;
 		internal bool m_Done;
 		internal Wait m_Wait;
 		internal int m_ResumeFrame;
@@ -81,9 +80,9 @@ namespace UnityEngine
 	{
 		internal static readonly List<Coroutine> s_Running = new List<Coroutine>();
 
-		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
 		{
-			Coroutine c = new Coroutine { m_Owner = owner, m_Routine = routine, m_MethodName = methodName };
+			Coroutine c = new Coroutine { m_Owner = owner, m_Routine = routine };
 			s_Running.Add(c);
 			Resume(c);
 			return c;
@@ -166,7 +165,7 @@ namespace UnityEngine
 			Coroutine child = y as Coroutine;
 			IEnumerator nested = y as IEnumerator;
 			if (child == null && nested != null)
-				child = Start(c.m_Owner, nested, null);
+				child = Start(c.m_Owner, nested);
 			if (child != null && !child.m_Done)
 			{
 				c.m_Wait = Coroutine.Wait.Child;

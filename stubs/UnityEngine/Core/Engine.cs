@@ -122,7 +122,7 @@ namespace UnityEngine
 			if (m == null) return;
 			IEnumerator e = Call(target, m, null) as IEnumerator;
 			MonoBehaviour mb = target as MonoBehaviour;
-			if (e != null && mb != null && mb.isActiveAndEnabled) Coroutines.Start(mb, e, null);
+			if (e != null && mb != null && mb.isActiveAndEnabled) Coroutines.Start(mb, e);
 		}
 	}
 
@@ -391,7 +391,6 @@ namespace UnityEngine
 			try
 			{
 				Time.BeginFrame(EngineHost.FrameTime);
-				Input.BeginFrame();
 				Action[] actions;
 				lock (s_NextFrame)
 				{
@@ -490,7 +489,6 @@ namespace UnityEngine
 			Coroutines.Clear();
 			Invokes.Clear();
 			Time.Reset();
-			Input.Reset();
 			SceneManager.Reset();
 			Resources.Reset();
 			PlayerPrefs.DropCache();

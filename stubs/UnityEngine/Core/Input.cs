@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine.Input, Touch, TouchPhase, KeyCode): a device with nothing pressed,
 // no touches and the mouse at zero.
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -32,34 +31,10 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		static readonly HashSet<KeyCode> s_Queued = new HashSet<KeyCode>();
-		static readonly HashSet<KeyCode> s_Down = new HashSet<KeyCode>();
-		static readonly HashSet<KeyCode> s_Up = new HashSet<KeyCode>();
-
-		internal static void BeginFrame()
-		{
-			s_Up.Clear();
-			s_Up.UnionWith(s_Down);
-			s_Down.Clear();
-			lock (s_Queued)
-			{
-				s_Down.UnionWith(s_Queued);
-				s_Queued.Clear();
-			}
-			s_Up.ExceptWith(s_Down);
-		}
-
-		internal static void Reset()
-		{
-			lock (s_Queued) s_Queued.Clear();
-			s_Down.Clear();
-			s_Up.Clear();
-		}
-
-		public static bool GetKey(KeyCode key) { return s_Down.Contains(key); }
-		public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
-		public static bool GetMouseButton(int button) { return s_Down.Contains(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonDown(int button) { return s_Down.Contains(KeyCode.Mouse0 + button); }
+		public static bool GetKey(KeyCode key) { return false; }
+		public static bool GetKeyDown(KeyCode key) { return false; }
+		public static bool GetMouseButton(int button) { return false; }
+		public static bool GetMouseButtonDown(int button) { return false; }
 
 		public static Vector3 mousePosition { get { return Vector3.zero; } }
 		public static int touchCount { get { return 0; } }

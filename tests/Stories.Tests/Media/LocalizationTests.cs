@@ -1,9 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading.Tasks;
 using BranoVex.Unity;
 using UnityEngine;
 using Xunit;
@@ -58,19 +54,26 @@ namespace Stories.Tests.Media
 			Assert.Equal("Wird geladen... 1%", Zallezo.GetString("LOADING_PROGRESS", "fallback", 1));
 		}
 
-		/// <summary>The shipped settings with the backend host at the replacement server (stubs/LocalServer), which checks the request's signature.</summary>
-		[Fact]
-		public void UpdateFromTheBackendKeepsItsNewStrings()
+		/// <summary>The shipped settings with the backend host at the replacement server (stubs/LocalServer) serving the
+		/// given folder, which checks the request's signature.</summary>
+		LocalServer.Server StartWithBackend(string serverFolder, SystemLanguage deviceLanguage)
 		{
-			using LocalServer.Server server = LocalServer.Server.Start(Path.Combine(System.AppContext.BaseDirectory, "LocalServer"), 0);
+			LocalServer.Server server = LocalServer.Server.Start(serverFolder, 0);
 			string resources = Path.Combine(Application.dataPath, "Resources");
 			string shipped = Path.Combine(MediaScene.RepoRoot(), "002_Stories", "Resources");
 			Directory.CreateDirectory(resources);
 			File.Copy(Path.Combine(shipped, "ZallezoSettings.bytes"), Path.Combine(resources, "ZallezoSettings.bytes"));
 			File.WriteAllText(Path.Combine(resources, "ZallezoConfig.json"), File.ReadAllText(Path.Combine(shipped, "ZallezoConfig.json")).Replace("127.0.0.1:8789", "127.0.0.1:" + server.Port));
 			EngineHost.ResourcesPath = resources;
-			Application.systemLanguage = SystemLanguage.German;
+			Application.systemLanguage = deviceLanguage;
 			MediaScene.RestartZallezo();
+			return server;
+		}
+
+		[Fact]
+		public void UpdateFromTheBackendKeepsItsNewStrings()
+		{
+			using LocalServer.Server server = StartWithBackend(Path.Combine(System.AppContext.BaseDirectory, "LocalServer"), SystemLanguage.German);
 			bool? answer = null;
 
 			Zallezo.Update(ok => answer = ok);
@@ -84,45 +87,22 @@ namespace Stories.Tests.Media
 		[Fact]
 		public void LanguageWithAnUpdatedRowStillGetsItsArchiveStrings()
 		{
-			string resources = Path.Combine(Application.dataPath, "Resources");
-			Directory.CreateDirectory(resources);
-			string shipped = Path.Combine(MediaScene.RepoRoot(), "002_Stories", "Resources");
-			File.Copy(Path.Combine(shipped, "ZallezoSettings.bytes"), Path.Combine(resources, "ZallezoSettings.bytes"));
-			var backend = new TcpListener(IPAddress.Loopback, 0);
-			backend.Start();
-			File.WriteAllText(Path.Combine(resources, "ZallezoConfig.json"), File.ReadAllText(Path.Combine(shipped, "ZallezoConfig.json"))
-				.Replace("http://127.0.0.1:8789", "http://127.0.0.1:" + ((IPEndPoint)backend.LocalEndpoint).Port));
-			Task answered = Task.Run(() => Answer(backend, "{\"de\": {\"LOADING_PROGRESS\": \"Neu: {0}%\"}}"));
-			EngineHost.ResourcesPath = resources;
-			Application.systemLanguage = SystemLanguage.English;
-			MediaScene.RestartZallezo();
-			bool? updated = null;
-			Zallezo.Update(ok => updated = ok);
-			Assert.True(MediaScene.StepUntil(() => updated != null));
-			Assert.True(updated.Value);
-			answered.Wait();
-			backend.Stop();
+			string backend = Path.Combine(dataFolder, "backend");
+			Directory.CreateDirectory(Path.Combine(backend, "strings"));
+			File.WriteAllText(Path.Combine(backend, "strings", "stories.json"), "{\"apiSecret\": \"\", \"groups\": {\"app\": {\"de\": {\"LOADING_PROGRESS\": \"Neu: {0}%\"}}}}");
+			using (StartWithBackend(backend, SystemLanguage.English))
+			{
+				bool? updated = null;
+				Zallezo.Update(ok => updated = ok);
+				Assert.True(MediaScene.StepUntil(() => updated != null));
+				Assert.True(updated.Value);
+			}
 
 			Application.systemLanguage = SystemLanguage.German;
 			MediaScene.RestartZallezo();
 
 			Assert.Equal("Neu: 5%", Zallezo.GetString("LOADING_PROGRESS", "fallback", 5));
 			Assert.Equal("Geschichte wird heruntergeladen... 5%", Zallezo.GetString("LOADING_DOWNLOAD", "fallback", 5));
-		}
-
-		/// <summary>Answers one HTTP request on listener with body.</summary>
-		static void Answer(TcpListener listener, string body)
-		{
-			using (TcpClient client = listener.AcceptTcpClient())
-			using (NetworkStream stream = client.GetStream())
-			{
-				var request = new StreamReader(stream);
-				while (!string.IsNullOrEmpty(request.ReadLine())) { }
-				byte[] content = Encoding.UTF8.GetBytes(body);
-				byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: application/json\r\nContent-Length: " + content.Length + "\r\nConnection: close\r\n\r\n");
-				stream.Write(head, 0, head.Length);
-				stream.Write(content, 0, content.Length);
-			}
 		}
 
 		[Fact]

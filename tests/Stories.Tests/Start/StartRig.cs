@@ -110,14 +110,6 @@ namespace Stories.Tests.Start
 			Boot();
 		}
 
-		/// <summary>Raises a publisher SDK event as its servers would (an image loaded...).</summary>
-		protected static void Raise(string sdkEvent, params object[] args)
-		{
-			Delegate handlers = (Delegate)typeof(SpilGames.Unity.Base.Implementations.SpilUnityImplementationBase)
-				.GetField(sdkEvent, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Spil.Instance);
-			handlers.DynamicInvoke(args);
-		}
-
 		/// <summary>Collects the events of that name the game's dispatcher sends.</summary>
 		protected List<Event> Listen(string name)
 		{

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.Application, RuntimePlatform, SystemLanguage):
-// real writable data folders (settable), platform and build facts (settable for tests), log events, OpenURL, Quit.
+// real writable data folders (settable), the platform (a fact of the device, settable; default LinuxPlayer),
+// build facts, log events, OpenURL, Quit.
 using System;
 using System.IO;
 using System.Threading;
@@ -93,7 +94,7 @@ namespace UnityEngine
 			set { s_StreamingAssetsPath = value; }
 		}
 
-		public static RuntimePlatform platform { get; } = RuntimePlatform.LinuxPlayer;
+		public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
 
 		public static bool isMobilePlatform
 		{

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's player loop (no Unity type of its own): the live objects, message methods found by
 // reflection (Awake, OnEnable, Start, Update, LateUpdate, FixedUpdate, OnDisable, OnDestroy, OnApplicationFocus,
-// OnApplicationQuit), activation, deferred destruction, and EngineHost, the entry the start program and tests drive frames with.
+// OnApplicationPause, OnApplicationQuit), activation, deferred destruction, and EngineHost, the entry the start program and tests drive frames with.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -31,6 +31,12 @@ namespace UnityEngine
 
 		/// <summary>Sends OnApplicationFocus(focus) to the active behaviours.</summary>
 		public static void SetApplicationFocus(bool focus) { Engine.Broadcast("OnApplicationFocus", focus); }
+
+		/// <summary>Sends OnApplicationPause(paused) to the active behaviours: the app goes to the background or comes back.</summary>
+		public static void SetApplicationPaused(bool paused) { Engine.Broadcast("OnApplicationPause", paused); }
+
+		/// <summary>The device presses a key: it is down in the next frame only (Input.GetKey/GetKeyDown).</summary>
+		public static void PressKey(KeyCode key) { Input.Press(key); }
 
 		public static void Step() { Engine.Step(); }
 
@@ -391,6 +397,7 @@ namespace UnityEngine
 			try
 			{
 				Time.BeginFrame(EngineHost.FrameTime);
+				Input.BeginFrame();
 				Action[] actions;
 				lock (s_NextFrame)
 				{
@@ -489,6 +496,7 @@ namespace UnityEngine
 			Coroutines.Clear();
 			Invokes.Clear();
 			Time.Reset();
+			Input.Reset();
 			SceneManager.Reset();
 			Resources.Reset();
 			PlayerPrefs.DropCache();

@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine (UnityEngine.Input, Touch, TouchPhase, KeyCode): a device with nothing pressed,
-// no touches and the mouse at zero.
+// Stand-in for the Unity engine (UnityEngine.Input, Touch, TouchPhase, KeyCode): keys pressed through
+// EngineHost.PressKey are down for the next frame only; no touches, no mouse buttons and the mouse at zero.
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -31,8 +32,33 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		public static bool GetKey(KeyCode key) { return false; }
-		public static bool GetKeyDown(KeyCode key) { return false; }
+		static readonly HashSet<KeyCode> s_Queued = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> s_Down = new HashSet<KeyCode>();
+
+		internal static void Press(KeyCode key)
+		{
+			lock (s_Queued) s_Queued.Add(key);
+		}
+
+		/// <summary>Keys pressed since the last frame are down in this one.</summary>
+		internal static void BeginFrame()
+		{
+			s_Down.Clear();
+			lock (s_Queued)
+			{
+				s_Down.UnionWith(s_Queued);
+				s_Queued.Clear();
+			}
+		}
+
+		internal static void Reset()
+		{
+			lock (s_Queued) s_Queued.Clear();
+			s_Down.Clear();
+		}
+
+		public static bool GetKey(KeyCode key) { return s_Down.Contains(key); }
+		public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
 		public static bool GetMouseButton(int button) { return false; }
 		public static bool GetMouseButtonDown(int button) { return false; }
 

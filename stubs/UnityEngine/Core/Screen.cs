@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine.Screen, ScreenOrientation, Resolution, SystemInfo, DeviceType):
-// a phone-sized screen and device facts taken from this machine.
+// a phone-sized screen (the size is a fact of the device, settable; default 1080x1920) and device facts taken from this machine.
 using System;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
@@ -29,8 +29,8 @@ namespace UnityEngine
 
 	public static class Screen
 	{
-		public static int width { get; } = 1080;
-		public static int height { get; } = 1920;
+		public static int width { get; set; } = 1080;
+		public static int height { get; set; } = 1920;
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
 		public static bool autorotateToPortrait { get; set; } = true;
 		public static bool autorotateToPortraitUpsideDown { get; set; } = true;

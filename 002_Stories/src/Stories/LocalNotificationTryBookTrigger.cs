@@ -104,8 +104,8 @@ namespace Stories
                 BookGameStateData book = _dataSynchronizer.data.GetBook(b.bookId);
                 if (book == null)
                 {
-                    // An empty try title falls back to the return-to-book message key.
-                    notificationTitleKey = string.IsNullOrEmpty(b.localNotificationTryTitle) ? LocalizationKeys.LOCAL_NOTIFICATION_RETURN_TO_BOOK_MESSAGE.ToString() : b.localNotificationTryTitle;
+                    // An empty try title falls back to the try-book title key.
+                    notificationTitleKey = string.IsNullOrEmpty(b.localNotificationTryTitle) ? LocalizationKeys.LOCAL_NOTIFICATION_TRY_BOOK_TITLE.ToString() : b.localNotificationTryTitle;
                     notificationMessageKey = string.IsNullOrEmpty(b.localNotificationTryMessage)? LocalizationKeys.LOCAL_NOTIFICATION_TRY_BOOK_MESSAGE.ToString() : b.localNotificationTryMessage;
                     showTryPush = true;
                     break;

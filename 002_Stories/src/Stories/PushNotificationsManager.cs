@@ -49,11 +49,10 @@ namespace Stories
 
             StateMachine stateMachine = gameComponents.TryGet<StateMachine>();
 
-            // Currency is credited at once in every state. Only the popup depends on the current
-            // screen.
-            SpilGames.Unity.Spil.PlayerData.Wallet.Add(rewardResponse.data.eventData.currencyId,
-                   rewardResponse.data.eventData.reward, PlayerWallet.AddCurrencyReason.PushNotificationReward.ToString(), "PushReward",
-                    stateMachine.CurrentStateName);
+            // Currency is credited at once in every state, through the game's wallet. Only the popup
+            // depends on the current screen.
+            playerWallet.AddDiamonds((int)rewardResponse.data.eventData.reward, PlayerWallet.AddCurrencyReason.PushNotificationReward,
+                    stateMachine.CurrentStateName, "PushReward");
 
             // Kept so that CheckForReward can show the popup later, after the state changes.
             this.rewardResponse = rewardResponse;

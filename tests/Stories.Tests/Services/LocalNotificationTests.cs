@@ -8,7 +8,7 @@ namespace Stories.Tests.Services
 	public class LocalNotificationTests : StartTest
 	{
 		[Fact]
-		public void ReturnToBookReminderCarriesItsOwnMessageKey()
+		public void ReturnToBookAndTryBookRemindersCarryTheirOwnKeys()
 		{
 			firstSceneExtras = root =>
 			{
@@ -24,6 +24,9 @@ namespace Stories.Tests.Services
 
 			LocalNotification.Scheduled reminder = Assert.Single(LocalNotification.Pending, n => n.Title == "LOCAL_NOTIFICATION_RETURN_TO_BOOK_TITLE");
 			Assert.Equal("LOCAL_NOTIFICATION_RETURN_TO_BOOK_MESSAGE", reminder.Message);
+			// book1 has no saved state and no try texts of its own.
+			LocalNotification.Scheduled tryBook = Assert.Single(LocalNotification.Pending, n => n.Title == "LOCAL_NOTIFICATION_TRY_BOOK_TITLE");
+			Assert.Equal("LOCAL_NOTIFICATION_TRY_BOOK_MESSAGE", tryBook.Message);
 		}
 	}
 }

@@ -20,6 +20,7 @@ namespace Stories.Tests.Start
 	{
 		GameObject bookViewerView, chapterViewerView;
 		UIChapterViewer chapterList;
+		UIDiamondCounter diamondCounter;
 		LoadingProgressScreen loadingScreen;
 		readonly List<string> loadedScenes = new List<string>();
 
@@ -64,6 +65,9 @@ namespace Stories.Tests.Start
 				chapterList.chapterImage.image.sprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
 				chapterList.chapterScrollRect.viewport = chapterList.paginationContainer;
 				chapterList.chapterPaginationPrefab = Part<UIChapterPaginatorDot>(Prefab("Dot"), "Dot");
+
+				diamondCounter = Part<UIDiamondCounter>(root, "Diamonds");
+				root.AddComponent<UICurrencyGainAnimation>().componentsProvider = provider;
 
 				GameComponentRegisterer registerer = root.AddComponent<GameComponentRegisterer>();
 				registerer.componentProvider = provider;
@@ -188,6 +192,37 @@ namespace Stories.Tests.Start
 			Assert.Equal(0, components.Get<PlayerInventory>().keys);
 			GameplayStateData started = flow.GetObject<GameplayStateData>("GAMEPLAY_DATA");
 			Assert.True(started.bookId == "book1" && started.chapter == 1 && !started.restart);
+		}
+
+		/// <summary>A push reward of 13 diamonds arrives while the library is shown.</summary>
+		[Fact]
+		public void PushRewardInTheLibraryIsInTheGameWalletAndTheCounterEndsThere()
+		{
+			firstSceneExtras = root =>
+			{
+				GameObject prefab = Prefab("PushNotificationRewardPopup");
+				prefab.SetActive(false);
+				PushNotificationRewardPopup popup = prefab.AddComponent<PushNotificationRewardPopup>();
+				popup.headerText = Child("Header", prefab).AddComponent<Text>();
+				popup.rewardAmountText = Child("Amount", prefab).AddComponent<Text>();
+				popup.descriptionText = Child("Description", prefab).AddComponent<Text>();
+				popup.diamond = Child("Diamond", prefab);
+				root.GetComponentInChildren<PopupFactory>(true).popupPrefabs.Add(new PopupFactory.StringGameObjectPair { Key = "PushNotificationRewardPopup", Value = prefab });
+			};
+			Boot();
+			Assert.True(EngineHost.RunUntil(() => flow.CurrentStateName == "Book Viewer", 600));
+			PopupManager popups = components.Get<PopupManager>();
+			List<GarraVel.Event> done = Listen("POPUP_DIAMOND_ANIMATION_COMPLETE");
+
+			SpilGames.Unity.Spil.Instance.ReceivePushNotification(@"{ ""data"": { ""eventData"": { ""currencyId"": 100015, ""currencyName"": ""Diamonds"", ""reward"": 13 } } }");
+			EngineHost.Step(); // the SDK hands it on in the next frame
+
+			Assert.Equal(33, SpilGames.Unity.Spil.PlayerData.GetCurrencyBalance(100015));
+			Assert.Equal(33, components.Get<PlayerWallet>().diamonds);
+			Assert.True(EngineHost.RunUntil(() => popups.CurrentPopup is PushNotificationRewardPopup && popups.CurrentPopup.popupState == PopupState.Showed, 120));
+			popups.CurrentPopup.Close();
+			Assert.True(EngineHost.RunUntil(() => done.Count == 1, 120), "the diamond animation did not end");
+			Assert.Equal("33", diamondCounter.amountText.text);
 		}
 	}
 }

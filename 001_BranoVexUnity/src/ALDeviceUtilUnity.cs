@@ -74,15 +74,19 @@ namespace BranoVex.Unity
 			{
 				var AssemblyName = TypeName.Substring(0, TypeName.IndexOf('.'));
 				// Assembly.Load throws rather than returning null when no assembly has that name.
-				System.Reflection.Assembly a = Assembly.Load(AssemblyName);
+				System.Reflection.Assembly a = null;
+				try {
+					a = Assembly.Load(AssemblyName);
+				} catch (Exception) {
+				}
 				
-				if (a == null)
-					return null;
+				if (a != null)
+				{
+					t = a.GetType(TypeName);
 				
-				t = a.GetType(TypeName);
-				
-				if (t != null)
-					return t;
+					if (t != null)
+						return t;
+				}
 			}
 			
 			Assembly[] xassemblies = AppDomain.CurrentDomain.GetAssemblies();

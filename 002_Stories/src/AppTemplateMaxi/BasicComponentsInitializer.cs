@@ -507,11 +507,13 @@ namespace AppTemplateMaxi
         Debug.Log("LOAD TIME: Game Config parsing started " + Time.realtimeSinceStartup);
         string gameConfigStr = Spil.Instance.GetConfigValue("GameConfig");
 
-        // An empty config stops processing here without opening the error popup. The config flag
-        // was already set above, so a later event can still complete startup.
+        // An empty config stops processing here, clears the config flag and opens the error popup,
+        // so startup cannot complete without a game config.
         if (String.IsNullOrEmpty(gameConfigStr))
         {
           Debug.LogError("CONFIG FILE CORRUPTED! Aborting start");
+          spilSDKConfigUpdated = false;
+          AbortInit("CONFIG FILE CORRUPTED! Aborting start", string.Empty);
           return;
         }
         Debug.Log(gameConfigStr);
@@ -556,6 +558,7 @@ namespace AppTemplateMaxi
               _gameComponents.Register(abm);
             }
           }
+          abm = _gameComponents.TryGet<IAssetBundleManager>();
         }
 
         abm.Initialize(null, OnAssetBundlesError);

@@ -142,9 +142,9 @@ namespace GarraVel
                 {
                     action._arr_toAdd = false;
 
-                    // The action was aborted after being queued, so it is never registered. Its
-                    // _arr_toAdd flag is still cleared.
-                    if (!action.aborted) // Так случилось, что его уже убили в апдейте.
+                    // The action was aborted after being queued, or is already registered, so it is
+                    // not added again. Its _arr_toAdd flag is still cleared.
+                    if (!action.aborted && !currentActions.ContainsKey(action.uniqueKey)) // Так случилось, что его уже убили в апдейте.
                     {
                         currentActions.Add(action.uniqueKey, action);
                     }
@@ -242,9 +242,8 @@ namespace GarraVel
                     var action = pair.Value;
                     if (action.target == target && (string.IsNullOrEmpty(tag) || tag == action.tag))
                     {
-                        // OnExit clears active, and Abort only acts on active actions. Aborting
-                        // after OnExit therefore skips onAbort and the removal.
-                        action.OnExit();
+                        // OnExit clears active, and Abort only acts on active actions, so OnExit
+                        // runs after Abort.
                         actionsToAbort.Add(action);
                     }
                 }
@@ -252,6 +251,7 @@ namespace GarraVel
                 foreach (BaseAction a in actionsToAbort)
                 {
                     a.Abort(0);
+                    a.OnExit();
                 }
 
                 actionsToAbort.Clear();

@@ -225,9 +225,17 @@ namespace GarraVel.AssetBundles
 
 			if (notLoadedBundles == null || notLoadedBundles.Count == 0)
 			{
-				return null;
+				return StartCoroutine(LoadChildsDependencies());
 			}
 			return StartCoroutine(LoadDependenciesInternal(notLoadedBundles));
+		}
+
+		private IEnumerator LoadChildsDependencies()
+		{
+			foreach (IAssetBundleDependencies child in Childs)
+			{
+				yield return child.LoadDependencies();
+			}
 		}
 
 		protected virtual List<string> GetDependenciesNotLoaded()

@@ -81,6 +81,7 @@ namespace GarraVel.AssetBundles
                 if (ab == null)
                 {
                     var msg = "Bundle: " + url + " is null!";
+                    error = msg;
                     Debug.LogError(this + " -> Init: " + msg);
                     if (onFail != null)
                     {
@@ -107,7 +108,7 @@ namespace GarraVel.AssetBundles
         	if (_request != null)
         	{
         		// Refuses to destroy while the request is in flight; the object stays alive.
-        		if (_request.downloadProgress != 1 || _request.isDone == false) // during loading, we can't destroy yet
+        		if (!IsDone) // during loading, we can't destroy yet
         		{
 					Debug.LogError(this.GetDebugName() + "Can't destroy not finished request!");
         			return;

@@ -28,10 +28,11 @@ namespace GarraVel.AssetBundles
 				error = "Can't load from file " + url;
 				if (onFail != null)
 					onFail(this + " Couldn't load bundle from: " + url);
+				IsDone = true;
 				yield break;
 			}
 			
-			// Reached only on success, so a failed load never sets IsDone.
+			// Reached only on success; a failed load sets IsDone in its own branch.
 			IsDone = true;
 		}
 

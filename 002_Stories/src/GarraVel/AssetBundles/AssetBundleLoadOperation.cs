@@ -62,7 +62,6 @@ namespace GarraVel.AssetBundles
 
 			foreach (AssetBundleLoadOperation operation in _depOperations)
 			{
-				// A dependency that failed without setting IsDone keeps this loop waiting forever.
 				if (!operation.IsDone)
 				{
 					return false;

@@ -11,7 +11,21 @@ namespace GarraVel.AssetBundles
 			_currentOperation = _queueOperations[0];
 			yield return _currentOperation.StartLoading();
 
-			// The load result is not checked for errors, unlike the base queue.
+			// The load result is checked for errors before the queue moves on; as in the base
+			// queue, every operation still waiting gets onFail.
+			if (_currentOperation.assetBundle == null)
+			{
+				error = this.GetDebugName() + "LoadScene, bundle failed to load.";
+				IsDone = true;
+				for (int i = 1, cnt = _queueOperations.Count; i < cnt; i++)
+				{
+					if (_queueOperations[i].onFail != null)
+						_queueOperations[i].onFail("queue break because: " + error);
+				}
+				if (onFail != null)
+					onFail(error);
+				yield break;
+			}
 			_queueOperations.RemoveAt(0);
 			_operationsFinished.Add(_currentOperation);
 

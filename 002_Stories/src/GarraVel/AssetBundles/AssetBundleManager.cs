@@ -308,9 +308,8 @@ namespace GarraVel.AssetBundles
             var abdo = (TLoad)AssetBundleOperation.CreateOperation<TLoad>(null, config, (ab) =>
             {
                 SetManifest((AssetBundleManifest)ab.LoadAsset("AssetBundleManifest"));
-                // Dictionary.Add throws if the same URL was already loaded, so a second manifest
-                // load without clearing fails here.
-                bundlesLoaded.Add(url, ab);
+                // A later manifest load from the same URL replaces the earlier entry.
+                bundlesLoaded[url] = ab;
                 if (onSuccess != null)
                     onSuccess(ab);
             }, (err) =>
@@ -368,6 +367,8 @@ namespace GarraVel.AssetBundles
             {
                 depList = new List<string>(0);
             }
+            // Dependencies already loaded are not loaded again and get no slot in deps.
+            depList.RemoveAll(bundlesLoaded.ContainsKey);
             AssetBundleLoadOperation[] deps = new AssetBundleLoadOperation[depList.Count];
             // Dependencies are loaded either with all their own dependencies or with none; any
             // other mode is collapsed to NONE.
@@ -490,7 +491,7 @@ namespace GarraVel.AssetBundles
             AssetBundleLoadQueueOperation assetBundleQueueOperation = (AssetBundleLoadQueueOperation)AssetBundleOperation.CreateOperation<TQueue>("BundlesQueue", config, onSuccess, onFail);
             if (getDepsEnum == GetDepEnum.ALL)
             {
-                bundleNames = GetAllDependencies(bundleName);
+                bundleNames = GetAllDependencies(GetRemapedBundleNameWithVariant(bundleName));
             }
             else if (getDepsEnum == GetDepEnum.NONE && bundleNames != null)
             {

@@ -12,6 +12,7 @@ namespace GarraVel.AssetBundles
         protected uint _prevDownloadCounter;
         protected bool _isRetry;
         private float progress;
+        private bool _requestActive;
 
         protected const string ManifestHashKey = "manifestHash";
 
@@ -33,7 +34,9 @@ namespace GarraVel.AssetBundles
             {
                 Debug.Log(this.GetDebugName()+"StartLoadingInternal - Start: " + url +" dl counter: "+_downloadCounter);
 
+                _requestActive = true;
                 yield return _request.Send();
+                _requestActive = false;
                 if (_request.IsError())
                 {
                     Debug.Log(this.GetDebugName()+"Remote downloading failed.");
@@ -55,6 +58,8 @@ namespace GarraVel.AssetBundles
                         yield break;
                     }
 
+                    error = _request.error;
+                    IsDone = true;
                     if (onFail != null)
                         onFail(_request.error);
                     Debug.LogError(this.GetDebugName()+"Downloading manifest err: "+_request.error);
@@ -65,6 +70,8 @@ namespace GarraVel.AssetBundles
                 if (ab == null)
                 {
                     var err = "Bundle: " + url + " is null!";
+                    error = err;
+                    IsDone = true;
                     Debug.LogError(this + " -> Init: " + err);
                     if (onFail != null)
                         onFail(err);
@@ -116,9 +123,9 @@ namespace GarraVel.AssetBundles
 
         public override void Destroy()
         {
-            // Refuses to destroy while the request is still running. _request must already have
-            // been assigned by StartLoadingInternal.
-            if (_request.downloadProgress != 1 || !_request.isDone)
+            // Refuses to destroy while the request is still running. _request is only read
+            // while StartLoadingInternal is waiting on it.
+            if (_requestActive && (_request.downloadProgress != 1 || !_request.isDone))
             {
                 Debug.LogError(this.GetDebugName()+"Can't destroy not finished request!");
                 return;

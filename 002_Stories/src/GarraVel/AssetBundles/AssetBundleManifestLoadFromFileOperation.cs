@@ -27,10 +27,12 @@ namespace GarraVel.AssetBundles
 			}
 			else
 			{
+				error = "Can't load from file " + url;
 				if (onFail != null)
 					onFail(this + " Couldn't load bundle from: " + url);
 
-                // On failure IsDone stays false, so WaitUntilDone never finishes.
+                // On failure IsDone is still set, so WaitUntilDone finishes.
+                IsDone = true;
                 yield break;
 			}
 

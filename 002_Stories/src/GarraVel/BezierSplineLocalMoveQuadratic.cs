@@ -91,9 +91,9 @@ namespace GarraVel
 					Vector3 tangent;
 					MathUtils.GetBezierSplineValueAndDerivative(spline, timeRate, out position, out tangent);
 					Quaternion newRotation = Quaternion.Euler(0,0, MathUtils.GetAngleFromUp(tangent));
-					// This writes world rotation while AdjustRotation writes local rotation; they
-					// agree only when the parent has no rotation.
-					targetTransform.rotation = newRotation;
+					// This writes local rotation, as AdjustRotation does, so the heading follows
+					// the local path.
+					targetTransform.localRotation = newRotation;
 				}
 				else
 				{

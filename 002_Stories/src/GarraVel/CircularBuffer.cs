@@ -143,6 +143,11 @@ namespace GarraVel
 			}
 
 			_buffer[(_begin + index) % size] = item;
+
+			if (_used < size)
+			{
+				++_used;
+			}
 		}
 
 		public void RemoveAt(int index)

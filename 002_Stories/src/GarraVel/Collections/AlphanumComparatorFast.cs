@@ -83,11 +83,9 @@ namespace GarraVel.Collections
 
                 if (char.IsDigit(space1[0]) && char.IsDigit(space2[0]))
                 {
-                    // Digit chunks compare by value, so "9" sorts before "10". int.Parse throws on
-                    // runs beyond int range, and char.IsDigit also accepts non-ASCII digits.
-                    int thisNumericChunk = int.Parse(str1);
-                    int thatNumericChunk = int.Parse(str2);
-                    result = thisNumericChunk.CompareTo(thatNumericChunk);
+                    // Digit chunks compare by value, so "9" sorts before "10". Runs of any length
+                    // and non-ASCII digits (accepted by char.IsDigit) compare by their digit values.
+                    result = CompareNumericChunks(space1, loc1, space2, loc2);
                 }
                 else
                 {
@@ -102,6 +100,26 @@ namespace GarraVel.Collections
             // When all compared chunks are equal, the shorter string sorts first. Example: "a1"
             // against "a1b" gives 2 - 3 = -1.
             return len1 - len2;
+        }
+
+        private static int CompareNumericChunks(char[] a, int lenA, char[] b, int lenB)
+        {
+            int startA = 0;
+            while (startA < lenA - 1 && char.GetNumericValue(a[startA]) == 0)
+            {
+                startA++;
+            }
+            int startB = 0;
+            while (startB < lenB - 1 && char.GetNumericValue(b[startB]) == 0)
+            {
+                startB++;
+            }
+            int result = (lenA - startA).CompareTo(lenB - startB);
+            for (int i = 0; result == 0 && i < lenA - startA; i++)
+            {
+                result = char.GetNumericValue(a[startA + i]).CompareTo(char.GetNumericValue(b[startB + i]));
+            }
+            return result;
         }
     }
 }

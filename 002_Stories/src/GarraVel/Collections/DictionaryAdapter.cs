@@ -81,8 +81,8 @@ namespace GarraVel.Collections
 
 		/// <summary>
 		/// Uses `as` rather than a cast, so a key of another type reports false instead of
-		/// throwing. Values are compared with Comparer, which throws at run time if TValueOutput
-		/// has no ordering.
+		/// throwing. Values are compared for equality with EqualityComparer, so TValueOutput
+		/// needs no ordering.
 		/// </summary>
 		public bool Contains (KeyValuePair<TKeyOutput, TValueOutput> item)
 		{
@@ -92,7 +92,7 @@ namespace GarraVel.Collections
 
 			TValueInput value;
 			var result = dict.TryGetValue (key, out value);
-			result = result && Comparer<TValueOutput>.Default.Compare (value, item.Value) == 0;
+			result = result && EqualityComparer<TValueOutput>.Default.Equals (value, item.Value);
 			return result;
 		}
 

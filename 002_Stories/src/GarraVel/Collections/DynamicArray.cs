@@ -22,6 +22,7 @@ namespace GarraVel.Collections
 
 		public DynamicArray(int firstIndex, int initialSize)
 		{
+			_lastIndex = -1;
 			ExtendWithSize(firstIndex, initialSize);
 		}
 
@@ -191,7 +192,7 @@ namespace GarraVel.Collections
 			int arraySize = array.Length;
 			int sourceStartIndex = arrayIndex - _firstIndex;
             int destinationIndex = arrayIndex - _firstIndex;
-            int elementsToCopy = ((arraySize >= sourceStartIndex) ? sourceStartIndex : arraySize);
+            int elementsToCopy = ((arraySize >= _array.Length - sourceStartIndex) ? _array.Length - sourceStartIndex : arraySize);
 
             while (elementsCopied < elementsToCopy)
             {

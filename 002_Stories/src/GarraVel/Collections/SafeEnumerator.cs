@@ -34,14 +34,20 @@ namespace GarraVel.Collections
 
         ~SafeEnumerator()
         {
-            Dispose();
+            // Monitor.Exit cannot run on the finalizer thread, so the lock is not released here.
+            Dispose(false);
         }
 
         #region IDisposable
 
         public void Dispose()
         {
-            if (_lock != null)
+            Dispose(true);
+        }
+
+        private void Dispose(bool disposing)
+        {
+            if (disposing && _lock != null)
             {
                 Monitor.Exit(_lock);
                 // Cleared so a second Dispose does not exit the lock twice.

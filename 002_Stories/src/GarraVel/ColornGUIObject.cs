@@ -81,6 +81,9 @@ namespace GarraVel
 
 			// Lookup order sets priority: widget on the object, then renderer material, then
 			// light, then a widget in children; the first found wins.
+			targetWidget = null;
+			targetMaterial = null;
+			targetLight = null;
 			IColorWidget colorWidget = target.GetComponentByInterface<IColorWidget>();
 			if (colorWidget != null)
 			{

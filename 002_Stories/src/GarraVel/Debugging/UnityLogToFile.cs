@@ -73,6 +73,7 @@ namespace GarraVel.Debugging
 			_processingLogSaveCompleted = new ManualResetEvent(true);
 
 			_saveThread = new Thread(SaveWorker);
+			_saveThread.IsBackground = true;
 			_saveThread.Start();
 
 			// These first lines are written as LogType.Log, so they are dropped when the mask
@@ -278,6 +279,27 @@ namespace GarraVel.Debugging
 				}
 			}
 			while(!_closeThread);
+
+			// Entries still queued at Dispose are written, and all written entries flushed, before
+			// the thread ends.
+			lock(_log)
+			{
+				processingLog.AddRange(_log);
+				_log.Clear();
+			}
+
+			try
+			{
+				if(_logFile != null)
+				{
+					WriteLogs(_logFile, processingLog);
+					_logFile.Flush();
+				}
+			}
+			catch(Exception)
+			{
+				// Do not rethrow
+			}
 
 			//finishing thread
 			_saveThread = null;

@@ -57,12 +57,12 @@ namespace GarraVel.Equations
                 string assignOpSrc = arr[0][arr[0].Length - 1] + "=";
                 if (Array.IndexOf(this.assignOperators, assignOpSrc) == -1)
                 {
-                    lhs = arr[0];
+                    lhs = arr[0].Trim();
                     rhs = equation.Substring(equation.IndexOf("=") + 1);
                 }
                 else
                 {
-                    lhs = arr[0].Substring(0, arr[0].Length - 1);
+                    lhs = arr[0].Substring(0, arr[0].Length - 1).Trim();
                     // "a+=b" becomes "a+(b)", so the whole right side is combined with the current
                     // value of a.
                     rhs = rhs.Replace(assignOpSrc, assignOpSrc[0] + "(") + ")";
@@ -139,6 +139,7 @@ namespace GarraVel.Equations
             }
             else
             {
+                expression = terms.Count == 1 ? terms[0] : expression;
                 string v = expression;
                 bool positive = true;
                 if (v[0] == '!')
@@ -157,9 +158,9 @@ namespace GarraVel.Equations
                     int int_value = this.GetInteger(expression);
                     return int_value.ToString();
                 }
-                else if (this.variableProvider.GetVariable(v).IsBoolean())
+                else if (this.variableProvider.GetVariable(v) == null || this.variableProvider.GetVariable(v).IsBoolean())
                 {
-                    return this.ResolveOperation(v, "true", !positive ? "!=" : "==");
+                    return this.ResolveOperation(expression, "true", "==");
                 }
                 else
                 {
@@ -187,7 +188,7 @@ namespace GarraVel.Equations
         {
             // Boolean literals take precedence, so a literal combined with a variable name
             // resolves that name as a boolean.
-            if (this.IsBoolean(arg1) || this.IsBoolean(arg2))
+            if (this.IsBoolean(arg1) || this.IsBoolean(arg2) || arg1.StartsWith("!") || arg2.StartsWith("!"))
             {
                 bool bool_result = this.TestBooleans(this.GetBoolean(arg1), this.GetBoolean(arg2), operation);
                 return bool_result.ToString();

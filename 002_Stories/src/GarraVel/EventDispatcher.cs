@@ -154,7 +154,11 @@ namespace GarraVel
         {
             string name = value.name;
             ListenersSet currentListeners;
-            if (!listeners.TryGetValue(name, out currentListeners)) return;
+            if (!listeners.TryGetValue(name, out currentListeners))
+            {
+                ((IEvent)value).OnFinishDispatch();
+                return;
+            }
 
             var list = currentListeners.list;
             // The list is re-sorted only if a non-zero priority was ever added and something has
@@ -184,9 +188,9 @@ namespace GarraVel
                     {
                         data.callback(value);
                     }
-                    else
+                    else if (currentListeners.dispatching == 1)
                     {
-                        // A nulled entry is removed here, and i and n are stepped back so the next
+                        // In the outermost dispatch, a nulled entry is removed here, and i and n are stepped back so the next
                         // element is not skipped.
                         list.RemoveAt(i);
                         --i;

@@ -30,6 +30,11 @@ namespace GarraVel
         /// </summary>
         private Dictionary<string, object> componentsByTypeName;
         /// <summary>
+        /// Type names whose entry in componentsByTypeName was stored by a TryGet search rather than
+        /// an explicit registration.
+        /// </summary>
+        private HashSet<string> cachedTypeNames;
+        /// <summary>
         /// Outer key is the type's full name, inner key is the registration name; each pair maps to
         /// at most one component.
         /// </summary>
@@ -52,6 +57,7 @@ namespace GarraVel
         public GameComponents()
         {
             componentsByTypeName = new Dictionary<string, object>();
+            cachedTypeNames = new HashSet<string>();
             componentsByTypeNameAndName = new Dictionary<string, Dictionary<string, object>>();
 
             components = new List<object>();
@@ -78,6 +84,7 @@ namespace GarraVel
         {
             parent = null;
             componentsByTypeName = null;
+            cachedTypeNames = null;
             componentsByTypeNameAndName = null;
 
             components = null;
@@ -140,7 +147,8 @@ namespace GarraVel
 
                 object existsInstance;
                 // check component registry for such type is vacant
-                if (componentsByTypeName.TryGetValue(asTypeName, out existsInstance) && existsInstance != null)
+                if (componentsByTypeName.TryGetValue(asTypeName, out existsInstance) && existsInstance != null
+                    && !cachedTypeNames.Contains(asTypeName))
                 {
                     throw new ArgumentException(
                         string.Format(
@@ -150,6 +158,7 @@ namespace GarraVel
 
                 // associate specified type with the component object
                 componentsByTypeName[asTypeName] = component;
+                cachedTypeNames.Remove(asTypeName);
 
                 if (_logger != null)
                 {
@@ -349,6 +358,7 @@ namespace GarraVel
                     {
                         // associate result for this fast access next time
                         componentsByTypeName[typeName] = component;
+                        cachedTypeNames.Add(typeName);
 
                         // return the result - component is assigneble to declared type
                         return (T) component;

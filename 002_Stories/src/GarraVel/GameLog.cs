@@ -155,6 +155,7 @@ namespace GarraVel
             // Starts signalled so Synchronize returns at once while nothing is pending.
             processingLogSaveCompleted = new ManualResetEvent(true);
             saveThread = new Thread(SaveWorker);
+            saveThread.IsBackground = true;
             saveThread.Start();
 
             // Frame 1 is skipped so the static constructor itself is not in the trace.

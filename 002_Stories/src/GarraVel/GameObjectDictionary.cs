@@ -44,15 +44,13 @@ namespace GarraVel
                             string[] names = childName.Split(chars, System.StringSplitOptions.RemoveEmptyEntries);
                             for (int j = 0, namesCount = names.Length; j < namesCount; j++)
                             {
-                                // Dictionary.Add throws ArgumentException when two children share
-                                // a name or alias, leaving _dict partly filled; later reads then
-                                // return that partial map.
-                                _dict.Add(names[j], childGO);
+                                // When two children share a name or alias, the first one keeps it.
+                                if (!_dict.ContainsKey(names[j])) _dict.Add(names[j], childGO);
                             }
                         }
                         else
                         {
-                            _dict.Add(childName, childGO);
+                            if (!_dict.ContainsKey(childName)) _dict.Add(childName, childGO);
                         }
 
                     }

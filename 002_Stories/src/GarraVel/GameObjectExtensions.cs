@@ -550,10 +550,9 @@ namespace GarraVel
 		
 		public static GameObject Clone(this GameObject go)
 		{
-			GameObject go2 = GameObject.Instantiate<GameObject>(go);
-			// worldPositionStays false makes the clone keep its local values under the source's
-			// parent instead of being adjusted to preserve world placement.
-			go2.transform.SetParent(go.transform.parent, false);
+			// Instantiated under the source's parent with the source's local values, so the clone
+			// matches the source's position, rotation and scale.
+			GameObject go2 = GameObject.Instantiate<GameObject>(go, go.transform.parent);
 			return go2;
 		}
 

@@ -159,9 +159,9 @@ namespace GarraVel
             if (!keepParent)
             {
                 var instanceTransform = instance.transform;
-                // ?? does not apply Unity's destroyed-object check, so a destroyed poolTransform
-                // is not replaced by the pool's own transform here.
-                var targetPoolTransform = instanceElement.poolTransform ?? myTransform;
+                // Unity's destroyed-object check applies here, so a destroyed poolTransform
+                // is replaced by the pool's own transform.
+                var targetPoolTransform = instanceElement.poolTransform != null ? instanceElement.poolTransform : myTransform;
                 if (instanceTransform.parent != targetPoolTransform)
                 {
                     instanceTransform.SetParent(targetPoolTransform, false);
@@ -284,9 +284,13 @@ namespace GarraVel
         {
             var instance = createInstance(prefab);
 
-            // ?? skips Unity's fake-null check on GetComponent. It works here only when the lookup
-            // yields a true null.
-            var instanceElement = instance.GetComponent<PoolElement>() ?? instance.AddComponent<PoolElement>();
+            // Unity's null check on GetComponent also catches a fake-null lookup result, so a
+            // missing component is always added.
+            var instanceElement = instance.GetComponent<PoolElement>();
+            if (instanceElement == null)
+            {
+                instanceElement = instance.AddComponent<PoolElement>();
+            }
 
             instanceElement.pool = pool;
             instanceElement.prefab = prefab;

@@ -78,7 +78,14 @@ namespace GarraVel
 						value = iDictionary[key];
 					}
 
-					return (T)value;
+					try
+					{
+						return (T)value;
+					}
+					catch (Exception)
+					{
+						return defaultValue;
+					}
 				}
 				else
 				{

@@ -46,8 +46,8 @@ namespace GarraVel
                 result += WWW.EscapeURL(keys[i]);
                 result += "=";
                 result += WWW.EscapeURL(values[i]);
-                // Pairs after the first are joined with the literal text "&amp;".
-                s = "&amp;";
+                // Pairs after the first are joined with "&".
+                s = "&";
             }
 
             return result;

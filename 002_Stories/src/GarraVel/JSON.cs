@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 
 namespace GarraVel
@@ -229,9 +230,9 @@ namespace GarraVel
 
             try
             {
-              // ConvertFromUtf32 throws for values in 0xD800–0xDFFF, so an escaped surrogate half
-              // is reported as an error.
-              builder.Append(char.ConvertFromUtf32(charVal));
+              // Each escape is appended as one UTF-16 code unit, so an escaped surrogate pair
+              // becomes the original character.
+              builder.Append((char)charVal);
             }
             catch (ArgumentOutOfRangeException)
             {
@@ -357,7 +358,7 @@ namespace GarraVel
       {
         if (isFloatingPoint)
         {
-          return Convert.ToDouble(floatOrIntStr);
+          return Convert.ToDouble(floatOrIntStr, CultureInfo.InvariantCulture);
         }
         else if (isSigned)
         {
@@ -796,7 +797,7 @@ namespace GarraVel
 
     private static void Encode(double number, Builder builder)
     {
-      builder.stringBuilder.Append(Convert.ToString(number));
+      builder.stringBuilder.Append(Convert.ToString(number, CultureInfo.InvariantCulture));
     }
 
     private static void AppendIdention(Builder builder)

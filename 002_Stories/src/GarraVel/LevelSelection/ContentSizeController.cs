@@ -21,8 +21,9 @@ namespace GarraVel.LevelSelection {
 		protected override void Update () {
 			if (followTransform == null) return;
 			if (controlWidth && controlHeight) {
-				ownTransform.sizeDelta = followTransform.sizeDelta + new Vector2(addToWidth, addToHeight);
-			} else {
+				ownTransform.sizeDelta = new Vector2(followTransform.sizeDelta.x + addToWidth, ownTransform.sizeDelta.y);
+			}
+			{
 				if (controlWidth) 	ownTransform.sizeDelta = new Vector2(followTransform.sizeDelta.x + addToWidth, ownTransform.sizeDelta.y);
 				if (controlHeight) {
 					float maxHeight = 0;

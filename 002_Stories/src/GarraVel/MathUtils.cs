@@ -600,7 +600,7 @@ namespace GarraVel
         /// </summary>
         public static Vector2 RandomNormal3()
         {
-            return UnityEngine.Random.rotation * Vector3.one;
+            return ((Vector2)(UnityEngine.Random.rotation * Vector3.one)).normalized;
         }
 
         #endregion
@@ -724,8 +724,7 @@ namespace GarraVel
             int result = Math.DivRem(a, b, out remainder);
             if (remainder != 0)
             {
-                if (remainder > 0) result++;
-                else result--;
+                if ((remainder > 0) == (b > 0)) result++;
             }
 
             return result;
@@ -1814,10 +1813,10 @@ namespace GarraVel
             Vector3 ey = Abs(matrix.MultiplyVector(new Vector3(0, ext.y, 0)));
             Vector3 ez = Abs(matrix.MultiplyVector(new Vector3(0, 0, ext.z)));
             // Bounds takes a full size rather than extents, so each half-width is doubled.
-            // Example: a largest projected half-width of 1.5 on x gives a size of 3 on x.
-            Vector3 nextent = new Vector3(2f * Mathf.Max(ex.x, Mathf.Max(ey.x, ez.x)),
-                                          2f * Mathf.Max(ex.y, Mathf.Max(ey.y, ez.y)),
-                                          2f * Mathf.Max(ex.z, Mathf.Max(ey.z, ez.z)));
+            // Example: a summed projected half-width of 1.5 on x gives a size of 3 on x.
+            Vector3 nextent = new Vector3(2f * (ex.x + ey.x + ez.x),
+                                          2f * (ex.y + ey.y + ez.y),
+                                          2f * (ex.z + ey.z + ez.z));
             return new Bounds(nc, nextent);
         }
 

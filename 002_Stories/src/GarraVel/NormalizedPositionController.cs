@@ -35,9 +35,12 @@ namespace GarraVel
                 !controlX ? transform.position.x : (normalizedPos.x + offset.x) * Screen.width,
                 !controlY ? transform.position.y : (normalizedPos.y + offset.y) * Screen.height
             );
-            // Rescales the resulting local position by the parent's world scale and forces local z
+            // Rescales the controlled axes of the resulting local position by the parent's world scale and forces local z
             // to 0; this runs after the world position is set.
-            transform.localPosition = new Vector3(transform.localPosition.x * transform.parent.lossyScale.x, transform.localPosition.y * transform.parent.lossyScale.y, 0);
+            transform.localPosition = new Vector3(
+                controlX ? transform.localPosition.x * transform.parent.lossyScale.x : transform.localPosition.x,
+                controlY ? transform.localPosition.y * transform.parent.lossyScale.y : transform.localPosition.y,
+                0);
         }
         
     }

@@ -73,6 +73,7 @@ namespace GarraVel
 				{
 					transform.parent = parent;
 				}
+				instance.SetActive( true );
 				if( reuseEvent == true )
 				{
 					instance.SendMessage( "Reuse", SendMessageOptions.DontRequireReceiver );

@@ -92,9 +92,9 @@ namespace GarraVel
 		/// <returns>The child popups.</returns>
 		public IEnumerable<Popup> GetChildPopups()
 		{
-			// The manager's result is discarded, so this always returns an empty list.
+			// Without a manager (before Show or after Close) there are no child popups.
 			if (popupManager != null)
-				popupManager.GetChildPopups(this);
+				return popupManager.GetChildPopups(this);
 
 			return new List<Popup>();
 		}

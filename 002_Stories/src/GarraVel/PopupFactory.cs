@@ -35,11 +35,6 @@ namespace GarraVel
 		/// <returns>If a popup can be loaded in a specific build.</returns>
 		public bool CheckPopup(string name, Type type = null)
 		{
-	    	// In player builds every name is reported as available without a lookup, so a false
-	    	// result can only come from the editor.
-	    	if (Application.isPlaying && !Application.isEditor) {
-	      		return true;
-	    	}
 			GameObject prefab = GetPrefab(name);
 			if (prefab == null)
 			{

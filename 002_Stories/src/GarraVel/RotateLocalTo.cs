@@ -96,8 +96,7 @@ namespace GarraVel
 			} else {
 
 				targetTransform = this.target.transform;
-				// Captured from local angles in their normalised form, which decides which way the
-				// interpolation turns.
+				// Captured from local angles in their normalised form.
 				originalRotation = targetTransform.localEulerAngles;
 			}
 		}
@@ -113,9 +112,13 @@ namespace GarraVel
 			if (targetTransform == null)
 				return;
 
-			// Interpolation happens per Euler component, so it can take the long way around across
-			// 0 and 360 degrees.
-			targetTransform.localEulerAngles = MathUtils.Interpolate (originalRotation, targetRotation, timeRate);
+			// Interpolated per component along the shorter arc, so a 350 to 10 degree change turns
+			// through 20 degrees.
+			Vector3 shortTarget = new Vector3 (
+				originalRotation.x + Mathf.DeltaAngle (originalRotation.x, targetRotation.x),
+				originalRotation.y + Mathf.DeltaAngle (originalRotation.y, targetRotation.y),
+				originalRotation.z + Mathf.DeltaAngle (originalRotation.z, targetRotation.z));
+			targetTransform.localEulerAngles = MathUtils.Interpolate (originalRotation, shortTarget, timeRate);
 		}
 	}
 }

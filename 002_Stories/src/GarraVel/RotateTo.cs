@@ -22,8 +22,8 @@ namespace GarraVel
 		protected RotateTo (Vector3 rotation, float _duration)
 			: base (_duration)
 		{
-			// World Euler angles; the start is read back normalised, so the blend can run around
-			// the long way.
+			// World Euler angles; the start is read back normalised, and the blend takes the shorter
+			// way round.
 			this.targetRotation = rotation;
 		}
 
@@ -110,9 +110,13 @@ namespace GarraVel
 			if (targetTransform == null)
 				return;
 
-			// Interpolated per component, so a 350 to 10 degree change turns through 340 degrees,
-			// not 20.
-			targetTransform.eulerAngles = MathUtils.Interpolate (originalRotation, targetRotation, timeRate);
+			// Interpolated per component along the shorter arc, so a 350 to 10 degree change turns
+			// through 20 degrees.
+			Vector3 shortTarget = new Vector3 (
+				originalRotation.x + Mathf.DeltaAngle (originalRotation.x, targetRotation.x),
+				originalRotation.y + Mathf.DeltaAngle (originalRotation.y, targetRotation.y),
+				originalRotation.z + Mathf.DeltaAngle (originalRotation.z, targetRotation.z));
+			targetTransform.eulerAngles = MathUtils.Interpolate (originalRotation, shortTarget, timeRate);
 		}
 	}
 }

@@ -55,5 +55,13 @@ namespace UnityEngine
 		}
 
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
+
+		/// The shortest signed turn in degrees from current to target, within -180..180.
+		public static float DeltaAngle(float current, float target)
+		{
+			float delta = (target - current) % 360f;
+			if (delta < 0f) delta += 360f;
+			return delta > 180f ? delta - 360f : delta;
+		}
 	}
 }

@@ -11,6 +11,7 @@ namespace GarraVel.SFX
     {
         protected PlayedSound currentMusic;
         protected PlayedSound oldMusic;
+        private PlayedSound spareMusic;
         protected AudioSource source1;
         protected AudioSource source2;
 
@@ -29,13 +30,15 @@ namespace GarraVel.SFX
                 if (fade != 0f)
                 {
                     currentMusic.FadeOut(fade);
-                    // Kept so the next PlayMusic reuses this PlayedSound and its source instead of
-                    // creating a third one.
+                    // Kept so it can fade out while the next PlayMusic starts on the other source's
+                    // PlayedSound instead of creating a third one.
+                    spareMusic = oldMusic;
                     oldMusic = currentMusic;
                 }
                 else
                 {
                     currentMusic.Stop();
+                    spareMusic = currentMusic;
                 }
             }
             currentMusic = null;
@@ -74,7 +77,8 @@ namespace GarraVel.SFX
             }
             else
             {
-                currentMusic = new PlayedSound(source1);
+                // If a stopped track may still be fading out, the new one takes the other source.
+                currentMusic = oldMusic != null ? (spareMusic != null ? spareMusic : new PlayedSound(source2)) : new PlayedSound(source1);
             }
 
             // Music loops unless asked otherwise, and starts with no delay.

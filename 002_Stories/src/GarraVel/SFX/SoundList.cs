@@ -116,11 +116,11 @@ namespace GarraVel.SFX
         {
             foreach (SoundListEntry entry in additionalSoundList.sounds)
             {
-                if (soundsLookup.ContainsKey(entry.id))
+                if (soundsLookup.ContainsKey(entry.id) && soundsLookup[entry.id] == entry)
                 {
-                    // Removes every entry with this id, including one that existed before the
-                    // merge.
-                    sounds.RemoveAll(se => se.id == entry.id);
+                    // Removes only the entry that this list added; entries that existed before the
+                    // merge are kept.
+                    sounds.RemoveAll(se => se == entry);
                     soundsLookup.Remove(entry.id);
                     continue;
                 }

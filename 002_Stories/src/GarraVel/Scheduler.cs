@@ -442,7 +442,7 @@ namespace GarraVel
         public void UnscheduleAll()
         {
             // Clears only one list depending on isUpdated: during an update the running tasks stay
-            // in place, and outside one tasksToAdd is left as is.
+            // in place with their actions cleared, and outside one tasksToAdd is left as is.
             if (isUpdated)
             {
                 // Cancel all pending tasks.
@@ -455,6 +455,12 @@ namespace GarraVel
                 }
 
                 tasksToAdd.Clear();
+
+                for (Int32 i = 0, count = tasks.Count; i < count; i++)
+                {
+                    // Just nuke the action... task entry will be removed on next update step.
+                    tasks[i].action = null;
+                }
             }
             else
             {
@@ -531,11 +537,10 @@ namespace GarraVel
                     catch (Exception exception)
                     {
                         // An exception from a repeating task cancels it. Exceptions from a final
-                        // run are swallowed without a log.
+                        // run are logged as well.
+                        Debug.LogException(exception);
                         if (!actionDone)
                         {
-                            Debug.LogException(exception);
-
                             task.action = null;
                             task.tag = null;
 

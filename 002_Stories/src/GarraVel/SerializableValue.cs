@@ -23,7 +23,8 @@ namespace GarraVel
             }
             catch (Exception)
             {
-                return type.type.IsValueType ? Activator.CreateInstance(type.type) : null;
+                Type resolved = type == null ? null : type.type;
+                return resolved != null && resolved.IsValueType ? Activator.CreateInstance(resolved) : null;
             }
         }
         /// <summary>

@@ -28,7 +28,7 @@ namespace GarraVel
                         // we did not find an existing game object
                         // create a new one
                         // but only once
-                        _instance = new GameObject(INSTANCE_NAME);
+                        _instance = new GameObject(INSTANCE_NAME, typeof(SharedGameObject));
                     }
 
                     _instance.transform.hideFlags = HideFlags.DontSave;

@@ -72,6 +72,9 @@ namespace GarraVel
 					}
 					transition.Enter();
 				}
+				if (!active) {
+					return;
+				}
 				// OnFirstEnter runs once per instance, before the first OnEnter.
 				if (firstEnter) {
 					OnFirstEnter();

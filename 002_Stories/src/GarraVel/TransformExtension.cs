@@ -77,7 +77,7 @@ namespace GarraVel
 
         public static void ApplyTransformFrom(this Transform transform, Transform source)
         {
-            transform.localPosition = source.position;
+            transform.localPosition = source.localPosition;
             transform.localRotation = source.localRotation;
             transform.localScale = source.localScale;
         }

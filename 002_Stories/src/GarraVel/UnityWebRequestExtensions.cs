@@ -7,8 +7,8 @@ namespace GarraVel
     {
         public static bool IsError(this UnityWebRequest request)
         {
-			// Only network-level failures are reported here; an HTTP error status is not checked.
-			return request.isNetworkError;
+			// Both network-level failures and HTTP error statuses are reported here.
+			return request.isNetworkError || request.isHttpError;
 		}
     }
 }

@@ -206,8 +206,8 @@ namespace GarraVel
         }
 
         /// <summary>
-        /// The delta divided by its float magnitude goes through the float division operator, which
-        /// truncates the divisor to int first; (3,4) with magnitude 5 gives (0,0).
+        /// The step along the delta is computed in float and rounded to the nearest cell, so it is
+        /// not exactly maxDistanceDelta long.
         /// </summary>
         public static Vector2i MoveTowards(Vector2i current, Vector2i target, int maxDistanceDelta)
         {
@@ -220,7 +220,7 @@ namespace GarraVel
             {
                 return target;
             }
-            return current + ((Vector2i)(delta / magnitude)) * maxDistanceDelta;
+            return current + FromVector2Rounded(delta.ToVector2() / magnitude * maxDistanceDelta);
         }
 
         public static Vector2i Scale(Vector2i a, Vector2i b)

@@ -132,6 +132,7 @@ public class MeasureTime
     measures.Sort(CompareMeasures);
     foreach (var measur in measures)
       str.Append((measur.Value / amount).ToString() + " : " + measur.Key + "\n");
+    Debug.Log(tag + "\n" + str.ToString());
 
     yield return null;
   }

@@ -35,9 +35,9 @@ public sealed class PooledQueue<T> : PooledQueueBase
 
 	public static void Clear()
 	{
-		// typeof(T) equals the key the constructor uses, so this empties the list shared by all
+		// typeof(PooledQueue<T>) equals the key the constructor uses, so this empties the list shared by all
 		// instances of this queue type.
-		Type itemType = typeof (T);
+		Type itemType = typeof (PooledQueue<T>);
 		QueueList list = null;
 		if (PooledQueueBase.allLists.TryGetValue(itemType, out list))
 		{

@@ -57,9 +57,8 @@ namespace Stories
         }
 
         /// <summary>
-        /// Builds bookData from exported JSON. If GlobalVariables holds several entries, each
-        /// replaces bookData, so only the last namespace's variables and enums survive and objects
-        /// are added to that one.
+        /// Builds bookData from exported JSON. If GlobalVariables holds several entries, the first
+        /// one's namespace names bookData and every entry's variables are added to it.
         /// </summary>
         public virtual void Init(string bookJSON)
         {
@@ -70,14 +69,18 @@ namespace Stories
             var globalVariablesNodes = mappings.TryGetDictionaryElement<IList>("GlobalVariables");
             var objectDefinitions = mappings.TryGetDictionaryElement<IList>("ObjectDefinitions");
 
+            bookData = null;
             foreach (IDictionary globalVariablesNode in globalVariablesNodes)
             {
-                bookData = new ArticyBookData(globalVariablesNode.TryGetDictionaryElement<string>("Namespace"));
+                if (bookData == null)
+                {
+                    bookData = new ArticyBookData(globalVariablesNode.TryGetDictionaryElement<string>("Namespace"));
+                    bookData.AddEnums(objectDefinitions);
+                    // Forwards book-level change events to this component's own listeners, so
+                    // subscribers need not rebind when bookData is rebuilt.
+                    bookData.onVariableValueChanged += (variable) => { onVariableValueChanged?.Invoke(variable); };
+                }
                 bookData.AddVariables(globalVariablesNode.TryGetDictionaryElement<IList>("Variables"));
-                bookData.AddEnums(objectDefinitions);
-                // Forwards book-level change events to this component's own listeners, so
-                // subscribers need not rebind when bookData is rebuilt.
-                bookData.onVariableValueChanged += (variable) => { onVariableValueChanged?.Invoke(variable); };
             }
 
             var packages = mappings.TryGetDictionaryElement<IList>("Packages");
@@ -221,7 +224,7 @@ namespace Stories
                 // Keeps the longest distance found. An end node gets 1 and its predecessor 2; a
                 // node reachable from ends 2 and 4 hops away ends at 4, so the walk repeats
                 // whenever a longer path appears.
-                if (node.nodesUntilEnd == 0 || node.nodesUntilEnd < count)
+                if ((node.nodesUntilEnd == 0 || node.nodesUntilEnd < count) && count <= bookData.objects.Count)
                 {
                     node.nodesUntilEnd = count;
                     foreach (var prevNode in node.prevNodes)

@@ -73,13 +73,13 @@ public class BasicLoadedAssetsProvider
 
 	/// <summary>
 	/// Cuts at the first dot, so "a/b.x.png" gives "b". A dot in a folder name before the last
-	/// slash makes the length negative and Substring throws.
+	/// slash is not taken as the cut.
 	/// </summary>
 	protected string ExtractAssetName(string name)
 	{
 		int startIndex = name.LastIndexOf("/") + 1;
 
-		int endIndex = name.IndexOf(".");
+		int endIndex = name.IndexOf(".", startIndex);
 
 		if ( endIndex > -1 )
 		{

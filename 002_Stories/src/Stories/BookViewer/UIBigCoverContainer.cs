@@ -152,9 +152,8 @@ namespace Stories.BookViewer
 
             if (closest != null)
             {
-                // Cover objects are named after bigCoverId, so this finds a book only when its
-                // bookId equals that id; otherwise no focus event is sent.
-                GameConfigBookDefinition book = activeBooks.Find((GameConfigBookDefinition def) => def.bookId == closest.name);
+                // Cover objects are named after bigCoverId, so the book is found by that id.
+                GameConfigBookDefinition book = activeBooks.Find((GameConfigBookDefinition def) => def.bigCoverId == closest.name);
 
 
                 //this stops the scroll view neither forward or backward
@@ -170,11 +169,11 @@ namespace Stories.BookViewer
 
         /// <summary>
         /// Tweens the container so the given book's cover sits at the viewport's left edge; throws
-        /// if no cover is named after its bookId.
+        /// if no cover is named after its bigCoverId.
         /// </summary>
         public void SnapTo(GameConfigBookDefinition currentBook)
         {
-            UIBookViewerCoverElement snapTo = coverObjects.Find((UIBookViewerCoverElement cover) => cover.name == currentBook.bookId);
+            UIBookViewerCoverElement snapTo = coverObjects.Find((UIBookViewerCoverElement cover) => cover.name == currentBook.bigCoverId);
             currentCover = snapTo;
 
             RectTransform snapToRectTransform = snapTo.GetComponent<RectTransform>();

@@ -299,7 +299,7 @@ namespace Stories.BookViewer
                     }
                     else
                     {
-                        nextBookToSelect = currentBookIndex != 0 ? activeBooks[currentBookIndex - 1] : activeBooks[activeBooks.Count - 1];
+                        nextBookToSelect = currentBookIndex > 0 ? activeBooks[currentBookIndex - 1] : activeBooks[activeBooks.Count - 1];
                     }
                 }
             }

@@ -77,8 +77,8 @@ namespace Stories
 
 		public override bool IsValid()
 		{
-            // A part of zero or less is rejected, so callers must number parts from above zero.
-            return !string.IsNullOrEmpty(bgId) && bgPart > 0f;
+            // A negative part is rejected; zero marks the start of the background.
+            return !string.IsNullOrEmpty(bgId) && bgPart >= 0f;
         }
 
 		public override void CleanListeners()

@@ -71,8 +71,8 @@ public class DeepLinkingManager
         PlayerInventory playerInventory = gameComponents.TryGet<PlayerInventory>();
         PlayerWallet playerWallet = gameComponents.TryGet<PlayerWallet>();
         eventDispatcher.Dispatch(new KeysEvent("UPDATE_KEY_VALUE", 0, playerInventory.keys));
-        // Uses updatedData, which is null unless OnPlayerDataUpdated ran first.
-        eventDispatcher.Dispatch(new DiamondsEvent("DIAMONDS_UPDATED", 0, playerWallet.diamonds-updatedData.currencies[0].delta));
+        // Subtracts the pending delta only when OnPlayerDataUpdated ran first; otherwise shows the balance as is.
+        eventDispatcher.Dispatch(new DiamondsEvent("DIAMONDS_UPDATED", 0, updatedData != null ? playerWallet.diamonds-updatedData.currencies[0].delta : playerWallet.diamonds));
 
         eventDispatcher.Dispatch(new KeysEvent("UPDATE_NEXT_KEY_TIME", false, 0L));
     }

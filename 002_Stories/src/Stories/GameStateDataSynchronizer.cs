@@ -85,11 +85,13 @@ namespace Stories
 				jsonData = Regex.Unescape(jsonData);
 				data = JsonUtility.FromJson<PlayerGameStateData>(jsonData);
 
-				// When parsing fails, data stays null and the error is only logged. Later calls
-				// that read data assume it is set.
+				// When parsing fails, the error is logged and empty data is used. It is never
+				// saved, so the stored state is left as it is.
 				if (data == null)
 				{
 					Debug.LogError("Failed parsing user json - " + jsonData);
+					data = new PlayerGameStateData();
+					disableSynchronization = true;
 				}
 			}
 
@@ -563,7 +565,7 @@ namespace Stories
 
 				if (characterManager.hiddenCharacterMiddle != null)
 				{
-					currentChapter.hiddenSpeakers.Add(new HiddenCharacterGameStateData(characterManager.middleCharacter.id, characterManager.middleCharacterSide));
+					currentChapter.hiddenSpeakers.Add(new HiddenCharacterGameStateData(characterManager.hiddenCharacterMiddle.id, characterManager.hiddenCharacterMiddleSide));
 				}
 
 				if (characterManager.hiddenCharacterLeft != null)

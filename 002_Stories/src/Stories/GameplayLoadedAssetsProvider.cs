@@ -149,7 +149,7 @@ namespace Stories
 		{
 			int startIndex = name.LastIndexOf("/") + 1;
 			
-			int endIndex = name.IndexOf(".");
+			int endIndex = name.IndexOf(".", startIndex);
 			
 			if ( endIndex > -1 )
 			{

@@ -76,7 +76,9 @@ namespace Stories
 			}
 			// One finished load frees a slot, so only the oldest queued url is started.
 			if(loadedAssets.Count < MAX_LOADED_ASSETS && loadingQueue.Count > 0) {
-				Spil.Instance.LoadImage(this, loadingQueue.PopFirst(), 512, 512, TextureFormat.RGB24);
+				string nextUrl = loadingQueue.PopFirst();
+				loadedAssets.Push(nextUrl);
+				Spil.Instance.LoadImage(this, nextUrl, 512, 512, TextureFormat.RGB24);
 			}
 		}
 

@@ -74,6 +74,8 @@ namespace Stories
             {
                 // Handlers are attached before UserLogin so a result that arrives quickly is not
                 // missed; each handler detaches them again.
+                Spil.Instance.OnLoginSuccessful -= OnLoginSuccessful;
+                Spil.Instance.OnLoginFailed -= OnLoginFailed;
                 Spil.Instance.OnLoginSuccessful += OnLoginSuccessful;
                 Spil.Instance.OnLoginFailed += OnLoginFailed;
                 Spil.Instance.UserLogin(at.UserId, "facebook", at.TokenString);
@@ -95,6 +97,8 @@ namespace Stories
             Spil.Instance.OnLogoutSuccessful -= OnLogoutSuccessful;
             Spil.Instance.OnLogoutFailed -= OnLogoutFailed;
             Spil.Instance.UserPlayAsGuest();
+            Spil.Instance.OnLoginSuccessful -= OnLoginSuccessful;
+            Spil.Instance.OnLoginFailed -= OnLoginFailed;
             Spil.Instance.OnLoginSuccessful += OnLoginSuccessful;
             Spil.Instance.OnLoginFailed += OnLoginFailed;
             FinishLogin(false);
@@ -115,6 +119,8 @@ namespace Stories
             }
             else
             {
+                Spil.Instance.OnLoginSuccessful -= OnLoginSuccessful;
+                Spil.Instance.OnLoginFailed -= OnLoginFailed;
                 Spil.Instance.OnLoginSuccessful += OnLoginSuccessful;
                 Spil.Instance.OnLoginFailed += OnLoginFailed;
                 Spil.Instance.UserLogin(result.AccessToken.UserId, "facebook", result.AccessToken.TokenString);
@@ -134,10 +140,17 @@ namespace Stories
 
         void OnLoginSuccessful(bool resetData, string socialProvider, string socialId, bool isGuest)
         {
+            Spil.Instance.OnLoginSuccessful -= OnLoginSuccessful;
+            Spil.Instance.OnLoginFailed -= OnLoginFailed;
+
+            Spil.Instance.OnUserDataAvailable -= OnUserDataAvailable;
+            Spil.Instance.OnUserDataSyncError -= OnUserDataSyncError;
+            Spil.Instance.OnUserDataMergeConflict -= OnUserDataMergeConflict;
             Spil.Instance.OnUserDataAvailable += OnUserDataAvailable;
             Spil.Instance.OnUserDataSyncError += OnUserDataSyncError;
             Spil.Instance.OnUserDataMergeConflict += OnUserDataMergeConflict;
 
+            Spil.Instance.OnAuthenticationError -= OnAuthenticationError;
             Spil.Instance.OnAuthenticationError += OnAuthenticationError;
 
             // When Spil asks for a reset, local data is wiped instead of fetching the stored user
@@ -217,6 +230,8 @@ namespace Stories
         {
             Spil.Instance.OnUserDataMergeSuccessful -= OnMergeSuccessful;
             Spil.Instance.OnUserDataMergeFailed -= OnMergeFailed;
+            Spil.Instance.OnUserDataMergeSuccessful += OnMergeSuccessful;
+            Spil.Instance.OnUserDataMergeFailed += OnMergeFailed;
             UnityEngine.Debug.LogError("Merge Failed!");
             // The dialog is given the same data and type so the user can retry the same merge.
             Spil.Instance.ShowMergeFailedDialog("Merge Failed", "User Data could not be merged. Please try again!", "Try Again", mergeData, mergeType);

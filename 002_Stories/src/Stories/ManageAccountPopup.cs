@@ -23,14 +23,15 @@ namespace Stories
 
         private void OnFBConnect(GarraVel.Event obj)
         {
-            // Unregisters here because this popup has no OnClosed cleanup; a cancel leaves the
-            // handler registered.
+            // Unregisters here because this popup has no OnClosed cleanup; OnCancel also
+            // unregisters the handler.
             eventDispatcher.Unregister("CONNECT_COMPLETE", OnFBConnect);
             Close(StoriesSounds.POPUP_CLOSE);
         }
 
         public void OnCancel()
         {
+            eventDispatcher.Unregister("CONNECT_COMPLETE", OnFBConnect);
             Close(StoriesSounds.POPUP_CLOSE);
         }
 

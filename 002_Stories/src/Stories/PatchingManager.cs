@@ -117,8 +117,12 @@ namespace Stories
 			{
 				playerBook.chapters.Remove(playerChapter);
 			}
+			else
+			{
+				playerChapter.contentVersion = patchVersion;
+			}
 
-			if (playerBook.bookmark.chapterId == playerChapter.chapterId)
+			if (playerBook.bookmark != null && playerBook.bookmark.chapterId == playerChapter.chapterId)
 			{
 				playerBook.bookmark = null;
 			}

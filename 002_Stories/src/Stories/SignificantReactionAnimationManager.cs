@@ -68,10 +68,13 @@ namespace Stories
 
 		/// <summary>
 		/// Keyed by character, so a character can have only one queued reaction. Queuing a second
-		/// reaction for a character already in the queue makes Dictionary.Add throw.
+		/// reaction for a character already in the queue replaces the queued one.
 		/// </summary>
 		protected Dictionary<ArticyCharacter, ReactionData> animationQueue
 			= new Dictionary<ArticyCharacter, ReactionData>();
+
+		private Queue<KeyValuePair<string, string>> narratorQueue
+			= new Queue<KeyValuePair<string, string>>();
 
 		private void Awake()
 		{
@@ -122,12 +125,17 @@ namespace Stories
 		}
 
 		/// <summary>
-		/// Narrator popups skip the queue and the isAnimating check. If one arrives during another
-		/// popup, Show logs an error and it is not played, but its text has already replaced the
-		/// current one.
+		/// Narrator popups that arrive during another popup wait in their own queue and play
+		/// before queued character reactions.
 		/// </summary>
 		private void ShowNarratorAnimation(string narratorKey, string narratorValue)
 		{
+			if (significantReactionAnimation.isAnimating)
+			{
+				narratorQueue.Enqueue(new KeyValuePair<string, string>(narratorKey, narratorValue));
+				return;
+			}
+
 			significantReactionAnimation.gameObject.SetActive(true);
 			
 			significantReactionAnimation.SetNarratorText(narratorKey, narratorValue);
@@ -140,7 +148,7 @@ namespace Stories
 		{
 			if (significantReactionAnimation.isAnimating)
 			{
-				animationQueue.Add(character, new ReactionData(reaction, customizationKey));
+				animationQueue[character] = new ReactionData(reaction, customizationKey);
 
 				return;
 			}
@@ -166,7 +174,12 @@ namespace Stories
 		protected void OnAnimationComplete()
 		{
 			
-			if (animationQueue.Count > 0)
+			if (narratorQueue.Count > 0)
+			{
+				var narrator = narratorQueue.Dequeue();
+				ShowNarratorAnimation(narrator.Key, narrator.Value);
+			}
+			else if (animationQueue.Count > 0)
 			{
 				// Dictionary order is not guaranteed, so queued reactions may not play in the
 				// order they arrived.

@@ -192,7 +192,9 @@ namespace Stories {
 		
 		protected override void OnExit() {
 			base.OnExit();
-			screen.Close();
+			if ( screen != null ) {
+				screen.Close();
+			}
 			eventDispatcher.Unregister("GO_TO_SHOP", OnGoToShop);
 			eventDispatcher.Unregister("BACK", OnBack);
 			eventDispatcher.Unregister("CHAPTER_START", OnChapterStart);

@@ -38,6 +38,7 @@ namespace Stories
 
         protected int currentChapterId = -1;
         protected BookGameStateData bookData;
+        private GameObject bannerInstance;
         
         public void Init(GameConfigBookDefinition bookConfig, List<GameConfigCharacterChapterDefinition> chapters, TokenColor tokenColor)
         {
@@ -64,10 +65,16 @@ namespace Stories
             greenToken.SetActive(tokenColor == TokenColor.GREEN);
 
             // The banner is optional. A missing asset leaves the container empty.
+            if (bannerInstance != null)
+            {
+                Destroy(bannerInstance);
+                bannerInstance = null;
+            }
             var bannerPrefab = assetProvider.GetObject<GameObject>(token.bannerId);
             if (bannerPrefab != null)
             {
-                ((Instantiate(bannerPrefab, characterImageContainer)).transform as RectTransform).anchoredPosition = Vector3.zero;
+                bannerInstance = Instantiate(bannerPrefab, characterImageContainer);
+                (bannerInstance.transform as RectTransform).anchoredPosition = Vector3.zero;
             }
 
             // Extra slots are hidden. Chapters beyond chapterInfos.Length are not shown.

@@ -191,9 +191,8 @@ namespace Stories
 			// Cleared first so a loading sprite from a previously focused book is never kept; a
 			// new one is stored only once its image arrives.
 			parent.StoreValue("LOADING_DATA", new LoadingStateData(null));
-			// Only the first loading screen is used, and only for released books. The [0] index
-			// assumes a non-empty array.
-			if (book != null && book.loadingScreens != null && book.loadingScreens[0] != null && book.isReleased) 
+			// Only the first loading screen is used, and only for released books.
+			if (book != null && book.loadingScreens != null && book.loadingScreens.Length > 0 && book.loadingScreens[0] != null && book.isReleased) 
 			{
 				GetLoadingScreenImage(book.loadingScreens [0]);
 			}

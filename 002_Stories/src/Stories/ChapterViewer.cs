@@ -162,8 +162,11 @@ namespace Stories
 			_dataSynchronizer.data.currentScreenData.bookId = bookId;
 			_dataSynchronizer.SetDirty();
 
-			// Only the first loading screen is preloaded. The book config must list at least one.
-			GetLoadingScreenImage(bookConfig.loadingScreens[0]);
+			// Only the first loading screen is preloaded, if the book lists one.
+			if (bookConfig.loadingScreens.Length > 0)
+			{
+				GetLoadingScreenImage(bookConfig.loadingScreens[0]);
+			}
 		}
 
 		private void GetLoadingScreenImage(string loadingScreenName)

@@ -91,8 +91,7 @@ namespace Stories {
 				return;
 			} 
 			
-			// Accessing index 0 throws on an empty loadingScreens array.
-			if (bookConfig != null && bookConfig.loadingScreens != null && bookConfig.loadingScreens[0] != null)
+			if (bookConfig != null && bookConfig.loadingScreens != null && bookConfig.loadingScreens.Length > 0 && bookConfig.loadingScreens[0] != null)
 			{
 				// The image loads asynchronously and may arrive after gameplay has started;
 				// LOADING_DATA is then stored late or not at all.

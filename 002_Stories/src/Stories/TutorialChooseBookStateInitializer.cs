@@ -1,6 +1,7 @@
 namespace Stories
 {
 	using System.Collections.Generic;
+	using System.Linq;
 	using GarraVel.AssetBundles;
 	using UnityEngine;
 
@@ -65,7 +66,7 @@ namespace Stories
 				GameConfigBookDefinition book = gameConfig.GetBook(tutorialBook.bookId);
 				if (book != null)
 				{
-					if (book.loadingScreens != null)
+					if (book.loadingScreens != null && book.loadingScreens.Any())
 					{
 						if (book.loadingScreens[0] != null)
 						{

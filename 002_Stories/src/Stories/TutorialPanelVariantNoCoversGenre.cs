@@ -57,7 +57,7 @@ namespace Stories
 				book2Definition = gameConfig.GetBook(gameConfig.tutorialBooks[1].bookId);
 			}
 			if(book2Definition == null) {
-				Debug.LogError("Book with id " + gameConfig.tutorialBooks[1].bookId + " not found in game config but is set as tutorial book!");
+				if(gameConfig.tutorialBooks.Count >= 2) Debug.LogError("Book with id " + gameConfig.tutorialBooks[1].bookId + " not found in game config but is set as tutorial book!");
 				genreName2.gameObject.SetActive(false);
 			} else {
 				genreName2.text = Zallezo.GetString(book2Definition.category, book2Definition.category);

@@ -73,7 +73,9 @@ namespace Stories
 				book2Definition = gameConfig.GetBook(gameConfig.tutorialBooks[1].bookId);
 			}
 			if(book2Definition == null) {
-				Debug.LogError("Book with id " + gameConfig.tutorialBooks[1].bookId + " not found in game config but is set as tutorial book!");
+				if(gameConfig.tutorialBooks.Count >= 2) {
+					Debug.LogError("Book with id " + gameConfig.tutorialBooks[1].bookId + " not found in game config but is set as tutorial book!");
+				}
 				book2Cover.gameObject.SetActive(false);
 				book2Name.gameObject.SetActive(false);
 			} else {

@@ -54,8 +54,8 @@ namespace Stories
 			RectTransform t = this.transform as RectTransform;
 			RectTransform f = foreground == null ? null : foreground.transform as RectTransform;
 		    
-			// Both tweens call NotifyBgPartChange, so a background with a foreground raises the
-			// completion callback twice.
+			// Only the background tween calls NotifyBgPartChange, so the completion callback is
+			// raised once even when there is a foreground.
 			if (animate)
 			{
 				//move along the X axis
@@ -78,7 +78,7 @@ namespace Stories
 							new Vector3(toX, f.anchoredPosition.y),
 							animationTime
 						), 
-						Call.Get(NotifyBgPartChange)
+						Call.Get(() => { })
 					);
 
 					fm.Start(foreground);

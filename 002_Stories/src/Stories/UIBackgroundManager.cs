@@ -147,6 +147,7 @@ namespace Stories {
                     }
                     
 
+                    this.isDelayedPanAnimation = false;
                     if (eve.isPanAnimation)
                     {
                         // The pan is only deferred when it moves away from the entry part.
@@ -280,9 +281,9 @@ namespace Stories {
                 // decides the animation path.
                 this.ShowNewSplitBackground( this.currentSplitBackground == null, eve.animationTime);
 
-                // Throws if ShowNewSplitBackground left currentSplitBackground null, for example
+                // Skipped if ShowNewSplitBackground left currentSplitBackground null, for example
                 // when the asset is missing.
-                if (this.currentSplitBackground.currentEffect != eve.bgEffect)
+                if (this.currentSplitBackground != null && this.currentSplitBackground.currentEffect != eve.bgEffect)
                 {
                     this.ApplyEffect(eve.bgEffect, eve.mainBg, eve.bgEffectValue);
                 }
@@ -671,11 +672,11 @@ namespace Stories {
 
         bool toggleSplitScreen = false;
         /// <summary>
-        /// The Space key toggles the split mask on and off in every build.
+        /// The Space key toggles the split mask on and off in debug builds.
         /// </summary>
         private void Update()
         {
-            if (Input.GetKeyDown(KeyCode.Space))
+            if (debug.isDebugBuild && Input.GetKeyDown(KeyCode.Space))
             {
                 toggleSplitScreen = !toggleSplitScreen;
                 this.SetSplitScreenEffect(toggleSplitScreen);

@@ -289,7 +289,7 @@ namespace Stories
 			}
 			if (currentHair == null || currentHair.name != hair)
 			{
-				if (currentHead != null)
+				if (currentHair != null)
 				{
 					currentHair.gameObject.SetActive(false);
 				}
@@ -324,6 +324,14 @@ namespace Stories
 			// A new face invalidates the shown mood image, so the mood is reset below.
 			if (currentHead == null || currentHead.name != head)
 			{
+				if (currentHead != null)
+				{
+					currentHead.gameObject.SetActive(false);
+				}
+				if (faceChangesBody && currentBody != null)
+				{
+					currentBody.gameObject.SetActive(false);
+				}
 				currentHead = SetSkinGroup(head, faces);
 				if (faceChangesBody)
 				{

@@ -103,11 +103,12 @@ namespace Stories
 		}
 
 		/// <summary>
-		/// isBookmarked only takes effect on the next SetSelected call, since the selected bookmark
-		/// image is not updated here.
+		/// Setting isBookmarked only takes effect on the next SetSelected call, since the selected
+		/// bookmark image is only hidden here, never shown.
 		/// </summary>
 		public void SetBookmark(bool value) {
 			bookmark.gameObject.SetActive(value);
+			if (!value) { bookmarkSelected.gameObject.SetActive(false); }
 			isBookmarked = value;
 
 		}

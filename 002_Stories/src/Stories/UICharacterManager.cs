@@ -463,6 +463,8 @@ namespace Stories {
                     haloEffect.gameObject.SetActive(true);
                     haloEffect.Reset();
                     haloEffect.StartIn();
+                } else {
+                    eventDispatcher.Dispatch(new CharacterEvent(UIEvents.CHARACTER_ZOOM_IN_COMPLETE, characterEvt.character));
                 }
             } else {
                 Debug.LogError("Zoomed in character should already be entered");
@@ -724,6 +726,7 @@ namespace Stories {
             if (side == CharacterSide.MIDDLE_LEFT || side == CharacterSide.MIDDLE_RIGHT) {
                 bool spread = !IsAwaitingEnteringCharacters(side);
                 if (!spread) {
+                    spread = true;
                     foreach (AwaitingCharacterData data in awaitingEnteringCharacters[side]) {
                         if (data.side == CharacterSide.MIDDLE_LEFT || data.side == CharacterSide.MIDDLE_RIGHT) {
                             spread = false;
@@ -831,7 +834,7 @@ namespace Stories {
         }
 
         void OnCustomizationEnterComplete () {
-            eventDispatcher.Dispatch(new CharacterEvent(UIEvents.CHARACTER_ENTER_COMPLETE, leftCharacter));
+            eventDispatcher.Dispatch(new CharacterEvent(UIEvents.CHARACTER_ENTER_COMPLETE, customizationCharacterSide == CharacterSide.LEFT ? leftCharacter : rightCharacter));
 
         }
 
@@ -1018,7 +1021,8 @@ namespace Stories {
                 }
 
             } else if (aCharacter.fallbackCustomization != ArticyBookData.NONE) {
-                return GetSlotSkin(slot, aBookData.GetCharacterByCustomizationType(aCharacter.characterId, aCharacter.fallbackCustomization));
+                ArticyCharacter otherCharacter = aBookData.GetCharacterByCustomizationType(aCharacter.characterId, aCharacter.fallbackCustomization);
+                return otherCharacter != null ? GetSlotSkin(slot, otherCharacter) : GetSlotDefaultSkin(aCharacter, slot);
             } else {
                 return GetSlotDefaultSkin(aCharacter, slot);
             }
@@ -1057,8 +1061,12 @@ namespace Stories {
             // The queue is emptied after the loop, so each entry enters only once.
             if (IsAwaitingEnteringCharacters(CharacterSide.RIGHT)) {
 
-                foreach (AwaitingCharacterData data in awaitingEnteringCharacters[CharacterSide.RIGHT]) {
-                    EnterCharacter(data.character, data.side, data.mood, data.useFade);
+                if (!awaitingEnteringCharacters[CharacterSide.RIGHT][0].customizationMode) {
+                    foreach (AwaitingCharacterData data in awaitingEnteringCharacters[CharacterSide.RIGHT]) {
+                        EnterCharacter(data.character, data.side, data.mood, data.useFade);
+                    }
+                } else {
+                    EnterCustomizationCharacter(awaitingEnteringCharacters[CharacterSide.RIGHT][0].character);
                 }
                 awaitingEnteringCharacters[CharacterSide.RIGHT].Clear();
 

@@ -40,9 +40,12 @@ namespace Stories
 				currentImage.transform.localScale = Vector3.one;
 			}
 
-			// With a null picture and no earlier image, currentImage stays null and this line
-			// throws.
-			bgSizeController.followTransform = currentImage.transform as RectTransform;
+			// With a null picture and no earlier image, currentImage stays null and there is
+			// nothing to follow.
+			if (currentImage != null)
+			{
+				bgSizeController.followTransform = currentImage.transform as RectTransform;
+			}
 			bgSizeController.ForceUpdate();
 
 			if (layoutSizeController != null)

@@ -332,7 +332,7 @@ namespace Stories
                 {
                     messanger.SetBookmark(evt.instant, false);
                 }
-                else
+                else if (currentDialogBox != null)
                 {
                     currentDialogBox.SetBookmark(evt.instant, false);
                 }
@@ -476,7 +476,7 @@ namespace Stories
                         else
                         {
                             GameObject prefab = assetProvdider.GetObject<GameObject>(evt.chirrupPicture);
-                            chirrup.ShowPictureDialog(evt.speaker, prefab, evt.speaker == null ? null : assetProvdider.GetObject<GameObject>(evt.speaker.phoneAssetID), Zallezo.GetString(evt.speaker.chirrupUserNameLocKey, evt.speaker.defaultChirrupUserName), GetSpeakerName(evt.speaker));
+                            chirrup.ShowPictureDialog(evt.speaker, prefab, evt.speaker == null ? null : assetProvdider.GetObject<GameObject>(evt.speaker.phoneAssetID), evt.speaker == null ? evt.chirrupAnonymousUserName : Zallezo.GetString(evt.speaker.chirrupUserNameLocKey, evt.speaker.defaultChirrupUserName), GetSpeakerName(evt.speaker));
                         }
 
                     }

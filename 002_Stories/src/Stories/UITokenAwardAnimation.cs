@@ -56,8 +56,53 @@ namespace Stories
 
 		protected GameObject currentIcon;
 
+		private Sprite greySprite;
+
 		public void Awake()
 		{
+			greySprite = tokenImage.sprite;
+
+			// Added once, so a pooled instance that is shown again runs these steps a single time.
+			tweenBounceInScale.onComplete += () =>
+			{
+				tweenPosition.StartIn();
+				tweenHorizontalPosition.StartIn();
+				
+				// Scale out begins at 0.5 s after the bounce, fading at 0.75 s, and the text
+				// rise with its sound at 1.25 s.
+				tweenSequence1 = GarraVel.Delayed.Call(0.5f, () =>
+				{
+					tweenOutScale.StartIn();
+				}, null);
+
+				tweenSequence1Token = tweenSequence1.token;
+
+				tweenSequence2 = GarraVel.Delayed.Call(0.75f, () =>
+				{
+					glowAlphaTween.StartIn();
+					tokenAlphaTween.StartIn();
+					
+					textScale.StartIn();
+					textAlpha.StartIn();
+				}, null);
+
+				tweenSequence2Token = tweenSequence2.token;
+				
+				tweenSequence3 = GarraVel.Delayed.Call(1.25f, () =>
+				{
+					textPosition.startPosition = text.rectTransform.position;
+					textPosition.endPosition =
+						new Vector3(text.rectTransform.position.x, text.rectTransform.position.y + 100f, 0f);
+					
+					textPosition.StartIn();
+					
+					GarraVel.MonoSingleton<SoundManager>.instance
+						.PlaySound<StoriesSounds>(StoriesSounds.CHARACTER_TOKEN_COLLECTED);
+				}, null);
+
+				tweenSequence3Token = tweenSequence3.token;
+			};
+
 			// textPosition is the last step of the animation, so its completion marks the end;
 			// TweenBase.Finish sets STOPPED before it reports, so this check always holds.
 			textPosition.onComplete += () =>
@@ -86,8 +131,9 @@ namespace Stories
 				case UITokenColor.RED:
 					tokenImage.sprite = redSprite;
 					break;
-				// Grey keeps the prefab's current sprite.
+				// Grey uses the prefab's original sprite.
 				case UITokenColor.GREY:
+					tokenImage.sprite = greySprite;
 					break;
 				default:
 					tokenImage.sprite = blueSprite;
@@ -135,48 +181,6 @@ namespace Stories
 			// The delay staggers several tokens that play at once.
 			seq = GarraVel.Delayed.Call(initialDelay, () =>
 			{
-				// This handler is added on every Show. A pooled instance that is shown again runs
-				// the earlier handlers too.
-				tweenBounceInScale.onComplete += () =>
-				{
-					tweenPosition.StartIn();
-					tweenHorizontalPosition.StartIn();
-					
-					// Scale out begins at 0.5 s after the bounce, fading at 0.75 s, and the text
-					// rise with its sound at 1.25 s.
-					tweenSequence1 = GarraVel.Delayed.Call(0.5f, () =>
-					{
-						tweenOutScale.StartIn();
-					}, null);
-
-					tweenSequence1Token = tweenSequence1.token;
-
-					tweenSequence2 = GarraVel.Delayed.Call(0.75f, () =>
-					{
-						glowAlphaTween.StartIn();
-						tokenAlphaTween.StartIn();
-						
-						textScale.StartIn();
-						textAlpha.StartIn();
-					}, null);
-
-					tweenSequence2Token = tweenSequence2.token;
-					
-					tweenSequence3 = GarraVel.Delayed.Call(1.25f, () =>
-					{
-						textPosition.startPosition = text.rectTransform.position;
-						textPosition.endPosition =
-							new Vector3(text.rectTransform.position.x, text.rectTransform.position.y + 100f, 0f);
-						
-						textPosition.StartIn();
-						
-						GarraVel.MonoSingleton<SoundManager>.instance
-							.PlaySound<StoriesSounds>(StoriesSounds.CHARACTER_TOKEN_COLLECTED);
-					}, null);
-
-					tweenSequence3Token = tweenSequence3.token;
-				};
-
 				tweenBounceInScale.StartIn();
 				tweenInAlpha.StartIn();
 

@@ -100,8 +100,8 @@ public abstract class TweenBase : MonoBehaviour
             }
             else if(type == TweenBase.AnimationType.PING_PONG)
             {
-                // Looping types are marked OUT before the final value is written, though Finish or
-                // a stopped state may follow.
+                // Looping types are marked OUT while the final value is written; STOPPED is set
+                // right after.
                 _currentState = TweenState.OUT;
                 UpdateValue(1);
             }
@@ -111,6 +111,8 @@ public abstract class TweenBase : MonoBehaviour
                 UpdateValue(1);
             }
         }
+
+        _currentState = TweenState.STOPPED;
 
         if(dispatchCompleteEvent)
         { Finish(); }

@@ -3,8 +3,8 @@ using UnityEngine.UI;
 using GarraVel;
 
 /// <summary>
-/// Edges are stored as insets: left and bottom match offsetMin, right and top are stored as the
-/// negated offsetMax.
+/// Edges are stored as insets: left and bottom match offsetMin, right is stored as the negated
+/// offsetMax.x and top as offsetMax.y.
 /// </summary>
 public class TweenRectTransformSize : TweenBase
 {	
@@ -42,9 +42,9 @@ public class TweenRectTransformSize : TweenBase
 		startBottom = _transform.offsetMin.y;
 		startLeft = _transform.offsetMin.x;
 		startRight = -_transform.offsetMax.x;
-		// Top is negated when cached but not when applied, so a cached top of 10 is applied as
-		// offsetMax.y -10.
-		startTop = -_transform.offsetMax.y;
+		// Top is not negated when cached nor when applied, so a cached offsetMax.y of 10 is
+		// applied as 10.
+		startTop = _transform.offsetMax.y;
 	}
 	
 	public override void CacheCurrentAsFinishValue()
@@ -53,7 +53,7 @@ public class TweenRectTransformSize : TweenBase
 		endBottom = _transform.offsetMin.y;
 		endLeft = _transform.offsetMin.x;
 		endRight = -_transform.offsetMax.x;
-		endTop = -_transform.offsetMax.y;
+		endTop = _transform.offsetMax.y;
 	}
 
     /// <summary>

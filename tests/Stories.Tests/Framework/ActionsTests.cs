@@ -52,6 +52,55 @@ namespace Stories.Tests.Framework
 		}
 
 		[Fact]
+		public void PingPongTweenStoppedAtItsFinishValueStaysThere()
+		{
+			var go = new GameObject("pulse");
+			var tween = go.AddComponent<TweenScale>();
+			tween.type = TweenBase.AnimationType.PING_PONG;
+			tween.animationIn = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+			tween.animationOut = AnimationCurve.Linear(0f, 1f, 1f, 0f);
+			tween.endScale = Vector3.one * 2f;
+			int completed = 0;
+			tween.onComplete = () => completed++;
+			tween.StartIn();
+			EngineHost.Run(10);
+
+			tween.Stop(true, false);
+			EngineHost.Run(60);
+
+			Assert.False(tween.isPlaying);
+			Assert.Equal(Vector3.one * 2f, go.transform.localScale);
+			Assert.Equal(0, completed);
+		}
+
+		[Fact]
+		public void RectSizeTweenKeepsACachedRectAndAppliesTopAsSet()
+		{
+			var go = new GameObject("feed", typeof(RectTransform));
+			var rect = go.GetComponent<RectTransform>();
+			rect.offsetMin = new Vector2(5f, 10f);
+			rect.offsetMax = new Vector2(-20f, 40f);
+			var tween = go.AddComponent<TweenRectTransformSize>();
+			tween.animationIn = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+			tween.inDuration = 0.1f;
+			tween.CacheCurrentAsStartValue();
+			tween.CacheCurrentAsFinishValue();
+			tween.StartIn();
+			EngineHost.Run(10);
+
+			Assert.Equal(new Vector2(5f, 10f), rect.offsetMin);
+			Assert.Equal(new Vector2(-20f, 40f), rect.offsetMax);
+
+			// The chirrup feed grows its top from the height it set as offsetMax.y (UIChirrup.ShowDialog).
+			tween.startTop = 40f;
+			tween.endTop = 48f;
+			tween.StartIn();
+			EngineHost.Run(10);
+
+			Assert.Equal(new Vector2(-20f, 48f), rect.offsetMax);
+		}
+
+		[Fact]
 		public void FadeCanvasGroupToAbortsOnATargetWithoutCanvasGroup()
 		{
 			var go = new GameObject("plain");

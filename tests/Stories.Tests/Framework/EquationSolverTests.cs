@@ -58,6 +58,10 @@ namespace Stories.Tests.Framework
 		[InlineData("Trust <= 3 && !Lied", true)]
 		[InlineData("Met != Lied", true)]
 		[InlineData("TRUE", true)]
+		[InlineData("(Book.Met)", true)]
+		[InlineData(" !Book.Met ", false)]
+		[InlineData("!Lied && Met", true)]
+		[InlineData("!Met == Lied", true)]
 		[InlineData("", true)]
 		public void OperatorsFollowTheirPrecedence(string condition, bool expected)
 		{
@@ -69,9 +73,18 @@ namespace Stories.Tests.Framework
 		[InlineData("Met == Trust")]
 		[InlineData("== 3")]
 		[InlineData("3 3 ==  ==")]
+		[InlineData("Ghost")]
+		[InlineData("!Ghost")]
 		public void UnknownVariablesMismatchedTypesAndBrokenExpressionsFail(string condition)
 		{
 			Assert.False(solver.ValidateCondition(condition));
+		}
+
+		[Fact]
+		public void AssignmentWithSpacesAroundTheOperatorWritesALiteral()
+		{
+			solver.CalculateEquation("Book.Lied = true");
+			Assert.True(variables.all["Lied"].boolValue);
 		}
 
 		[Fact]

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using GarraVel;
 using Xunit;
 
@@ -38,6 +39,22 @@ namespace Stories.Tests.Framework
 			Assert.Equal(source["msg"], back["msg"]);
 			Assert.Equal(3UL, back["count"]);
 			Assert.Equal(new List<object> { 1UL, false, "x" }, back["list"]);
+		}
+
+		[Fact]
+		public void FractionsUseADecimalPointUnderAnyCulture()
+		{
+			var culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				Assert.Equal("[1.5]", JSON.Encode(new List<object> { 1.5 }));
+				Assert.Equal(new List<object> { 2.25 }, JSON.Decode("[2.25]"));
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
 		}
 
 		[Fact]

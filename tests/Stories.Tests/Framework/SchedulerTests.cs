@@ -47,6 +47,25 @@ namespace Stories.Tests.Framework
 		}
 
 		[Fact]
+		public void OneShotTaskThatThrowsIsLogged()
+		{
+			var logged = new List<string>();
+			Application.LogCallback log = (message, stack, type) => { if (type == LogType.Exception) logged.Add(message); };
+			Application.logMessageReceived += log;
+			try
+			{
+				Scheduler.Instance.Schedule(() => { throw new InvalidOperationException("once"); }, 0f);
+				EngineHost.Run(2);
+			}
+			finally
+			{
+				Application.logMessageReceived -= log;
+			}
+
+			Assert.Equal(new[] { "InvalidOperationException: once" }, logged);
+		}
+
+		[Fact]
 		public void PreciseTaskFiresOnceItsWallClockTimeHasCome()
 		{
 			var fired = new List<string>();

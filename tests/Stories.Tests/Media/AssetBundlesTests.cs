@@ -79,6 +79,22 @@ namespace Stories.Tests.Media
 		}
 
 		[Fact]
+		public void LoadedAssetsAreKeptByFileNameWhenAFolderNameHasADot()
+		{
+			Manifest(Entry("covers"));
+			Bundle("covers", "Assets/Book1.Covers/cover.txt", "front");
+			var manager = InitializedManager();
+			IAssetBundle loaded = null;
+			manager.LoadBundle("covers", ab => loaded = ab);
+			Assert.True(EngineHost.RunUntil(() => loaded != null, 20));
+			var assets = new Stories.BasicLoadedAssetsProvider();
+
+			assets.ProcessBundle(loaded);
+
+			Assert.Equal("front", assets.GetObject<TextAsset>("cover").text);
+		}
+
+		[Fact]
 		public void VariantWithTheHighestPriorityIsChosen()
 		{
 			Manifest(Entry("ui.hd") + "," + Entry("ui.sd"));
@@ -121,6 +137,24 @@ namespace Stories.Tests.Media
 
 			Assert.NotNull(error);
 			Assert.False(manager.IsInitialized);
+		}
+
+		[Fact]
+		public void SecondBundleLoadsWhenItsDependencyIsAlreadyLoaded()
+		{
+			Manifest(Entry("books", "shared") + "," + Entry("chapters", "shared") + "," + Entry("shared"));
+			Bundle("books", "Assets/Books/book1.json", "{}");
+			Bundle("chapters", "Assets/Chapters/ch1.json", "{}");
+			Bundle("shared", "Assets/Shared/names.txt", "Anna");
+			var manager = InitializedManager();
+			IAssetBundle books = null, chapters = null;
+
+			manager.LoadBundle("books", ab => books = ab);
+			Assert.True(EngineHost.RunUntil(() => books != null, 20));
+			manager.LoadBundle("chapters", ab => chapters = ab);
+			Assert.True(EngineHost.RunUntil(() => chapters != null, 20));
+
+			Assert.False(manager.IsLoadingInProgress);
 		}
 	}
 }

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using GarraVel;
 using GarraVel.Debugging;
+using Stories.Tests.Framework;
 using UnityEngine;
 using Xunit;
 
@@ -66,6 +67,16 @@ namespace Stories.Tests.Media
 			Assert.DoesNotContain(backups, p => p.Contains("00.00.00_1") || p.Contains("00.00.01_1"));
 			Assert.Contains(backups, p => File.ReadAllText(p) == "previous session");
 			Assert.DoesNotContain("previous session", ReadShared(log.GetCurrentLogPath()));
+		}
+
+		[Fact]
+		public void TheWriterThreadDoesNotKeepAQuittingAppAlive()
+		{
+			Directory.CreateDirectory(Application.persistentDataPath);
+			var log = new UnityLogToFile();
+
+			Assert.True(Fields.Get<Thread>(log, "_saveThread").IsBackground);
+			log.Dispose();
 		}
 	}
 }

@@ -57,6 +57,43 @@ namespace Stories.Tests.Media
 		}
 
 		[Fact]
+		public void MusicStartedWhileAStoppedTrackFadesOutKeepsPlaying()
+		{
+			var manager = MediaScene.Sounds(MediaScene.Sound("MENU", 10f), MediaScene.Sound("CHAPTER", 10f));
+
+			manager.PLayMusic("MENU");
+			EngineHost.Run(200);
+			manager.StopMusic(0.5f);
+			manager.PLayMusic("CHAPTER");
+			EngineHost.Run(5);
+			Assert.NotNull(PlayingWith(manager, "MENU"));
+
+			EngineHost.Run(60);
+			Assert.Null(PlayingWith(manager, "MENU"));
+			Assert.NotNull(PlayingWith(manager, "CHAPTER"));
+		}
+
+		[Fact]
+		public void MusicAfterAnInstantStopLeavesTheCrossfadedTrackFading()
+		{
+			var manager = MediaScene.Sounds(MediaScene.Sound("A", 10f), MediaScene.Sound("B", 10f), MediaScene.Sound("C", 10f), MediaScene.Sound("D", 10f));
+
+			manager.PLayMusic("A");
+			manager.StopMusic(0.5f);
+			manager.PLayMusic("B");
+			manager.StopMusic(0.5f);
+			manager.PLayMusic("C");
+			EngineHost.Run(60);
+			manager.PLayMusic("D");
+			manager.StopMusic();
+			manager.PLayMusic("A");
+			EngineHost.Run(5);
+
+			Assert.NotNull(PlayingWith(manager, "C"));
+			Assert.NotNull(PlayingWith(manager, "A"));
+		}
+
+		[Fact]
 		public void UnknownOrLimitedSoundIsNotPlayed()
 		{
 			var limited = MediaScene.Sound("ONCE_AT_A_TIME", 1f);

@@ -107,6 +107,27 @@ namespace Stories.Tests.Services
 			Assert.Equal("Reward token reward1 was already claimed", claimFailed);
 		}
 
+		/// <summary>A logout falls back to a guest login; a later logout does not run the earlier command again.</summary>
+		[Fact]
+		public void SecondLogoutLeavesTheFirstLogoutCommandAlone()
+		{
+			BootToRoute();
+			int first = 0, second = 0;
+			LoginProcessCommand logout = new LoginProcessCommand(components);
+			logout.onLoginCompleted += fb => first++;
+			logout.LogoutFromFacebook();
+			EngineHost.Run(5);
+			int firstDone = first;
+
+			LoginProcessCommand again = new LoginProcessCommand(components);
+			again.onLoginCompleted += fb => second++;
+			again.LogoutFromFacebook();
+			EngineHost.Run(5);
+
+			Assert.Equal(firstDone, first);
+			Assert.Equal(firstDone, second);
+		}
+
 		[Fact]
 		public void RewardedVideoIsNotFilledAndShowingOneFails()
 		{

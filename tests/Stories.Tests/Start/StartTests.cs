@@ -63,6 +63,42 @@ namespace Stories.Tests.Start
 			Assert.Equal("initBookViewer", RunToRoute());
 		}
 
+		/// <summary>An empty game config shows the error popup and the start waits; Retry with a config starts the flow.</summary>
+		[Fact]
+		public void EmptyGameConfigShowsTheErrorPopupAndRetryWithAConfigStarts()
+		{
+			WriteSpilData("\"\"");
+			SpilGames.Unity.Spil.DataFilePath = System.IO.Path.Combine(dataFolder, "EmptyConfig.json");
+			System.IO.File.Copy(System.IO.Path.Combine(dataFolder, "SpilGameData.json"), SpilGames.Unity.Spil.DataFilePath);
+			Boot();
+			PopupManager popups = components.Get<PopupManager>();
+			InitializationErrorPopup popup = null;
+			Assert.True(UnityEngine.EngineHost.RunUntil(() => (popup = popups.CurrentPopup as InitializationErrorPopup) != null && popup.popupState == PopupState.Showed, 120));
+			Assert.False(BasicComponentsInitializer.spilSDKInitialized);
+
+			WriteSpilData(Config);
+			popup.OnRetry();
+			Assert.Equal("initBookViewer", RunToRoute());
+		}
+
+		/// <summary>With the scene's bundle config kept (no rebuild from the game config), the config update that
+		/// arrives again after a retry uses the registered bundle manager and the start goes on.</summary>
+		[Fact]
+		public void KeptBundleConfigStartsAfterARetryThatDeliversTheConfigAgain()
+		{
+			firstSceneExtras = root => root.GetComponent<Bootstrap>().recreateBundleConfigFromGameConfig = false;
+			SpilGames.Unity.Spil.DataFilePath = System.IO.Path.Combine(dataFolder, "Unreadable.json");
+			System.IO.File.WriteAllText(SpilGames.Unity.Spil.DataFilePath, "{ not json");
+			Boot();
+			PopupManager popups = components.Get<PopupManager>();
+			InitializationErrorPopup popup = null;
+			Assert.True(UnityEngine.EngineHost.RunUntil(() => (popup = popups.CurrentPopup as InitializationErrorPopup) != null && popup.popupState == PopupState.Showed, 120));
+
+			WriteSpilData(Config);
+			popup.OnRetry();
+			Assert.Equal("initBookViewer", RunToRoute());
+		}
+
 		[Fact]
 		public void GameConfigInitSortsChaptersAndMapsSoundsByLastPathPart()
 		{
@@ -91,6 +127,29 @@ namespace Stories.Tests.Start
 			if (handedOver != null)
 				Assert.NotNull(flow.GetObject<object>(handedOver));
 			Assert.False(components.Get<SessionData>().isFBLogged);
+		}
+
+		/// <summary>A stored state that parses to no data starts a new player; the stored state stays as it was.</summary>
+		[Fact]
+		public void UnreadableSavedStateStartsANewPlayerAndIsNotOverwritten()
+		{
+			SaveGameState("null");
+			Boot();
+
+			Assert.Equal("initBookViewer", RunToRoute());
+			UnityEngine.EngineHost.Run(120);
+			Assert.Equal("null", SpilGames.Unity.Spil.Instance.GetPrivateGameState());
+		}
+
+		/// <summary>Book 3's chapter 0 is patched at content version 5645903964082220; this save has no bookmark.</summary>
+		[Fact]
+		public void PatchedFinishedChapterOfASaveWithoutABookmarkIsKeptAndMarkedPatched()
+		{
+			SaveGameState("{\"startedBooks\":[{\"bookId\":\"book3\",\"chapters\":[{\"chapterId\":0,\"isFinished\":true}]}]}");
+			Boot();
+
+			Assert.Equal("initBookViewer", RunToRoute());
+			Assert.Contains("\"contentVersion\":5645903964082220", SpilGames.Unity.Spil.Instance.GetPrivateGameState());
 		}
 
 		[Theory]

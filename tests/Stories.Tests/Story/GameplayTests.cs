@@ -300,6 +300,47 @@ namespace Stories.Tests.Story
 			Assert.True(EngineHost.RunUntil(() => SpilGames.Unity.Spil.Instance.GetPrivateGameState().Contains("\"isFinished\":true"), 120), "the finished chapter was not saved");
 		}
 
+		[Fact]
+		public void ChapterWhoseAssetIsInAFolderWithADotOpens()
+		{
+			ResumeIntoTheChapter(Saved, "Assets/Books.v2/book1_ch1.json", TwoLineChapter()[1]);
+		}
+
+		/// <summary>A resumed middle character hidden on the right (side 3), with no one in the middle, is saved again as it was.</summary>
+		[Fact]
+		public void HiddenMiddleCharacterIsSavedWithItsOwnSide()
+		{
+			ResumeIntoTheChapter(Saved.Replace("\"hiddenSpeakers\": []", "\"currentNode\": \"L1\", \"hiddenSpeakers\": [ { \"characterId\": \"C1\", \"side\": 3 } ]"),
+				"Assets/Books/book1_ch1.json", Book.Of("", Book.Chapter(1, "L1"),
+					"{\"Type\":\"Character\",\"Properties\":{\"Id\":\"C1\",\"TechnicalName\":\"C1\",\"DisplayName\":\"Anna\"},\"Template\":{\"Character\":{\"CharacterDefaultName\":\"Anna\"}}}",
+					Book.Line("L1", "Hello", "L2"), Book.Line("L2", "Goodbye", "CH")));
+
+			Assert.True(TapUntil(() => narratorText.text == "Goodbye"), "the second line was not shown");
+
+			HiddenCharacterGameStateData hidden = Assert.Single(components.Get<GameStateDataSynchronizer>().data.GetBook("book1").GetChapterData(1).hiddenSpeakers);
+			Assert.Equal("C1", hidden.characterId);
+			Assert.Equal(CharacterSide.MIDDLE_RIGHT, hidden.side);
+		}
+
+		/// <summary>The settings slider at its fastest level with auto-play on: the boxes type at that level's speed.</summary>
+		[Fact]
+		public void AutoPlayAtTheFastestLevelTypesTheLinesAtThatLevelsSpeed()
+		{
+			WriteSpilData(GameplayConfig.Replace(@"""charactersPerSecond"": 30 } ],", @"""charactersPerSecond"": 30 }, { ""speedID"": 2, ""charactersPerSecond"": 60 } ],"));
+			ResumeIntoTheChapter(Saved, TwoLineChapter());
+			GameStateDataSynchronizer sync = components.Get<GameStateDataSynchronizer>();
+			UIDialogBoxesManager boxes = UnityEngine.Object.FindObjectOfType<UIDialogBoxesManager>();
+			// The typewriters of the boxes this chapter does not show.
+			foreach (UIOptionDialogBox options in new[] { boxes.optionDialogBox, boxes.narratorOptionDialogBox, boxes.establishShotOptionDialogBox })
+				options.boxText = Typewriter(options.gameObject);
+			boxes.customizationBox.boxText = Typewriter(boxes.customizationBox.gameObject);
+
+			sync.SetAutoPlayState(true);
+			sync.SetAutoPlaySpeed(2f);
+
+			Assert.Equal(60f, boxes.narratorDialogBox.textCharsPerSecond);
+		}
+
 		/// <summary>Taps the gameplay area every few frames until the condition holds.</summary>
 		bool TapUntil(Func<bool> condition)
 		{

@@ -155,6 +155,26 @@ namespace Stories.Tests.Story
 		}
 
 		[Fact]
+		public void InitKeepsTheVariablesOfEveryGlobalVariableSet()
+		{
+			string book = Book.Of(Book.Var("C001trust", "Integer", "3"), Book.Chapter(1, "L1"), Book.Line("L1", "Hello", "CH"));
+			LoadChapter(book.Replace("]}],\"ObjectDefinitions\"", "]},{\"Namespace\":\"Shared\",\"Variables\":[" + Book.Var("C002met", "Boolean", "True") + "]}],\"ObjectDefinitions\""));
+
+			Assert.Equal(3, traverser.GetVariable("B1.C001trust").GetIntValue());
+			Assert.True(traverser.GetVariable("Shared.C002met").GetBoolValue());
+		}
+
+		[Fact]
+		public void ProgressDataOfAChapterWithALoopBackIsFilled()
+		{
+			// L2 can lead back to L1 (ask again) or on to the end.
+			string book = Book.Of("", Book.Chapter(1, "L1"), Book.Line("L1", "Ask", "L2"), Book.Line("L2", "Again?", "L1", "CH"));
+
+			Assert.True(System.Threading.Tasks.Task.Run(() => LoadChapter(book)).Wait(System.TimeSpan.FromSeconds(10)));
+			Assert.True(traverser.bookData.GetCurrentChapter().nodesUntilEnd > 0);
+		}
+
+		[Fact]
 		public void BookmarkBoughtAndPlacedIsRestoredAfterReadingOn()
 		{
 			LoadChapter(Book.Of(Book.Var("C001trust", "Integer", "0"),
@@ -201,6 +221,81 @@ namespace Stories.Tests.Story
 			Assert.Equal(new[] { "rose_001", "rose_001" }, claimed);
 			Assert.Equal(1, inventory.GetTokenCount("rose"));
 			Assert.Equal(new[] { "rose_001" }, sync.currentBook.collectedTokens);
+		}
+
+		[Fact]
+		public void BackgroundPanWithAForegroundReportsItsEndOnce()
+		{
+			var bg = new GameObject("park", typeof(RectTransform)).AddComponent<UIBackground>();
+			bg.positions = new[] { 0f, -800f };
+			bg.foreground = new GameObject("trees", typeof(RectTransform));
+			int ended = 0;
+			bg.onChangePartAnimationComplete += () => ended++;
+
+			bg.SetBackgroundPart(1f, true, 0.2f);
+			EngineHost.Run(30);
+
+			Assert.Equal(-800f, ((RectTransform)bg.transform).anchoredPosition.x);
+			Assert.Equal(-800f, ((RectTransform)bg.foreground.transform).anchoredPosition.x);
+			Assert.Equal(1, ended);
+		}
+
+		static T TokenPart<T>(GameObject token, string name) where T : Component
+		{
+			var go = new GameObject(name, typeof(RectTransform));
+			go.transform.SetParent(token.transform, false);
+			if (typeof(T) == typeof(TweenImageColor)) go.AddComponent<UnityEngine.UI.Image>();
+			if (typeof(T) == typeof(TweenTextColor)) go.AddComponent<UnityEngine.UI.Text>();
+			if (typeof(T) == typeof(TweenCanvasGroupAlpha)) go.AddComponent<CanvasGroup>();
+			T part = go.AddComponent<T>();
+			if (part is TweenBase tween)
+			{
+				tween.animationIn = tween.animationOut = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+				tween.inDuration = tween.outDuration = 0.1f;
+			}
+			return part;
+		}
+
+		/// <summary>The pooled token award of a line (its prefab's parts), reused for a second token.</summary>
+		[Fact]
+		public void ReusedTokenAwardShowsAnUnknownTokenGreyAndCanBeCleared()
+		{
+			var go = new GameObject("TokenAward", typeof(RectTransform));
+			go.SetActive(false);
+			var award = go.AddComponent<UITokenAwardAnimation>();
+			award.tweenPosition = TokenPart<TweenPosition>(go, "Rise");
+			award.tweenHorizontalPosition = TokenPart<TweenPosition>(go, "Centre");
+			award.tweenBounceInScale = TokenPart<TweenScale>(go, "Bounce");
+			award.tweenInAlpha = TokenPart<TweenCanvasGroupAlpha>(go, "FadeIn");
+			award.tweenOutScale = TokenPart<TweenScale>(go, "ScaleOut");
+			award.glowAlphaTween = TokenPart<TweenImageColor>(go, "Glow");
+			award.tokenAlphaTween = TokenPart<TweenImageColor>(go, "TokenFade");
+			award.textAlpha = TokenPart<TweenTextColor>(go, "TextFade");
+			award.textScale = TokenPart<TweenScale>(go, "TextScale");
+			award.textPosition = TokenPart<TweenPosition>(go, "TextRise");
+			award.tokenImage = TokenPart<UnityEngine.UI.Image>(go, "Token");
+			award.text = TokenPart<UnityEngine.UI.Text>(go, "Name");
+			var texture = new Texture2D(4, 4);
+			Sprite grey = award.tokenImage.sprite = Sprite.Create(texture, new Rect(0f, 0f, 4f, 4f), Vector2.zero);
+			award.blueSprite = Sprite.Create(texture, new Rect(0f, 0f, 2f, 2f), Vector2.zero);
+			go.SetActive(true);
+			int scaledOut = 0, completed = 0;
+			award.tweenOutScale.onComplete = () => scaledOut++;
+			award.onComplete = a => completed++;
+
+			award.SetTokenColor(UITokenColor.BLUE);
+			award.Show();
+			Assert.True(EngineHost.RunUntil(() => completed == 1, 300), "the first award did not end");
+			award.SetTokenColor(UITokenColor.GREY);
+			Assert.Same(grey, award.tokenImage.sprite);
+
+			award.Show();
+			Assert.True(EngineHost.RunUntil(() => award.tweenPosition.isPlaying, 60), "the second award did not bounce in");
+			award.Clear();
+			EngineHost.Run(180);
+
+			Assert.Equal(1, scaledOut);
+			Assert.Equal(1, completed);
 		}
 
 		[Theory]

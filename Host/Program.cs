@@ -1,4 +1,4 @@
-// The start (issue 12): does the engine's part for the game's first scene and no more. It points the
+// The start: does the engine's part for the game's first scene and no more. It points the
 // engine stand-in's folders at a data folder, creates the first scene's objects with the settings the
 // scene gives them, activates them in scene order (Bootstrap first) and runs frames, printing the log,
 // with the replacement server of the outside servers (stubs/LocalServer) running beside it.

@@ -21,7 +21,7 @@ namespace Stories.Tests.Media
 
 		void StartWithShippedSettings(SystemLanguage deviceLanguage)
 		{
-			EngineHost.ResourcesPath = Path.Combine(MediaScene.RepoRoot(), "002_Stories", "Resources");
+			EngineHost.ResourcesPath = Path.Combine(MediaScene.RepoRoot(), "Stories", "Resources");
 			Application.systemLanguage = deviceLanguage;
 			MediaScene.RestartZallezo();
 		}
@@ -60,7 +60,7 @@ namespace Stories.Tests.Media
 		{
 			LocalServer.Server server = LocalServer.Server.Start(serverFolder, 0);
 			string resources = Path.Combine(Application.dataPath, "Resources");
-			string shipped = Path.Combine(MediaScene.RepoRoot(), "002_Stories", "Resources");
+			string shipped = Path.Combine(MediaScene.RepoRoot(), "Stories", "Resources");
 			Directory.CreateDirectory(resources);
 			File.Copy(Path.Combine(shipped, "ZallezoSettings.bytes"), Path.Combine(resources, "ZallezoSettings.bytes"));
 			File.WriteAllText(Path.Combine(resources, "ZallezoConfig.json"), File.ReadAllText(Path.Combine(shipped, "ZallezoConfig.json")).Replace("127.0.0.1:8789", "127.0.0.1:" + server.Port));
@@ -123,7 +123,7 @@ namespace Stories.Tests.Media
 		{
 			string resources = Path.Combine(Application.dataPath, "Resources");
 			Directory.CreateDirectory(resources);
-			byte[] shipped = File.ReadAllBytes(Path.Combine(MediaScene.RepoRoot(), "002_Stories", "Resources", "ZallezoSettings.bytes"));
+			byte[] shipped = File.ReadAllBytes(Path.Combine(MediaScene.RepoRoot(), "Stories", "Resources", "ZallezoSettings.bytes"));
 			if (kind == "garbage")
 			{
 				File.WriteAllBytes(Path.Combine(resources, "Broken.bytes"), Enumerable.Repeat((byte)'Z', 1024).ToArray());

@@ -1,12 +1,12 @@
 #!/usr/bin/env python3
 """Builds the localization settings archive the game ships in Resources (a plain ustar tar, as
 ALArchiveUnity parses it) from the files in settings_archive/: app.zallezo and <AppId>/<language>.json.
-Run: python3 make_settings_archive.py  (writes ../../002_Stories/Resources/ZallezoSettings.bytes)"""
+Run: python3 make_settings_archive.py  (writes ../../Stories/Resources/ZallezoSettings.bytes)"""
 import io, os, tarfile
 
 HERE = os.path.dirname(os.path.abspath(__file__))
 SOURCE = os.path.join(HERE, 'settings_archive')
-TARGET = os.path.join(HERE, '..', '..', '002_Stories', 'Resources', 'ZallezoSettings.bytes')
+TARGET = os.path.join(HERE, '..', '..', 'Stories', 'Resources', 'ZallezoSettings.bytes')
 
 def entry(name, kind, data=b''):
     info = tarfile.TarInfo(name)

@@ -20,22 +20,17 @@ namespace GarraVel.LevelSelection {
 		/// </summary>
 		protected override void Update () {
 			if (followTransform == null) return;
-			if (controlWidth && controlHeight) {
-				ownTransform.sizeDelta = new Vector2(followTransform.sizeDelta.x + addToWidth, ownTransform.sizeDelta.y);
-			}
-			{
-				if (controlWidth) 	ownTransform.sizeDelta = new Vector2(followTransform.sizeDelta.x + addToWidth, ownTransform.sizeDelta.y);
-				if (controlHeight) {
-					float maxHeight = 0;
-					// Lockers are taken in child order; the first locked one is still counted so
-					// its own position bounds the height.
-					for (int i = 0, count = lockers.Count; i < count; i++) {
-						ScrollMapLock l = lockers[i];
-						maxHeight = Mathf.Max(maxHeight, l.transform.localPosition.y);
-						if (l.IsLocked)	break;
-					}
-					ownTransform.sizeDelta = new Vector2(ownTransform.sizeDelta.x, maxHeight + addToHeight);
+			if (controlWidth) 	ownTransform.sizeDelta = new Vector2(followTransform.sizeDelta.x + addToWidth, ownTransform.sizeDelta.y);
+			if (controlHeight) {
+				float maxHeight = 0;
+				// Lockers are taken in child order; the first locked one is still counted so
+				// its own position bounds the height.
+				for (int i = 0, count = lockers.Count; i < count; i++) {
+					ScrollMapLock l = lockers[i];
+					maxHeight = Mathf.Max(maxHeight, l.transform.localPosition.y);
+					if (l.IsLocked)	break;
 				}
+				ownTransform.sizeDelta = new Vector2(ownTransform.sizeDelta.x, maxHeight + addToHeight);
 			}
 		}
 

@@ -865,6 +865,18 @@ namespace GarraVel
         }
 
         /// <summary>
+        ///     Interpolates Euler angles per component along the shorter arc, so 350 to 10 degrees
+        ///     turns through 20 degrees, not 340.
+        /// </summary>
+        public static Vector3 InterpolateAngles(Vector3 a, Vector3 b, float t)
+        {
+            Vector3 shortB = new Vector3(a.x + Mathf.DeltaAngle(a.x, b.x),
+                                         a.y + Mathf.DeltaAngle(a.y, b.y),
+                                         a.z + Mathf.DeltaAngle(a.z, b.z));
+            return Interpolate(a, shortB, t);
+        }
+
+        /// <summary>
         ///     Get quadratic bezier point by three points
         /// </summary>
         /// <returns>Bezier(a, con1, b, 0) = a, Bezier(a, con1, b, 1) = b</returns>

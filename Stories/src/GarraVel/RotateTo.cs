@@ -110,13 +110,8 @@ namespace GarraVel
 			if (targetTransform == null)
 				return;
 
-			// Interpolated per component along the shorter arc, so a 350 to 10 degree change turns
-			// through 20 degrees.
-			Vector3 shortTarget = new Vector3 (
-				originalRotation.x + Mathf.DeltaAngle (originalRotation.x, targetRotation.x),
-				originalRotation.y + Mathf.DeltaAngle (originalRotation.y, targetRotation.y),
-				originalRotation.z + Mathf.DeltaAngle (originalRotation.z, targetRotation.z));
-			targetTransform.eulerAngles = MathUtils.Interpolate (originalRotation, shortTarget, timeRate);
+			// Interpolated per component along the shorter arc.
+			targetTransform.eulerAngles = MathUtils.InterpolateAngles (originalRotation, targetRotation, timeRate);
 		}
 	}
 }

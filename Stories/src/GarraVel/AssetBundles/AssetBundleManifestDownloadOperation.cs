@@ -12,7 +12,6 @@ namespace GarraVel.AssetBundles
         protected uint _prevDownloadCounter;
         protected bool _isRetry;
         private float progress;
-        private bool _requestActive;
 
         protected const string ManifestHashKey = "manifestHash";
 
@@ -34,9 +33,7 @@ namespace GarraVel.AssetBundles
             {
                 Debug.Log(this.GetDebugName()+"StartLoadingInternal - Start: " + url +" dl counter: "+_downloadCounter);
 
-                _requestActive = true;
                 yield return _request.Send();
-                _requestActive = false;
                 if (_request.IsError())
                 {
                     Debug.Log(this.GetDebugName()+"Remote downloading failed.");
@@ -123,9 +120,9 @@ namespace GarraVel.AssetBundles
 
         public override void Destroy()
         {
-            // Refuses to destroy while the request is still running. _request is only read
-            // while StartLoadingInternal is waiting on it.
-            if (_requestActive && (_request.downloadProgress != 1 || !_request.isDone))
+            // Refuses to destroy while the request is still running; every way out of
+            // StartLoadingInternal sets IsDone.
+            if (_request != null && !IsDone)
             {
                 Debug.LogError(this.GetDebugName()+"Can't destroy not finished request!");
                 return;

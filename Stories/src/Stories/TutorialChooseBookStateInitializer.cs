@@ -1,7 +1,6 @@
 namespace Stories
 {
 	using System.Collections.Generic;
-	using System.Linq;
 	using GarraVel.AssetBundles;
 	using UnityEngine;
 
@@ -66,7 +65,7 @@ namespace Stories
 				GameConfigBookDefinition book = gameConfig.GetBook(tutorialBook.bookId);
 				if (book != null)
 				{
-					if (book.loadingScreens != null && book.loadingScreens.Any())
+					if (book.loadingScreens != null && book.loadingScreens.Length > 0)
 					{
 						if (book.loadingScreens[0] != null)
 						{

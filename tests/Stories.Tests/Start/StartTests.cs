@@ -51,16 +51,23 @@ namespace Stories.Tests.Start
 			SpilGames.Unity.Spil.DataFilePath = System.IO.Path.Combine(dataFolder, "Unreadable.json");
 			System.IO.File.WriteAllText(SpilGames.Unity.Spil.DataFilePath, "{ not json");
 			Boot();
-			PopupManager popups = components.Get<PopupManager>();
-			InitializationErrorPopup first = null, second = null;
-			Assert.True(UnityEngine.EngineHost.RunUntil(() => (first = popups.CurrentPopup as InitializationErrorPopup) != null && first.popupState == PopupState.Showed, 120));
+			InitializationErrorPopup first = ShownErrorPopup();
 
 			first.OnRetry();
-			Assert.True(UnityEngine.EngineHost.RunUntil(() => (second = popups.CurrentPopup as InitializationErrorPopup) != null && second != first && second.popupState == PopupState.Showed, 120));
+			InitializationErrorPopup second = ShownErrorPopup(first);
 
 			WriteSpilData(Config);
 			second.OnRetry();
 			Assert.Equal("initBookViewer", RunToRoute());
+		}
+
+		/// <summary>Runs until an init-error popup other than the previous one is shown, and returns it.</summary>
+		InitializationErrorPopup ShownErrorPopup(InitializationErrorPopup previous = null)
+		{
+			PopupManager popups = components.Get<PopupManager>();
+			InitializationErrorPopup popup = null;
+			Assert.True(UnityEngine.EngineHost.RunUntil(() => (popup = popups.CurrentPopup as InitializationErrorPopup) != null && popup != previous && popup.popupState == PopupState.Showed, 120));
+			return popup;
 		}
 
 		/// <summary>An empty game config shows the error popup and the start waits; Retry with a config starts the flow.</summary>
@@ -71,9 +78,7 @@ namespace Stories.Tests.Start
 			SpilGames.Unity.Spil.DataFilePath = System.IO.Path.Combine(dataFolder, "EmptyConfig.json");
 			System.IO.File.Copy(System.IO.Path.Combine(dataFolder, "SpilGameData.json"), SpilGames.Unity.Spil.DataFilePath);
 			Boot();
-			PopupManager popups = components.Get<PopupManager>();
-			InitializationErrorPopup popup = null;
-			Assert.True(UnityEngine.EngineHost.RunUntil(() => (popup = popups.CurrentPopup as InitializationErrorPopup) != null && popup.popupState == PopupState.Showed, 120));
+			InitializationErrorPopup popup = ShownErrorPopup();
 			Assert.False(BasicComponentsInitializer.spilSDKInitialized);
 
 			WriteSpilData(Config);
@@ -90,9 +95,7 @@ namespace Stories.Tests.Start
 			SpilGames.Unity.Spil.DataFilePath = System.IO.Path.Combine(dataFolder, "Unreadable.json");
 			System.IO.File.WriteAllText(SpilGames.Unity.Spil.DataFilePath, "{ not json");
 			Boot();
-			PopupManager popups = components.Get<PopupManager>();
-			InitializationErrorPopup popup = null;
-			Assert.True(UnityEngine.EngineHost.RunUntil(() => (popup = popups.CurrentPopup as InitializationErrorPopup) != null && popup.popupState == PopupState.Showed, 120));
+			InitializationErrorPopup popup = ShownErrorPopup();
 
 			WriteSpilData(Config);
 			popup.OnRetry();

@@ -34,14 +34,14 @@ namespace GarraVel
         // user may check if priority should be ignored
         public static bool IsLogPriorityEnabled(LogPriority priority)
         {
-            // This returns true when the priority is in the ignore mask, which is the same test
+            // This returns false when the priority is in the ignore mask, which is the same test
             // Log uses to drop entries.
-            return (ignoreLogWithPriority & priority) != 0;
+            return (ignoreLogWithPriority & priority) == 0;
         }
 
         public static bool IsLogPriorityDisabled(LogPriority priority)
         {
-            return (ignoreLogWithPriority & priority) == 0;
+            return (ignoreLogWithPriority & priority) != 0;
         }
 
 		// a wrapper that construct path for log based on used platform

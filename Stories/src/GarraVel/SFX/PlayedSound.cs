@@ -236,6 +236,7 @@ namespace GarraVel.SFX
 
             if (isValidToBePlay)
             {
+                countMuted = false;
                 return true;
             }
 
@@ -315,8 +316,9 @@ namespace GarraVel.SFX
                 {
                     fadeTime = 0f;
                     fadeIn = false;
-                    // A paused sound stays alive even if its fade-out has finished.
-                    if (fadeOut == true && audioSource.isPlaying == true && isPaused == false)
+                    // A paused sound stays alive even if its fade-out has finished. A clip that ended
+                    // during the fade-out completes here too.
+                    if (fadeOut == true && isPaused == false)
                     {
                         audioSource.Stop();
 
@@ -341,6 +343,7 @@ namespace GarraVel.SFX
                 if (looped == true)
                 {
                     PlayClip(GetNextClip(), 0f, loopDelayMin, loopDelayMax);
+                    SoundManager.instance.onPaused += OnPaused;
                     if (countMuted)
                     {
                         audioSource.volume = 0;
@@ -387,7 +390,7 @@ namespace GarraVel.SFX
 
         protected void OnPaused(bool setPause)
         {
-            if (setPause == true && isPausable == true && _source != null && _source.isPlaying)
+            if (setPause == true && isPausable == true && _source != null && (_source.isPlaying || delayedData != null))
             {
                 _source.Pause();
                 isPaused = true;

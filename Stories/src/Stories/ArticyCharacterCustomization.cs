@@ -70,7 +70,7 @@ namespace Stories
             }
             else if (customizeName)
             {
-                text = Zallezo.GetString(LocalizationKeys.GAMEPLAY_CUSTOMIZATION_CLOTHS.ToString(), "Enter Name:");
+                text = Zallezo.GetString(LocalizationKeys.GAMEPLAY_CUSTOMIZATION_NAME.ToString(), "Enter Name:");
             }
             else
             {

@@ -245,6 +245,7 @@ namespace Stories
 					{
 						InitalizeBook();
 					}
+					else
 						if (bundlesProcessQueue.Count > 0)
 						{
 							ProcessNextBundle();
@@ -390,6 +391,7 @@ namespace Stories
 			{
 				Debug.LogError("No Book JSON found among loaded data!");
 				AbortInit("No Book JSON found among loaded data!", string.Empty);
+				return;
 			}
 			GameplayStateData data = stateMachine.GetObject<GameplayStateData>("GAMEPLAY_DATA");
 			Debug.Log(Time.time + ": INIT TRAVERSER:");
@@ -442,7 +444,7 @@ namespace Stories
 				}
 			}
 
-			LoadNextBundle();
+			ProcessNextBundle();
 		}
 
 		protected void InitializeWithData()

@@ -8,8 +8,8 @@ public delegate void EvIntDelegate<T1, T2, T3, T4>(T1 arg1, T2 arg2, T3 arg3, T4
 public delegate void EvIntDelegate<T1, T2, T3, T4, T5>(T1 arg1, T2 arg2, T3 arg3, T4 arg4, T5 arg5);
 
 /// <summary>
-/// Listeners of one delegate type keyed by an integer event id, optionally OR-ed with a subject
-/// hash. EvIntDebug.allListeners mirrors every registration.
+/// Listeners of one delegate type keyed by an integer event id, optionally with a subject hash in
+/// the low 32 bits (see EvInt.Notify). EvIntDebug.allListeners mirrors every registration.
 /// </summary>
 public abstract class EvIntBase<TDelegate> where TDelegate : class
 {

@@ -56,9 +56,9 @@ public class EvInt : EvIntBase<EvIntDelegate>
         // Math.Abs throws OverflowException when the hash code is int.MinValue, and a null subject
         // throws before anything is dispatched.
         uint hashcubject = (uint)Math.Abs(subject.GetHashCode());
-        // Both values sit in the low 32 bits, so the key is their bitwise OR. For example, event
-        // 0x10 with subject hash 0x01 gives 0x11.
-        hashing = hashing | hashcubject;
+        // The event sits in the high 32 bits and the subject hash in the low 32 bits. For example,
+        // event 0x10 with subject hash 0x01 gives 0x1000000001.
+        hashing = hashing << 32 | hashcubject;
 
         // The ulong argument selects the private overload below, so subject-tied listeners are
         // looked up through the ulong Enumerate path.
@@ -100,7 +100,7 @@ public class EvInt<T1> : EvIntBase<EvIntDelegate<T1>>
     {
         ulong hashing = eventName;
         uint hashcubject = (uint)Math.Abs(subject.GetHashCode());
-        hashing = hashing | hashcubject;
+        hashing = hashing << 32 | hashcubject;
 
         Dispatch(hashing, arg);
     }
@@ -128,7 +128,7 @@ public class EvInt<T1, T2> : EvIntBase<EvIntDelegate<T1, T2>>
     {
         ulong hashing = eventName;
         uint hashcubject = (uint)Math.Abs(subject.GetHashCode());
-        hashing = hashing | hashcubject;
+        hashing = hashing << 32 | hashcubject;
 
         Dispatch(hashing, arg1, arg2);
     }
@@ -156,7 +156,7 @@ public class EvInt<T1, T2, T3> : EvIntBase<EvIntDelegate<T1, T2, T3>>
     {
         ulong hashing = eventName;
         uint hashcubject = (uint)Math.Abs(subject.GetHashCode());
-        hashing = hashing | hashcubject;
+        hashing = hashing << 32 | hashcubject;
 
         Dispatch(hashing, arg1, arg2, arg3);
     }
@@ -184,7 +184,7 @@ public class EvInt<T1, T2, T3, T4> : EvIntBase<EvIntDelegate<T1, T2, T3, T4>>
     {
         ulong hashing = eventName;
         uint hashcubject = (uint)Math.Abs(subject.GetHashCode());
-        hashing = hashing | hashcubject;
+        hashing = hashing << 32 | hashcubject;
 
         Dispatch(hashing, arg1, arg2, arg3, arg4);
     }
@@ -212,7 +212,7 @@ public class EvInt<T1, T2, T3, T4, T5> : EvIntBase<EvIntDelegate<T1, T2, T3, T4,
     {
         ulong hashing = eventName;
         uint hashcubject = (uint)Math.Abs(subject.GetHashCode());
-        hashing = hashing | hashcubject;
+        hashing = hashing << 32 | hashcubject;
 
         Dispatch(hashing, arg1, arg2, arg3, arg4, arg5);
     }

@@ -60,7 +60,7 @@ namespace Stories
             }
         }
 
-        public void OnClick()
+        public virtual void OnClick()
         {
             onClick?.Invoke(this);
         }

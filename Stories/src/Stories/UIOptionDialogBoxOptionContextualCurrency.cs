@@ -40,10 +40,10 @@ namespace Stories
         }
 
         /// <summary>
-        /// This method hides the base OnClick, so calls made through the base type, such as
-        /// StartPressAnimation, skip the lock check.
+        /// This method overrides the base OnClick, so calls made through the base type, such as
+        /// StartPressAnimation, reach the handlers added here and keep the lock check.
         /// </summary>
-        public void OnClick()
+        public override void OnClick()
         {
             if (this.onClick != null && this.isLocked == false)
             {

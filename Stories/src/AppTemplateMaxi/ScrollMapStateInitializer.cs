@@ -39,17 +39,18 @@ namespace AppTemplateMaxi
         }
 
         /// <summary>
-        /// StartInitialization must run before the first Update, since scrollMapInit is created
-        /// there.
+        /// Does nothing until StartInitialization has created scrollMapInit.
         /// </summary>
         void Update()
         {
-            this.scrollMapInit.OnUpdate();
+            if (this.scrollMapInit != null)
+                this.scrollMapInit.OnUpdate();
         }
 
         void OnDestroy()
         {
-            this.componentProvider.components.Unregister(this.scrollMapInit.scrollMap);
+            if (this.scrollMapInit != null)
+                this.componentProvider.components.Unregister(this.scrollMapInit.scrollMap);
         }
     }
 }

@@ -251,15 +251,14 @@ namespace GarraVel
         }
 
         /// <summary>
-        /// Divides by the magnitude truncated to int, so (3,4) becomes (0,0) instead of a unit
-        /// vector.
+        /// Divides by the magnitude and rounds, so (3,4) becomes (1,1), the nearest grid direction.
         /// </summary>
         public void Normalize()
         {
             float d = this.magnitude;
             // Magnitudes at or below 1E-05 reset the vector to zero instead of dividing.
             if (d > 1E-05f)
-                this = (Vector2i)(this / d);
+                this = FromVector2Rounded(ToVector2() / d);
             else this = zero;
         }
 

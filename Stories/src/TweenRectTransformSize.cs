@@ -57,23 +57,21 @@ public class TweenRectTransformSize : TweenBase
 	}
 
     /// <summary>
-    /// Preview keeps the start edges only, not the current rectangle.
+    /// Preview keeps the current rectangle's edges, stored as the tween stores them.
     /// </summary>
     public override void CacheForPreview()
     {
 		Init();
-        cachedStartBottom = startBottom;
-        cachedStartLeft = startLeft;
-        cachedStartRight = startRight;
-        cachedStartTop = startTop;
+        cachedStartBottom = _transform.offsetMin.y;
+        cachedStartLeft = _transform.offsetMin.x;
+        cachedStartRight = -_transform.offsetMax.x;
+        cachedStartTop = _transform.offsetMax.y;
     }
 
     public override void RestoreAfterPreview()
     {
 		Init();
-        startBottom = cachedStartBottom;
-        startLeft = cachedStartLeft;
-        startRight = cachedStartRight;
-        startTop = cachedStartTop;
+        _transform.offsetMin = new Vector2(cachedStartLeft, cachedStartBottom);
+        _transform.offsetMax = new Vector2(-cachedStartRight, cachedStartTop);
     }
 }

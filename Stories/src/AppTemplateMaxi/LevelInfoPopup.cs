@@ -6,8 +6,8 @@ using UnityEngine.UI;
 namespace AppTemplateMaxi
 {
     /// <summary>
-    /// Level-info popup with close and play buttons; play raises "goToGameplay" without closing the
-    /// popup.
+    /// Level-info popup with close and play buttons; play raises LEVEL_SELECTED for levelIndex
+    /// without closing the popup.
     /// </summary>
     public class LevelInfoPopup : Popup
     {
@@ -15,6 +15,7 @@ namespace AppTemplateMaxi
         public Button closeButton;
         public Button playButton;
         public Text levelNumberText;
+        public int levelIndex;
 
         private IEventDispatcher _eventDispatcher;
         private SessionData _sessionData;
@@ -61,7 +62,7 @@ namespace AppTemplateMaxi
         private void OnPlayClick()
         {
             // The event name must match what the level selector state listens for.
-            _eventDispatcher.Dispatch("goToGameplay");
+            _eventDispatcher.Dispatch(new LevelSelectorEvent(LevelSelectorEvent.LEVEL_SELECTED, levelIndex));
         }
     }
 }

@@ -101,6 +101,30 @@ namespace Stories.Tests.Framework
 		}
 
 		[Fact]
+		public void RectSizeTweenPreviewIsUndoneOnRestore()
+		{
+			var go = new GameObject("feed", typeof(RectTransform));
+			var rect = go.GetComponent<RectTransform>();
+			rect.offsetMin = new Vector2(5f, 10f);
+			rect.offsetMax = new Vector2(-20f, 40f);
+			var tween = go.AddComponent<TweenRectTransformSize>();
+			tween.animationIn = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+			tween.inDuration = 0.1f;
+			tween.CacheCurrentAsStartValue();
+			tween.CacheCurrentAsFinishValue();
+			tween.endTop = 48f;
+
+			tween.CacheForPreview();
+			tween.StartIn();
+			EngineHost.Run(10);
+			Assert.Equal(new Vector2(-20f, 48f), rect.offsetMax);
+			tween.RestoreAfterPreview();
+
+			Assert.Equal(new Vector2(5f, 10f), rect.offsetMin);
+			Assert.Equal(new Vector2(-20f, 40f), rect.offsetMax);
+		}
+
+		[Fact]
 		public void FadeCanvasGroupToAbortsOnATargetWithoutCanvasGroup()
 		{
 			var go = new GameObject("plain");

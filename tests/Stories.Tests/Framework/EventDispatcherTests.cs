@@ -100,5 +100,19 @@ namespace Stories.Tests.Framework
 
 			Assert.Equal(new[] { "keyed:E", "plain:E" }, calls);
 		}
+
+		[Fact]
+		public void SubjectEventReachesTheListenersOfThatEventAndSubjectOnly()
+		{
+			const uint opened = 0x7010, closed = 0x7011;
+			object door = 0x01;
+			EvInt.Register((ulong)opened << 32 | 0x01, () => calls.Add("door opened"));
+
+			EvInt.Notify(opened, door);
+			EvInt.Notify(closed, door);
+			EvInt.Notify(opened, 0x00);
+
+			Assert.Equal(new[] { "door opened" }, calls);
+		}
 	}
 }

@@ -45,5 +45,13 @@ namespace Stories.Tests.Framework
 			DataUtils.XorData(data, key);
 			Assert.Equal("saved game", Encoding.UTF8.GetString(data));
 		}
+
+		[Fact]
+		public void NormalizedGridVectorKeepsItsDirection()
+		{
+			var diagonal = new Vector2i(3, 4);
+			diagonal.Normalize();
+			Assert.Equal(new Vector2i(1, 1), diagonal);
+		}
 	}
 }

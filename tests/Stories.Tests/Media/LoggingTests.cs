@@ -78,5 +78,14 @@ namespace Stories.Tests.Media
 			Assert.True(Fields.Get<Thread>(log, "_saveThread").IsBackground);
 			log.Dispose();
 		}
+
+		[Fact]
+		public void PriorityChecksAnswerAsTheIgnoreMaskDrops()
+		{
+			Assert.False(GameLogConstants.IsLogPriorityEnabled(LogPriority.Debug));
+			Assert.True(GameLogConstants.IsLogPriorityEnabled(LogPriority.Error));
+			Assert.True(GameLogConstants.IsLogPriorityDisabled(LogPriority.Verbose));
+			Assert.False(GameLogConstants.IsLogPriorityDisabled(LogPriority.Error));
+		}
 	}
 }

@@ -1,4 +1,7 @@
 using System.Collections.Generic;
+using BranoVex.Unity;
+using Stories.Tests.Framework;
+using Stories.Tests.Media;
 using UnityEngine;
 using Xunit;
 
@@ -152,6 +155,26 @@ namespace Stories.Tests.Story
 
 			Assert.Equal("A", sync.currentChapter.currentNode);
 			Assert.Equal(0.6f, sync.currentChapter.chapterProgress, 3);
+		}
+
+		[Fact]
+		public void NameOnlyCustomizationIsTitledWithTheNamePromptNotTheClothesText()
+		{
+			// The localization started with translations of both customization titles.
+			Fields.SetStatic(typeof(Zallezo), "started", true);
+			Fields.SetStatic(typeof(Zallezo), "strings", new Dictionary<string, string> { { "GAMEPLAY_CUSTOMIZATION_CLOTHS", "Choose your outfit" }, { "GAMEPLAY_CUSTOMIZATION_NAME", "What is your name?" } });
+			try
+			{
+				LoadChapter(Book.Of("",
+					Book.Chapter(1, "C1"),
+					Book.Node("CharacterCustomization", "C1", "", "", "", "{\"CharacterCustomization\":{\"CustomizeName\":true}}", "CH")));
+			}
+			finally
+			{
+				MediaScene.RestartZallezo();
+			}
+
+			Assert.Equal("What is your name?", (traverser.bookData.objects["C1"] as ArticyCharacterCustomization).text);
 		}
 
 		[Fact]

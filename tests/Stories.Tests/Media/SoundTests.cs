@@ -1,4 +1,5 @@
 using System.Linq;
+using GarraVel;
 using GarraVel.SFX;
 using UnityEngine;
 using Xunit;
@@ -108,6 +109,66 @@ namespace Stories.Tests.Media
 
 			EngineHost.Run(70);
 			Assert.True(manager.PlaySound("ONCE_AT_A_TIME").isPlaying);
+		}
+
+		[Fact]
+		public void SoundMutedByItsLimitBecomesAudibleOnceTheLimitAllowsIt()
+		{
+			var limited = MediaScene.Sound("ECHO", 0.5f);
+			limited.limitationCondition = SoundManager.SoundLimitationCondition.INSTANCE_COUNT;
+			limited.limitationConditionValue = 1;
+			var manager = MediaScene.Sounds(limited);
+			manager.limitationPolicy = SoundManager.SoundLimitationPolicy.PLAY_MUTED;
+
+			PlayedSound first = manager.PlaySound("ECHO");
+			EngineHost.Run(15);
+			PlayedSound second = manager.PlaySound("ECHO");
+			EngineHost.Run(10);
+			Assert.Equal(0f, second.audioSource.volume);
+
+			EngineHost.Run(15);
+			Assert.False(first.isPlaying);
+			Assert.True(second.isPlaying);
+			Assert.Equal(0.5f, second.audioSource.volume);
+		}
+
+		[Fact]
+		public void PauseHoldsARestartedLoopAndASoundWaitingOutItsDelay()
+		{
+			// The game's scene holds the action manager that counts start delays down.
+			var actions = ActionManager.instance;
+			var manager = MediaScene.Sounds(MediaScene.Sound("RAIN", 0.5f), MediaScene.Sound("THUNDER", 0.5f));
+
+			manager.PlaySound("RAIN", loop: true, isPausable: true);
+			manager.PlaySound("THUNDER", isPausable: true, startDelayMin: 1f, startDelayMax: 1f);
+			EngineHost.Run(40);
+			manager.Pause(true);
+			EngineHost.Run(30);
+			Assert.Null(PlayingWith(manager, "RAIN"));
+			Assert.Null(PlayingWith(manager, "THUNDER"));
+
+			manager.Pause(false);
+			EngineHost.Run(30);
+			Assert.NotNull(PlayingWith(manager, "RAIN"));
+			Assert.NotNull(PlayingWith(manager, "THUNDER"));
+		}
+
+		[Fact]
+		public void FadeOutOutlastingTheClipCompletesTheSoundWhenItEnds()
+		{
+			var manager = MediaScene.Sounds(MediaScene.Sound("DOOR", 0.5f));
+			PlayedSound door = manager.PlaySound("DOOR");
+			bool completed = false;
+			door.onComplete += s => completed = true;
+
+			EngineHost.Run(20);
+			door.FadeOut(1f);
+			EngineHost.Run(30);
+			Assert.True(door.isPlaying);
+
+			EngineHost.Run(40);
+			Assert.False(door.isPlaying);
+			Assert.True(completed);
 		}
 	}
 }

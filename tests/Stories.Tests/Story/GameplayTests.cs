@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using AppTemplateMaxi;
 using GarraVel;
+using GarraVel.AssetBundles;
 using Stories.Tests.Start;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -279,6 +280,32 @@ namespace Stories.Tests.Story
 			Assert.Contains(components.Get<GarraVel.SFX.SoundManager>().GetComponents<AudioSource>(), s => s.isPlaying && s.clip.name == "forest");
 		}
 
+		/// <summary>The chapter's bundle and the sound bundle "sounds/forest" are loaded by the bundle manager while the flow waits to open the chapter.</summary>
+		[Fact]
+		public void ChapterWhoseBundlesAreAlreadyLoadedStillPlaysTheSoundOfItsSoundBundle()
+		{
+			WriteSpilData(GameplayConfig.Replace("\"soundList\": []", "\"soundList\": [ { \"bundleId\": \"sounds/forest\" } ]"));
+			otherBundle = "sounds/forest";
+			WriteBundle(Path.Combine(bundlesFolder, "sounds", "forest"), "Assets/Sounds/forest.wav", "not decoded");
+			SaveGameState(Saved);
+			Boot();
+			ServeBundle("Assets/Books/book1_ch1.json", Book.WithEnums("", "{\"Class\":\"Enum\",\"Type\":\"Sounds\",\"Values\":{\"NONE\":1,\"forest\":2}}", Book.Chapter(1, "L1"),
+				Book.Node("SimpleDialogue", "L1", "Hello", "", "", "{\"DialogueData\":{},\"CharacterAnimation\":{},\"PlaySound\":{\"Sound_1\":2}}", "CH")));
+			Assert.Equal("initGameplay", RunToRoute());
+			// The flow waits (its ticker stopped) while the bundle manager loads both bundles, as when an earlier screen left them loaded.
+			StateMachineTicker ticker = components.Get<StateMachineTicker>();
+			ticker.enabled = false;
+			IAssetBundleManager bundles = components.Get<IAssetBundleManager>();
+			Assert.True(EngineHost.RunUntil(() => bundles.IsInitialized, 120), "the bundle list was not loaded");
+			bundles.LoadBundle("c_book1_ch1");
+			bundles.LoadBundle("sounds/forest");
+			Assert.True(EngineHost.RunUntil(() => bundles.IsBundleLoaded("c_book1_ch1") && bundles.IsBundleLoaded("sounds/forest"), 120), "the bundles were not loaded");
+			ticker.enabled = true;
+
+			Assert.True(EngineHost.RunUntil(() => narratorText != null && narratorText.text == "Hello", 600), "the chapter did not open");
+			Assert.Contains(components.Get<GarraVel.SFX.SoundManager>().GetComponents<AudioSource>(), s => s.isPlaying && s.clip.name == "forest");
+		}
+
 		[Fact]
 		public void SavedPlayerResumesIntoTheChapterAndItsEndCreditsTheChapterReward()
 		{
@@ -378,6 +405,59 @@ namespace Stories.Tests.Story
 			Assert.Single(explained);
 		}
 
+		/// <summary>The parts of the choice box its prefab gives it, with a prefab for options priced in the book's own currency.</summary>
+		static void ChoiceBoxParts(UIOptionDialogBox box)
+		{
+			GameObject go = box.gameObject;
+			box.boxText = Typewriter(go);
+			box.boxText.gameObject.AddComponent<ContentSizeFitter>();
+			box.showAnimation = ShowTween(go);
+			box.boxContent = box.optionsGroup = Rect("Options", go);
+			box.bg = go.AddComponent<Image>();
+			box.timeIcon = Child("Time", go);
+			box.timeText = Child("Seconds", go).AddComponent<Text>();
+			box.currencyIcon = Rect("Currency", go).gameObject;
+			TweenPosition slide = box.currencyIcon.AddComponent<TweenPosition>();
+			slide.animationIn = slide.animationOut = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+			box.currencyDiamond = Child("Icon", box.currencyIcon).AddComponent<Image>();
+			UIOptionDialogBoxOptionContextualCurrency option = new GameObject("ContextualOption", typeof(RectTransform)).AddComponent<UIOptionDialogBoxOptionContextualCurrency>();
+			UnityEngine.Object.DontDestroyOnLoad(option.gameObject);
+			option.text = Child("Text", option.gameObject).AddComponent<Text>();
+			option.currencyIcon = Child("Icon", option.gameObject).AddComponent<Image>();
+			option.requiredAmountText = Child("Price", option.gameObject).AddComponent<Text>();
+			box.contextualCurrencyPrefab = option;
+		}
+
+		/// <summary>3 stars saved; "Pick" offers an option for 5 stars (locked) and one for 2 stars.</summary>
+		[Fact]
+		public void OptionPricedInTheBooksCurrencyIsChosenWhenAffordableAndNotWhenLocked()
+		{
+			WriteSpilData(GameplayConfig.Replace(@"""bookName""", @"""contextualCurrency"": ""stars"", ""bookName"""));
+			ResumeIntoTheChapter(Saved.Replace(@"""variables"": []", @"""variables"": [ { ""name"": ""stars"", ""value"": ""3"" } ]"),
+				"Assets/Books/book1_ch1.json", Book.Of(Book.Var("stars", "Integer", "0"), Book.Chapter(1, "L1"),
+					Book.Line("L1", "Hello", "L2"),
+					Book.Line("L2", "Pick", "O1", "O2"),
+					Book.Option("O1", "Dear", "", "\"ContextualCurrency\":5", "LEFT"),
+					Book.Option("O2", "Cheap", "", "\"ContextualCurrency\":2", "RIGHT"),
+					Book.Line("LEFT", "Went left", "CH"),
+					Book.Line("RIGHT", "Went right", "CH")),
+				"Assets/Books/contextualCurrencyIconGameplay.png", "");
+			components.Get<GameStateDataSynchronizer>().data.tutorialData.regularChoice = true; // the choice tutorial was seen
+			UIOptionDialogBox box = UnityEngine.Object.FindObjectOfType<UIDialogBoxesManager>().optionDialogBox;
+			ChoiceBoxParts(box);
+			Assert.True(TapUntil(() => box.gameObject.activeSelf), "the choice was not shown");
+			Assert.True(EngineHost.RunUntil(() => !box.IsAnimating(), 120), "the choice box kept animating");
+			UIOptionDialogBoxOptionContextualCurrency[] options = box.optionsGroup.GetComponentsInChildren<UIOptionDialogBoxOptionContextualCurrency>();
+			Assert.Equal(new[] { "Dear", "Cheap" }, Array.ConvertAll(options, o => o.text.text));
+
+			options[0].StartPressAnimation();
+			EngineHost.Run(10);
+			Assert.True(box.gameObject.activeSelf, "the locked option was chosen");
+			options[1].StartPressAnimation();
+
+			Assert.True(TapUntil(() => narratorText.text == "Went right"), "the story did not go on behind the option");
+		}
+
 		[Fact]
 		public void ChapterMissingFromItsBundleShowsTheLoadErrorAndGoesBackToTheChapterList()
 		{
@@ -398,6 +478,49 @@ namespace Stories.Tests.Story
 
 			Assert.Equal("returnToBookViewer", flow.CurrentStateName);
 			Assert.Equal("book1", flow.GetObject<ChapterViewerStateData>("CHAPTER_VIEWER_DATA").bookId);
+		}
+
+		/// <summary>The chapter's bundle holds only an image, no book.</summary>
+		[Fact]
+		public void ChapterBundleWithoutTheBookShowsTheLoadErrorAndStopsThere()
+		{
+			List<string> exceptions = new List<string>();
+			Application.logMessageReceived += (message, stack, type) => { if (type == LogType.Exception) exceptions.Add(message); };
+			SaveGameState(Saved);
+			Boot();
+			ServeBundle("Assets/Books/cover.png", "");
+			Assert.Equal("initGameplay", RunToRoute());
+
+			PopupManager popups = components.Get<PopupManager>();
+			Assert.True(EngineHost.RunUntil(() => popups.CurrentPopup is ErrorLoadingChapterPopup, 300), "no load error shown");
+			EngineHost.Run(30);
+
+			Assert.Equal("No Book JSON found among loaded data!", ((ErrorLoadingChapterPopup)popups.CurrentPopup).errorMessage.text);
+			Assert.Empty(exceptions);
+		}
+
+		/// <summary>The Gameplay scene opened on its own, its initializer given a debug book and started as the scene's starter does, before the flow has entered a state.</summary>
+		[Fact]
+		public void GameplaySceneStartedOnItsOwnWithADebugBookFinishesItsSetUpOnce()
+		{
+			Boot();
+			ServeBundle(TwoLineChapter());
+			RunToRoute();
+			flow.Exit(); // no state entered, no chapter chosen
+			SceneManager.LoadScene("Gameplay");
+			EngineHost.Run(1);
+			GameplayStateInitializer initializer = UnityEngine.Object.FindObjectOfType<GameplayStateInitializer>();
+			initializer.debugBook = new TextAsset(TwoLineChapter()[1]);
+			initializer.debugBookName = "book1";
+			initializer.debugChapter = 1;
+			int finished = 0;
+			initializer.onFinish += () => finished++;
+
+			initializer.StartInitialization();
+			Assert.True(EngineHost.RunUntil(() => finished > 0, 300), "the set-up did not finish");
+			EngineHost.Run(30);
+
+			Assert.Equal(1, finished);
 		}
 	}
 }

@@ -87,8 +87,8 @@ namespace GarraVel.SFX
 
         protected void PlayClip(AudioClip clip, float fadeInTime, float delayMin, float delayMax)
         {
-            // Clean also unsubscribes from onLateUpdate, so the subscription added below never
-            // stacks up over repeated plays.
+            // Clean also unsubscribes from onLateUpdate and onPaused, so the subscriptions added
+            // below never stack up over repeated plays, and a restarted loop keeps them.
             Clean();
 
             _currentClip = clip;
@@ -107,6 +107,7 @@ namespace GarraVel.SFX
             audioSource.Stop();
             _isPlaying = true;
             SoundManager.instance.onLateUpdate += OnLateUpdate;
+            SoundManager.instance.onPaused += OnPaused;
 
             if (delayMax > 0f)
             {
@@ -177,8 +178,6 @@ namespace GarraVel.SFX
             {
                 soundStartTimes[_sound.id] = SoundManager.instance.time;
             }
-
-            SoundManager.instance.onPaused += OnPaused;
 
             return true;
         }
@@ -343,7 +342,6 @@ namespace GarraVel.SFX
                 if (looped == true)
                 {
                     PlayClip(GetNextClip(), 0f, loopDelayMin, loopDelayMax);
-                    SoundManager.instance.onPaused += OnPaused;
                     if (countMuted)
                     {
                         audioSource.volume = 0;

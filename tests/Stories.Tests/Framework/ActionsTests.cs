@@ -73,8 +73,8 @@ namespace Stories.Tests.Framework
 			Assert.Equal(0, completed);
 		}
 
-		[Fact]
-		public void RectSizeTweenKeepsACachedRectAndAppliesTopAsSet()
+		/// <summary>A size tween on a rect with offsets (5, 10) and (-20, 40), both ends cached from it.</summary>
+		static TweenRectTransformSize FeedSizeTween()
 		{
 			var go = new GameObject("feed", typeof(RectTransform));
 			var rect = go.GetComponent<RectTransform>();
@@ -85,6 +85,14 @@ namespace Stories.Tests.Framework
 			tween.inDuration = 0.1f;
 			tween.CacheCurrentAsStartValue();
 			tween.CacheCurrentAsFinishValue();
+			return tween;
+		}
+
+		[Fact]
+		public void RectSizeTweenKeepsACachedRectAndAppliesTopAsSet()
+		{
+			var tween = FeedSizeTween();
+			var rect = tween.GetComponent<RectTransform>();
 			tween.StartIn();
 			EngineHost.Run(10);
 
@@ -103,15 +111,8 @@ namespace Stories.Tests.Framework
 		[Fact]
 		public void RectSizeTweenPreviewIsUndoneOnRestore()
 		{
-			var go = new GameObject("feed", typeof(RectTransform));
-			var rect = go.GetComponent<RectTransform>();
-			rect.offsetMin = new Vector2(5f, 10f);
-			rect.offsetMax = new Vector2(-20f, 40f);
-			var tween = go.AddComponent<TweenRectTransformSize>();
-			tween.animationIn = AnimationCurve.Linear(0f, 0f, 1f, 1f);
-			tween.inDuration = 0.1f;
-			tween.CacheCurrentAsStartValue();
-			tween.CacheCurrentAsFinishValue();
+			var tween = FeedSizeTween();
+			var rect = tween.GetComponent<RectTransform>();
 			tween.endTop = 48f;
 
 			tween.CacheForPreview();

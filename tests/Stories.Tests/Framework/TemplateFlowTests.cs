@@ -11,15 +11,24 @@ namespace Stories.Tests.Framework
 {
 	public class TemplateFlowTests : EngineTest
 	{
-		[Fact]
-		public void SingleSceneFlowPassesThroughItsInitStatesToTheMainMenu()
+		/// <summary>A view manager with its loader and the named views, on an object left inactive for the test to finish.</summary>
+		static SimpleViewManager InactiveViews(params string[] names)
 		{
 			var scene = new GameObject("Views");
 			scene.SetActive(false);
 			var views = scene.AddComponent<SimpleViewManager>();
 			views.loader = new GameObject("Loader");
-			views.views = new List<GameObject> { new GameObject("MainMenu"), new GameObject("LevelSelector") };
-			scene.SetActive(true);
+			views.views = new List<GameObject>();
+			foreach (string name in names)
+				views.views.Add(new GameObject(name));
+			return views;
+		}
+
+		[Fact]
+		public void SingleSceneFlowPassesThroughItsInitStatesToTheMainMenu()
+		{
+			var views = InactiveViews("MainMenu", "LevelSelector");
+			views.gameObject.SetActive(true);
 			var components = new GameComponents();
 			components.Register(views, typeof(IViewManager));
 			components.Register(new EventDispatcher("app"), typeof(IEventDispatcher));
@@ -37,11 +46,8 @@ namespace Stories.Tests.Framework
 		[Fact]
 		public void PlayInTheLevelInfoPopupTakesTheLevelSelectorToGameplay()
 		{
-			var scene = new GameObject("Views");
-			scene.SetActive(false);
-			var views = scene.AddComponent<SimpleViewManager>();
-			views.loader = new GameObject("Loader");
-			views.views = new List<GameObject> { new GameObject("MainMenu"), new GameObject("LevelSelector"), new GameObject("Gameplay") };
+			var views = InactiveViews("MainMenu", "LevelSelector", "Gameplay");
+			var scene = views.gameObject;
 			var provider = ScriptableObject.CreateInstance<ComponentsProvider>();
 			provider.components = new GameComponents();
 			var levels = scene.AddComponent<LevelSelectorManager>();

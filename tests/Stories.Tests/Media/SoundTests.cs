@@ -13,6 +13,17 @@ namespace Stories.Tests.Media
 			return manager.GetComponents<AudioSource>().FirstOrDefault(s => s.clip != null && s.clip.name == clipName && s.isPlaying);
 		}
 
+		/// <summary>A manager with one sound limited to one copy at a time, and the policy for a second copy.</summary>
+		static SoundManager OneCopyAtATime(string id, float seconds, SoundManager.SoundLimitationPolicy policy)
+		{
+			var limited = MediaScene.Sound(id, seconds);
+			limited.limitationCondition = SoundManager.SoundLimitationCondition.INSTANCE_COUNT;
+			limited.limitationConditionValue = 1;
+			var manager = MediaScene.Sounds(limited);
+			manager.limitationPolicy = policy;
+			return manager;
+		}
+
 		[Fact]
 		public void SoundPlaysOnAPooledChannelUntilItsClipEnds()
 		{
@@ -97,11 +108,7 @@ namespace Stories.Tests.Media
 		[Fact]
 		public void UnknownOrLimitedSoundIsNotPlayed()
 		{
-			var limited = MediaScene.Sound("ONCE_AT_A_TIME", 1f);
-			limited.limitationCondition = SoundManager.SoundLimitationCondition.INSTANCE_COUNT;
-			limited.limitationConditionValue = 1;
-			var manager = MediaScene.Sounds(limited);
-			manager.limitationPolicy = SoundManager.SoundLimitationPolicy.SKIP_PLAYING;
+			var manager = OneCopyAtATime("ONCE_AT_A_TIME", 1f, SoundManager.SoundLimitationPolicy.SKIP_PLAYING);
 
 			Assert.False(manager.PlaySound("NO_SUCH_SOUND").isPlaying);
 			Assert.True(manager.PlaySound("ONCE_AT_A_TIME").isPlaying);
@@ -114,11 +121,7 @@ namespace Stories.Tests.Media
 		[Fact]
 		public void SoundMutedByItsLimitBecomesAudibleOnceTheLimitAllowsIt()
 		{
-			var limited = MediaScene.Sound("ECHO", 0.5f);
-			limited.limitationCondition = SoundManager.SoundLimitationCondition.INSTANCE_COUNT;
-			limited.limitationConditionValue = 1;
-			var manager = MediaScene.Sounds(limited);
-			manager.limitationPolicy = SoundManager.SoundLimitationPolicy.PLAY_MUTED;
+			var manager = OneCopyAtATime("ECHO", 0.5f, SoundManager.SoundLimitationPolicy.PLAY_MUTED);
 
 			PlayedSound first = manager.PlaySound("ECHO");
 			EngineHost.Run(15);
